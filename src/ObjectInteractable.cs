@@ -221,7 +221,7 @@ public class ObjectInteractable : Interactable
             return;
         }
 
-        if (lastSelectedOption.SetFlag != Flag.EMPTY)
+        if (lastSelectedOption.SetFlag != Flag.Null)
         {
             EnvironmentController.Instance.AddFlag(lastSelectedOption.SetFlag);
         }
@@ -821,7 +821,7 @@ public class ObjectInteractable : Interactable
                 player.Explode();
                 player.SetPlayerState(PlayerState.AnimState);
                 FindObjectOfType<CameraController>().CameraShake(0.25f);
-                UI.CallDeath(Room.SideYard, 3f);
+                UI.CallDeath((int)Room.SideYard, 3f);
                 GameObject.Find("HydraulicPress").transform.localPosition = new Vector3(-1.885f, -20.64f);
                 GameObject.Find("HydraulicBaseDestroyed").transform.localPosition = new Vector3(-1.885f, -0.64f);
                 GameObject.Find("HydraulicBurst").GetComponent<ParticleSystem>().Play();
@@ -1725,7 +1725,7 @@ public class ObjectInteractable : Interactable
         {
             yield return new WaitForSeconds(4);
             FindObjectOfType<CameraController>().CameraShake(0.25f);
-            UI.CallDeath(Room.Dumpster);
+            UI.CallDeath((int)Room.Dumpster);
         }
     }
 

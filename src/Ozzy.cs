@@ -40,9 +40,9 @@ public class Ozzy : NPCBehavior
 					// Parking at y = 1000 keeps the character in the scene but off camera;
 					// EnterRecessIfTookInhaler brings him back.
 					SetPosition(new Vector3(0f, 1000f, 0f));
-					// loopEvent keeps this start action registered, so it can run again on later
-					// entries to Recess.
-					EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(EnterRecessIfTookInhaler, loopEvent: true);
+					// true makes Recess's start function one-shot: it runs on the next entry to
+					// Recess and is then cleared.
+					EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(EnterRecessIfTookInhaler, true);
 				}
 				break;
 			case TimeOfDay.SupportTime:

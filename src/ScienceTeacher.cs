@@ -20,16 +20,16 @@ public class ScienceTeacher : NPCBehavior
                     if (EnvironmentController.Instance.ContainsFlag(Flag.StartInSmartClass))
                     {
                         // Slot 4 of the science room ends the class in the smart-class start.
-                        // Otherwise the kick-out trigger and a repeating start action that sets it
-                        // up again are used instead.
+                        // Otherwise the kick-out trigger and a one-shot start action that arms it
+                        // on the next entry are used instead.
                         EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, EndSmartClass);
                     }
                     else
                     {
                         GameObject.Find("DannerKickOutTrigger").GetComponent<BoxCollider2D>().enabled = true;
-                        // Marked repeat so the kick-out conversation is set up on every entry, not
-                        // only the first.
-                        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddStartAction(AddKickOutEvent, repeat: true);
+                        // true makes the room's start function one-shot: it sets up the kick-out
+                        // on the next entry and is then cleared; NullifyKickOutEvent re-arms it.
+                        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddStartAction(AddKickOutEvent, true);
                     }
                     // Carla's assessment takes slot 0. Its inactive callback puts Jerome and Felix
                     // back when the scene is skipped.
@@ -66,7 +66,7 @@ public class ScienceTeacher : NPCBehavior
                             // Without a forced study hall he leaves in slot 0. The inactive
                             // callback gives the same end state when the slot is skipped.
                             EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(0, face, LeaveStudyHall,LeaveStudyHallInactive);
-                            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(CheckNoAction, repeat: true);
+                            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(CheckNoAction, true);
                         }
                         if (!EnvironmentController.Instance.ContainsFlag(Flag.CarlaStartedFoodFight))
                         {
@@ -200,7 +200,7 @@ public class ScienceTeacher : NPCBehavior
 
     private void NullifyKickOutEvent()
     {
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddStartAction(AddKickOutEvent, repeat: true);
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddStartAction(AddKickOutEvent, true);
     }
 
     public void YellAtForEnteringScience()
@@ -570,8 +570,7 @@ public class ScienceTeacher : NPCBehavior
     }
     private void CheckNoAction()
     {
-        // Acts only when he is still in the dumb classroom, so once he has left the repeat has no
-        // effect.
+        // Acts only when he is still in the dumb classroom, so once he has left it does nothing.
         if (GetCurrentRoom() == Room.DumbClassroom)
         {
             SetCameraTarget();
@@ -743,7 +742,7 @@ public class ScienceTeacher : NPCBehavior
     private void CheckFlowers()
     {
         // The flag is added only when all five flowers are held.
-        if (EnvironmentController.Instance.HasItems(Item.BlueFlower,Item.GreenFlower,Item.PurpleFlower,Item.RedFlower,Item.YellowFlower))
+        if (EnvironmentController.Instance.HasItems(new Item[] { Item.BlueFlower,Item.GreenFlower,Item.PurpleFlower,Item.RedFlower,Item.YellowFlower }))
         {
             EnvironmentController.Instance.AddFlag(Flag.DannerCollectedAllFlowers);
         }

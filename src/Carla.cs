@@ -1,0 +1,11 @@
+/// <summary>
+/// Carla; the dodgeball can hit her.
+/// </summary>
+public class Carla : NPCBehavior
+{
+    public void GetHitByDodgeball()
+    {
+        SetAnimatorTrigger("IsGettingHit");
+        SetFacialExpression(FacialExpression.Flinch);
+    }
+}

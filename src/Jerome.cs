@@ -1,0 +1,11 @@
+/// <summary>
+/// Jerome; the dodgeball can hit him.
+/// </summary>
+public class Jerome : NPCBehavior
+{
+    public void GetHitByDodgeball()
+    {
+        SetAnimatorTrigger("IsGettingHit");
+        SetFacialExpression(FacialExpression.Flinch);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The pause menu, opened by UIController.OpenPausePanel.
+/// </summary>
+public class PausePanel : PanelBehavior
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The unlocked-items menu, opened by UIController.OpenUnlockables.
+/// </summary>
+public class UnlockableItemsPanel : PanelBehavior
+{
+}
