@@ -143,9 +143,44 @@ namespace UnityEngine
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour) FillSerialized(c, 0);
             Attach(c);
             if (c is MonoBehaviour mb) mb.Refresh();
             return c;
+        }
+
+        /// <summary>As the engine's serializer leaves a new script: serialized fields (public or [SerializeField])
+        /// that are null get "" for strings, empty arrays and lists, and new instances of [Serializable]
+        /// classes, array entries included.</summary>
+        static void FillSerialized(object o, int depth)
+        {
+            if (depth > 6) return;
+            foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), true)) continue;
+                Type t = f.FieldType; object v = f.GetValue(o);
+                if (t == typeof(string)) { if (v == null) f.SetValue(o, ""); }
+                else if (t.IsArray)
+                {
+                    var a = (Array)v ?? Array.CreateInstance(t.GetElementType(), 0);
+                    f.SetValue(o, a);
+                    if (IsSerializedClass(t.GetElementType()))
+                        for (int i = 0; i < a.Length; i++) a.SetValue(NewOrFilled(a.GetValue(i), t.GetElementType(), depth), i);
+                }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) { if (v == null) f.SetValue(o, Activator.CreateInstance(t)); }
+                else if (IsSerializedClass(t)) f.SetValue(o, NewOrFilled(v, t, depth));
+            }
+        }
+        static bool IsSerializedClass(Type t)
+        {
+            return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                && t != typeof(string) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null;
+        }
+        static object NewOrFilled(object v, Type t, int depth)
+        {
+            v = v ?? Activator.CreateInstance(t);
+            FillSerialized(v, depth + 1);
+            return v;
         }
 
         public T GetComponent<T>()

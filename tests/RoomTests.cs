@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class RoomTests : EngineTest
+{
+    [Fact]
+    public void ChangingRoomMovesPlayerSwapsLightsAndRunsStartActions()
+    {
+        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria, Room.Gym);
+        EnvironmentController env = EnvironmentController.Instance;
+        RoomEventManager gym = env.GetRoomEventManager(Room.Gym);
+        int started = 0;
+        gym.AddStartAction(() => started++, true);
+
+        env.FadeOutRoom(Room.Gym);
+        Assert.Equal(PlayerState.NullState, player.GetPlayerState());
+        World.Run(1f);
+        Assert.Equal(Room.Gym, EnvironmentController.currentRoom);
+        Assert.Equal(GameObject.Find("Gym/PlayerPos/FromCafeteria").transform.position.x, player.transform.position.x, 3);
+        Assert.Same(gym.transform, player.transform.parent.parent);
+        Assert.False(GameObject.Find("Cafeteria/Lights/Light").GetComponent<Light>().enabled);
+        Assert.True(GameObject.Find("Gym/Lights/Light").GetComponent<Light>().enabled);
+        World.Run(1f);
+        Assert.Equal(1, started);
+        Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
+
+        env.FadeOutRoom(Room.Cafeteria);
+        World.Run(2f);
+        env.FadeOutRoom(Room.Gym);
+        World.Run(2f);
+        Assert.Equal(1, started);
+    }
+
+    [Fact]
+    public void RoomActionsRunInOrderWhenTheActionIsSpent()
+    {
+        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        RoomEventManager cafeteria = EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria);
+        List<string> ran = new List<string>();
+        cafeteria.AddRoomAction(0, null, () => ran.Add("first"));
+        cafeteria.AddRoomAction(0, null, () => ran.Add("second"));
+        cafeteria.AddRoomAction(1, null, () => ran.Add("next slot"));
+
+        EnvironmentController.Instance.DecreaseActions();
+        World.Run(0.5f);
+        Assert.Empty(ran);
+        player.SetPlayerState(PlayerState.NullState);
+        World.Run(0.5f);
+        Assert.Equal(new[] { "first", "second" }, ran);
+    }
+}

@@ -1,0 +1,117 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The engine's part for a school scene, as the scenes would hold it: the master scene's managers
+/// and UI, one time of day's world with its rooms, and the player in the first room.
+/// </summary>
+public static class World
+{
+    public static readonly string[] Sounds = { "Confirm", "DialoguePop", "GetItem", "UseItem", "ChaChing", "Bell", "Failed" };
+
+    public static GameObject Make(string name, Transform parent = null)
+    {
+        GameObject g = new GameObject(name);
+        if (parent) g.transform.SetParent(parent);
+        return g;
+    }
+
+    public static T Add<T>(string name, Transform parent = null) where T : Component
+    {
+        return Make(name, parent).AddComponent<T>();
+    }
+
+    public static Rewired.Player Input => Rewired.ReInput.players.GetPlayer(0);
+
+    public static void Run(float seconds) => EngineLoop.Run(seconds);
+
+    /// <summary>
+    /// Builds the scene and runs its first frame; rooms[0] holds the player.
+    /// </summary>
+    public static PlayerController Build(TimeOfDay time, params Room[] rooms)
+    {
+        Add<EventSystem>("Rewired Event System");
+        Transform audio = Make("AudioController").transform;
+        foreach (string s in Sounds)
+            Add<AudioSource>(s, audio).clip = new AudioClip { name = s };
+        Add<AudioSource>("MusicManager").clip = new AudioClip { name = "Music" };
+        audio.gameObject.AddComponent<AudioController>();
+        Camera cam = Add<Camera>("Main Camera");
+        cam.orthographicSize = 1;
+        cam.aspect = 1;
+        Add<XMLManager>("XMLManager");
+        Add<NPCManager>("NPCManager");
+        Add<SpriteRenderer>("Exclamation").gameObject.AddComponent<ExclamationController>();
+        BuildUI();
+
+        GameObject world = Make("World");
+        world.AddComponent<WorldEventManager>().time = time;
+        foreach (Room r in rooms)
+            BuildRoom(r, world.transform, rooms);
+        GameObject player = Make("Player", world.transform.Find(rooms[0] + "/NPCs"));
+        player.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+        player.AddComponent<DepthPositioner>();
+        player.AddComponent<Animator>();
+        player.AddComponent<SpriteRenderer>();
+        Add<SpriteRenderer>("Shadow", player.transform);
+        PlayerController controller = player.AddComponent<PlayerController>();
+        controller.face = new Sprite { name = "PlayerFace" };
+        cam.gameObject.AddComponent<CameraController>();
+        Add<EnvironmentController>("EnvironmentController").currentActions = 5;
+        EngineLoop.Step(0.02f);
+        return controller;
+    }
+
+    static void BuildUI()
+    {
+        Transform ui = Make("UI").transform;
+        UIController controller = ui.gameObject.AddComponent<UIController>();
+        Image panel = Add<Image>("DialoguePanel", ui);
+        Add<TextMeshProUGUI>("Text", panel.transform);
+        Add<Image>("Face", panel.transform);
+        Transform items = Make("ItemsPanel", Make("Inventory", ui).transform).transform;
+        for (int i = 0; i < 8; i++)
+        {
+            Transform slot = Add<RectTransform>("Slot" + i, items).transform;
+            Add<Image>("Frame", slot);
+            Add<Image>("Icon", slot);
+        }
+        Add<Text>("MoneyText", ui);
+        Transform options = Add<CanvasGroup>("DialogueOptionsPanel", ui).transform;
+        for (int i = 1; i <= 6; i++)
+        {
+            GameObject o = Add<Image>("Option" + i, options).gameObject;
+            o.AddComponent<Button>();
+            OptionBehavior option = o.AddComponent<OptionBehavior>();
+            option.actionIcon = Add<Image>("ActionIcon", o.transform);
+            option.itemIcon = Add<Image>("ItemIcon", o.transform);
+            option.optionText = Add<Text>("Text", o.transform);
+        }
+        controller.faderPanel = Add<Image>("Fader", ui);
+        controller.fadeBackgroundPanel = Add<Image>("FadeBackground", ui);
+        controller.applePanel = Make("ApplePanel", ui).transform;
+        for (int i = 0; i < 5; i++)
+            Add<Image>("Icon", Make("Apple" + i, controller.applePanel).transform);
+        controller.tuesdayPanel = Make("TuesdayPanel", ui);
+        controller.endDayPanel = Make("EndDayPanel", ui);
+        controller.moneyIcon = new Sprite { name = "Money" };
+    }
+
+    static void BuildRoom(Room r, Transform world, Room[] rooms)
+    {
+        GameObject room = Make(r.ToString(), world);
+        room.transform.position = new Vector3(100 * (int)r, 0);
+        room.AddComponent<RoomEventManager>().room = r;
+        Make("NPCs", room.transform);
+        Transform pos = Make("PlayerPos", room.transform).transform;
+        for (int i = 0; i < rooms.Length; i++)
+            Make("From" + rooms[i], pos).transform.localPosition = new Vector3(i * 0.5f, -0.5f);
+        Transform bounds = Make("CameraBounds", room.transform).transform;
+        float[,] edges = { { -2, 0 }, { 2, 0 }, { 0, 1 }, { 0, -1 } };
+        for (int i = 0; i < 4; i++)
+            Make("Edge" + i, bounds).transform.localPosition = new Vector3(edges[i, 0], edges[i, 1]);
+        Add<Light>("Light", Make("Lights", room.transform).transform);
+    }
+}
