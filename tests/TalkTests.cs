@@ -29,13 +29,9 @@ public class TalkTests : EngineTest
         EnvironmentController.Instance.GetMoney(5);
         EnvironmentController.Instance.GetItem(Item.Gum);
         EnvironmentController.Instance.AddFlag(Flag.CindyDead);
-        GameObject lily = World.Make("Lily", GameObject.Find("Cafeteria/NPCs").transform);
-        lily.AddComponent<BoxCollider2D>();
-        World.Add<Animator>("LilyRoot", lily.transform);
-        mLily = lily.AddComponent<NPCBehavior>();
-        mLily.face = new Sprite { name = "LilyFace" };
+        mLily = World.AddNpc<NPCBehavior>("Lily", Room.Cafeteria);
         World.Run(0.1f);
-        mPlayer.SendMessage("OnTriggerEnter2D", lily.GetComponent<BoxCollider2D>());
+        mPlayer.SendMessage("OnTriggerEnter2D", mLily.GetComponent<BoxCollider2D>());
     }
 
     [Fact]

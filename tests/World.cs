@@ -64,6 +64,29 @@ public static class World
         return controller;
     }
 
+    /// <summary>
+    /// An NPC of type T named name under room/NPCs, with its rig: "&lt;name&gt;Root" (Animator,
+    /// AnimationEvents, headBone/head, bodyBone/body and arms), "shadow" and "ScorchMark".
+    /// </summary>
+    public static T AddNpc<T>(string name, Room room) where T : NPCBehavior
+    {
+        GameObject npc = Make(name, GameObject.Find(room + "/NPCs").transform);
+        npc.AddComponent<BoxCollider2D>();
+        Transform rig = Make(name + "Root", npc.transform).transform;
+        rig.gameObject.AddComponent<Animator>();
+        rig.gameObject.AddComponent<AnimationEvents>();
+        Add<SpriteRenderer>("head", Make("headBone", rig).transform);
+        Transform body = Make("bodyBone", rig).transform;
+        Add<SpriteRenderer>("body", body);
+        Add<SpriteRenderer>("armLeft", Make("armLeftBone", body).transform);
+        Add<SpriteRenderer>("armRight", Make("armRightBone", body).transform);
+        Add<SpriteRenderer>("shadow", npc.transform).gameObject.AddComponent<BoxCollider2D>();
+        Add<SpriteRenderer>("ScorchMark", npc.transform);
+        T behaviour = npc.AddComponent<T>();
+        behaviour.face = new Sprite { name = name + "Face" };
+        return behaviour;
+    }
+
     static void BuildUI()
     {
         Transform ui = Make("UI").transform;
