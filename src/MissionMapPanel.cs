@@ -1,6 +1,13 @@
 /// <summary>
-/// The mission map, opened by UIController.OpenMissionMap.
+/// The mission map, opened by UIController.OpenMissionMap,
+/// which dimmed the background and stored the player's state; closing hands control back.
 /// </summary>
 public class MissionMapPanel : PanelBehavior
 {
+    public override void OnStartClose()
+    {
+        base.OnStartClose();
+        FindObjectOfType<UIController>().HideBackgroundPanel();
+        FindObjectOfType<PlayerController>().RestorePlayerState();
+    }
 }

@@ -951,6 +951,7 @@ public class Monstermon_GameManager : MonoBehaviour
         reactionCardObj.SendMessage("RefreshCardInfo", new MonstermonInfo(reactionCard, cardSprite[reactionCard.id - 1]));
         reactionCardObj.transform.position = opponentHandObj[a].transform.position;
         opponentHandObj[a].SetActive(false);
+        opponentHand[a] = null;
 
         while (reactionCardObj.transform.localPosition != new Vector3(-24f, 76f, 0))
         {

@@ -649,7 +649,7 @@ public class ObjectInteractable : Interactable
 
     private void GetLighterFromCubby()
     {
-        EnvironmentController.Instance.GetItem(Item.BagOfWeed);
+        EnvironmentController.Instance.GetItem(Item.Lighter);
         GameObject.Find("LighterInCubby").GetComponent<SpriteRenderer>().enabled = false;
     }
 

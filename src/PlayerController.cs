@@ -88,8 +88,8 @@ public class PlayerController : MonoBehaviour {
             if(mState == PlayerState.DialogueState && UI.dialogueRunning){
                 UI.CancelDialogue();
             }
-            else if(mState == PlayerState.OptionState && mInteractable){
-                ConfirmOption();
+            else if(mState == PlayerState.OptionState && GetInteractable()){
+                ConfirmOption(GetInteractable());
             }
         }
         mAnimator.SetBool("IsWalking", moving);
@@ -122,13 +122,14 @@ public class PlayerController : MonoBehaviour {
     /// <summary>
     /// Confirms a jump node, or the selected option: a locked option shakes (input held until the
     /// shake ends); otherwise its money, item and action are spent and the interactable applies it.
+    /// An object whose own event opened the line is answered as the one in reach.
     /// </summary>
-    void ConfirmOption(){
-        if(mInteractable.GetOptionCount() == 0){
-            mInteractable.DoJumpFunction();
+    void ConfirmOption(Interactable target){
+        if(target.GetOptionCount() == 0){
+            target.DoJumpFunction();
             return;
         }
-        DialogueTree.DialogueOption o = mInteractable.GetCurrentOptions()[UI.currentOption];
+        DialogueTree.DialogueOption o = target.GetCurrentOptions()[UI.currentOption];
         EnvironmentController env = EnvironmentController.Instance;
         bool locked = (o.Flag != Flag.Null && !env.ContainsFlag(o.Flag))
             || (o.BlockFlag != Flag.Null && env.ContainsFlag(o.BlockFlag))
@@ -148,8 +149,8 @@ public class PlayerController : MonoBehaviour {
         if(o.UsesAction){
             env.DecreaseActions();
         }
-        mInteractable.lastSelectedOption = o;
-        mInteractable.DoBaseFunction();
+        target.lastSelectedOption = o;
+        target.DoBaseFunction();
     }
 
     void OnTriggerEnter2D(Collider2D other){

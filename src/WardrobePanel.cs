@@ -1,6 +1,13 @@
 /// <summary>
-/// The wardrobe menu, opened by UIController.OpenWardrobe.
+/// The wardrobe menu, opened by UIController.OpenWardrobe,
+/// which dimmed the background and stored the player's state; closing hands control back.
 /// </summary>
 public class WardrobePanel : PanelBehavior
 {
+    public override void OnStartClose()
+    {
+        base.OnStartClose();
+        FindObjectOfType<UIController>().HideBackgroundPanel();
+        FindObjectOfType<PlayerController>().RestorePlayerState();
+    }
 }

@@ -1,0 +1,270 @@
+using Steamworks;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class DeathMenuTests : EngineTest
+{
+    /// <summary>
+    /// A menu panel under the UI as the scene holds it: a CanvasGroup, inactive until opened.
+    /// </summary>
+    static T Panel<T>(string name) where T : PanelBehavior
+    {
+        GameObject g = World.Make(name, GameObject.Find("UI").transform);
+        g.AddComponent<CanvasGroup>();
+        T panel = g.AddComponent<T>();
+        g.SetActive(false);
+        return panel;
+    }
+
+    static Text Label(string name, PanelBehavior panel) => World.Add<Text>(name, panel.transform);
+
+    /// <summary>
+    /// The master managers and UI move to the kept scene and a placeholder master scene is loaded,
+    /// so the first World stands alone in its scene, as a time-of-day scene does. Each later load
+    /// of a time scene gets a fresh World with the given rooms and the player in rooms[0].
+    /// </summary>
+    static void SplitScenes(Room[] rooms)
+    {
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+            if (t.parent == null && t.name != "World")
+                Object.DontDestroyOnLoad(t.gameObject);
+        SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (!System.Enum.TryParse(scene.name, out TimeOfDay time) || mode != LoadSceneMode.Additive)
+                return;
+            GameObject world = World.Make("World");
+            world.AddComponent<WorldEventManager>().time = time;
+            foreach (Room r in rooms)
+            {
+                GameObject room = World.Make(r.ToString(), world.transform);
+                room.transform.position = new Vector3(100 * (int)r, 0);
+                room.AddComponent<RoomEventManager>().room = r;
+                World.Make("NPCs", room.transform);
+                Transform bounds = World.Make("CameraBounds", room.transform).transform;
+                for (int i = 0; i < 4; i++)
+                    World.Make("Edge" + i, bounds);
+            }
+            GameObject player = World.Make("Player", world.transform.Find(rooms[0] + "/NPCs"));
+            player.AddComponent<BoxCollider2D>();
+            player.AddComponent<DepthPositioner>();
+            player.AddComponent<Animator>();
+            World.Add<SpriteRenderer>("Shadow", player.transform);
+            player.AddComponent<PlayerController>();
+        };
+        EngineLoop.Step(0.02f);
+    }
+
+    [Fact]
+    public void DeathShowsItsMessageAndRestartBringsBackTheCheckpoint()
+    {
+        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        UIController ui = Object.FindObjectOfType<UIController>();
+        DeathPanel death = Panel<DeathPanel>("DeathPanel");
+        death.youDiedText = Label("Title", death);
+        death.deathMessage = Label("Message", death);
+        death.restartCurrentText = Label("RestartCurrent", death);
+        death.restartOtherText = Label("RestartOther", death);
+        death.restartBedroomText = Label("RestartBedroom", death);
+        death.quitToMenuText = Label("Quit", death);
+        death.deathXML = Resources.Load<TextAsset>("XML/DeathMessages");
+        death.restartPanel = Panel<RestartFromOtherPanel>("RestartPanel");
+        ui.deathPanel = death;
+        SplitScenes(new[] { Room.Cafeteria });
+
+        EnvironmentController env = EnvironmentController.Instance;
+        env.AddFlag(Flag.CompletedTed);
+        env.GetItem(Item.Gum);
+        env.GetMoney(1.5f);
+        env.saves.Clear();
+        env.CreateSave();
+        env.AddFlag(Flag.TedDead);
+        env.GetItem(Item.Lighter);
+        env.GetMoney(2f);
+        SteamUserStats.ResetAll();
+        SteamManager.Initialized = true;
+
+        ui.CallDeath(5);
+        World.Run(0.5f);
+        Assert.Equal(PlayerState.DeadState, player.GetPlayerState());
+        Assert.False(death.gameObject.activeSelf);
+        World.Run(1f);
+        Assert.Equal(new Color(1, 0, 0, 0.5f), ui.fadeBackgroundPanel.color);
+        Assert.True(death.gameObject.activeSelf);
+        Assert.Equal("You Died", death.youDiedText.text);
+        Assert.Equal("You slipped and fell.", death.deathMessage.text);
+        Assert.Equal("Restart Current Area", death.restartCurrentText.text);
+        SteamUserStats.GetAchievement("FirstDeath", out bool achieved);
+        Assert.True(achieved);
+        SteamManager.Initialized = false;
+
+        death.RestartCurrentArea();
+        World.Run(2f);
+        Assert.False(death.gameObject.activeSelf);
+        Assert.True(player == null);
+        Assert.Equal("MorningTime", GameObject.Find("World").scene.name);
+        PlayerController fresh = Object.FindObjectOfType<PlayerController>();
+        Assert.Equal(PlayerState.WalkState, fresh.GetPlayerState());
+        Assert.True(env.ContainsFlag(Flag.CompletedTed));
+        Assert.False(env.ContainsFlag(Flag.TedDead));
+        Assert.Equal(new[] { Item.Gum }, env.inventory.ToArray());
+        Assert.Equal(1.5f, env.money);
+        Assert.Equal(0f, ui.fadeBackgroundPanel.color.a);
+
+        // The room-numbered death from the hydraulic press, then the other-area choice.
+        ui.CallDeath((int)Room.SideYard);
+        World.Run(1.5f);
+        Assert.Equal("You did not survive.", death.deathMessage.text);
+        death.OpenRestartOtherArea();
+        World.Run(0.5f);
+        Assert.False(death.gameObject.activeSelf);
+        Assert.True(death.restartPanel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MenusPauseThePlayerAndCloseBackToTheStateBefore()
+    {
+        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        UIController ui = Object.FindObjectOfType<UIController>();
+        ui.pausePanel = Panel<PausePanel>("PausePanel");
+        ui.unlockableItemsPanel = Panel<UnlockableItemsPanel>("UnlockablesPanel");
+        ui.wardrobePanel = Panel<WardrobePanel>("WardrobePanel");
+        ui.missionMapPanel = Panel<MissionMapPanel>("MissionMapPanel");
+        ui.monstermonPanel = Panel<MonstermonPanel>("MonstermonPanel");
+        AssignmentsPanel assignments = Panel<AssignmentsPanel>("AssignmentsPanel");
+        assignments.content = World.Add<RectTransform>("Content", assignments.transform);
+        for (int i = 0; i < 3; i++)
+            World.Add<Button>("Assignment" + i, assignments.content);
+        ui.assignmentsPanel = assignments;
+        AudioPanel audio = Panel<AudioPanel>("AudioPanel");
+        audio.musicSlider = World.Add<Slider>("Music", audio.transform);
+        audio.sfxSlider = World.Add<Slider>("SFX", audio.transform);
+        audio.optionsPanel = ui.pausePanel;
+        World.Run(1f);
+
+        // Pause from walking: the player stands still under the dimmed menu, the audio panel
+        // closes back to the pause menu, and Resume walks on.
+        World.Input.PressButton("Pause");
+        World.Run(0.3f);
+        Assert.True(ui.pausePanel.gameObject.activeSelf);
+        Assert.Equal(PlayerState.PauseState, player.GetPlayerState());
+        Assert.Equal(0.5f, ui.fadeBackgroundPanel.color.a);
+        Vector3 at = player.transform.localPosition;
+        World.Input.SetAxisRaw("Horizontal", 1);
+        World.Run(0.2f);
+        World.Input.SetAxisRaw("Horizontal", 0);
+        Assert.Equal(at, player.transform.localPosition);
+        ui.pausePanel.CallClose(audio);
+        World.Run(0.5f);
+        audio.CallBack();
+        World.Run(0.5f);
+        Assert.True(ui.pausePanel.gameObject.activeSelf);
+        Assert.Equal(PlayerState.PauseState, player.GetPlayerState());
+        ui.pausePanel.CallResume();
+        World.Run(0.3f);
+        Assert.False(ui.pausePanel.gameObject.activeSelf);
+        Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
+        Assert.Equal(0f, ui.fadeBackgroundPanel.color.a);
+
+        // Opened from a talk: the typing state comes back on close.
+        PanelBehavior[] panels = { ui.unlockableItemsPanel, ui.wardrobePanel, ui.missionMapPanel, ui.monstermonPanel };
+        System.Action[] opens = { ui.OpenUnlockables, ui.OpenWardrobe, ui.OpenMissionMap, ui.OpenMonstermon };
+        for (int i = 0; i < panels.Length; i++)
+        {
+            player.SetPlayerState(PlayerState.DialogueState);
+            opens[i]();
+            World.Run(0.3f);
+            Assert.True(panels[i].gameObject.activeSelf);
+            Assert.Equal(PlayerState.PauseState, player.GetPlayerState());
+            panels[i].CallClose();
+            World.Run(0.3f);
+            Assert.False(panels[i].gameObject.activeSelf);
+            Assert.Equal(PlayerState.DialogueState, player.GetPlayerState());
+            Assert.Equal(0f, ui.fadeBackgroundPanel.color.a);
+        }
+
+        // Assignments from the pause menu: the list scrolls to the selected entry.
+        player.SetPlayerState(PlayerState.WalkState);
+        World.Input.PressButton("Pause");
+        World.Run(0.3f);
+        ui.OpenAssignmentsPanel();
+        ui.pausePanel.CallClose();
+        World.Run(0.3f);
+        Assert.Equal(EventSystem.current.currentSelectedGameObject, assignments.content.GetChild(0).gameObject);
+        EventSystem.current.SetSelectedGameObject(assignments.content.GetChild(2).gameObject);
+        assignments.UpdateViewport();
+        World.Run(0.3f);
+        Assert.Equal(298f, assignments.content.localPosition.y);
+        Assert.Equal(PlayerState.PauseState, player.GetPlayerState());
+        ui.CloseAssignmentsPanel();
+        World.Run(0.3f);
+        Assert.False(assignments.gameObject.activeSelf);
+        Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
+    }
+
+    [Fact]
+    public void DayEndsWithTheClassmatesGatheredAndTheEndPanelLeadsToTheNextDay()
+    {
+        PlayerController player = World.Build(TimeOfDay.EndTime, Room.SchoolYard);
+        string[] names = { "Cindy", "Jerome", "Felix", "Ted", "Carla", "Buggs", "Ozzy", "Monty", "Nugget", "Principal" };
+        foreach (string n in names)
+            World.AddNpc<NPCBehavior>(n, Room.SchoolYard).transform.localPosition = new Vector3(1, 0.5f);
+        World.Run(0.1f);
+        EnvironmentController.Instance.AddFlag(Flag.CindyDead);
+        UIController ui = Object.FindObjectOfType<UIController>();
+
+        Object.FindObjectOfType<WorldEventManager>().CallEndDay();
+        World.Run(1.1f);
+        Assert.Equal(PlayerState.NullState, player.GetPlayerState());
+        Assert.False(player.GetComponent<BoxCollider2D>().enabled);
+        Assert.False(NPCManager.instance.GetNPC("Jerome").GetComponent<BoxCollider2D>().enabled);
+        World.Run(14f);
+        Assert.Equal(0.5f, NPCManager.instance.GetNPC("Cindy").transform.localPosition.y);
+        foreach (string n in new[] { "Jerome", "Felix", "Ted", "Carla", "Buggs", "Ozzy", "Monty", "Nugget" })
+            Assert.Equal(-1.5f, NPCManager.instance.GetNPC(n).transform.localPosition.y);
+        Assert.Equal(new Vector3(0, 1.6f), NPCManager.instance.GetNPC("Principal").transform.localPosition);
+        Assert.Equal(-1.5f, player.transform.localPosition.y);
+        Assert.True(ui.endDayPanel.activeSelf);
+
+        // The end-of-day panel's button: the master scene and the next day's bedroom load.
+        ui.FadeOutWorld();
+        World.Run(1.2f);
+        Assert.Equal("MasterScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, SceneManager.sceneCount);
+        Assert.Equal("BedroomTime", SceneManager.GetSceneAt(1).name);
+    }
+
+    [Fact]
+    public void CreditsScrollFasterWhileHeldThenThankAndReturnToTheTitle()
+    {
+        PlayerPrefs.SetFloat("MusicVolume", 0.2f);
+        Transform canvas = World.Make("Canvas").transform;
+        CreditsScene credits = canvas.gameObject.AddComponent<CreditsScene>();
+        credits.listofNamesGroup = World.Add<CanvasGroup>("Names", canvas);
+        credits.listofNames = World.Add<RectTransform>("List", credits.listofNamesGroup.transform);
+        credits.thanksForPlaying = World.Add<CanvasGroup>("Thanks", canvas);
+        credits.thanksForPlaying.alpha = 0;
+        credits.music = World.Add<AudioSource>("Music", canvas);
+        credits.music.volume = 0;
+
+        World.Run(0.6f);
+        Assert.Equal(0.4f, credits.music.volume, 3);
+        int frames = 0;
+        while (credits.listofNames.anchoredPosition.y < 2684 && frames < 1000)
+        {
+            World.Input.PressButton("Confirm");
+            EngineLoop.Step(1f / 60f);
+            frames++;
+        }
+        Assert.InRange(frames, 150, 200);
+        World.Run(5.5f);
+        Assert.Equal(0f, credits.listofNamesGroup.alpha);
+        Assert.Equal(1f, credits.thanksForPlaying.alpha);
+        World.Run(5f);
+        Assert.Equal("TitleScreen", SceneManager.GetActiveScene().name);
+        Assert.True(credits == null);
+    }
+}

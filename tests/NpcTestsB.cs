@@ -1,0 +1,179 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Each NPC's CheckStatus for one time of day, run by NPCManager.RefreshNPCs as a scene start
+/// runs it: where the NPC stands, the node it opens at, and its queued room or start action
+/// playing its scene.
+/// </summary>
+public class NpcTestsB : EngineTest
+{
+    PlayerController mPlayer;
+
+    static EnvironmentController Env => EnvironmentController.Instance;
+
+    static string Line => GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text;
+
+    /// <summary>
+    /// Lets the added NPCs start, sets the flags, then runs the scene start again.
+    /// </summary>
+    static void Refresh(params Flag[] flags)
+    {
+        World.Run(0.05f);
+        foreach (Flag f in flags)
+            Env.AddFlag(f);
+        NPCManager.instance.RefreshNPCs();
+    }
+
+    /// <summary>
+    /// Spends the action whose room slot is slot; the slot runs once the player is idle.
+    /// </summary>
+    void SpendActionFor(int slot, float seconds)
+    {
+        Env.currentActions = 5 - slot;
+        Env.DecreaseActions();
+        mPlayer.SetPlayerState(PlayerState.NullState);
+        World.Run(seconds);
+    }
+
+    static Vector3 From(Room room, Room from) => GameObject.Find(room + "/PlayerPos/From" + from).transform.localPosition;
+
+    [Fact]
+    public void LunchLadyRingsForRecessAtLunchsLastAction()
+    {
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
+        LunchLady lady = World.AddNpc<LunchLady>("LunchLady", Room.Cafeteria);
+        Refresh();
+        Assert.Equal(1, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(4));
+        SpendActionFor(4, 1.2f);
+        Assert.Contains("Bell", AudioSource.playLog);
+        Assert.Equal(100, lady.GetCurrentConversation().NodeID);
+        Assert.Equal("There's the bell. Off to recess.", Line);
+    }
+
+    [Fact]
+    public void MadisonOpensTheLairAndHandsOverTheController()
+    {
+        mPlayer = World.Build(TimeOfDay.LairTime, Room.Lair);
+        Madison madison = World.AddNpc<Madison>("Madison", Room.Lair);
+        Refresh();
+        Assert.True(Env.HasItem(Item.PennyController));
+        Assert.Same(madison, mPlayer.GetInteractable());
+        Assert.Equal("You made it down here.", Line);
+    }
+
+    [Fact]
+    public void OzzyWithoutInhalerComesIntoRecessToThePlayer()
+    {
+        mPlayer = World.Build(TimeOfDay.RecessTime, Room.Recess, Room.Cafeteria);
+        Ozzy ozzy = World.AddNpc<Ozzy>("Ozzy", Room.Cafeteria);
+        Refresh(Flag.TookInhaler);
+        Assert.Equal(Room.Recess, ozzy.GetCurrentRoom());
+        Assert.Equal((int)FacialExpression.Worried, ozzy.GetAnimator().GetInteger("Expression"));
+        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
+        World.Run(2f);
+        Assert.Equal(20, ozzy.GetCurrentConversation().NodeID);
+        Assert.Equal("Where's my inhaler?", Line);
+        Assert.InRange(Vector3.Distance(ozzy.transform.position, mPlayer.transform.position), 0.19f, 0.21f);
+    }
+
+    [Fact]
+    public void PennyEndsTheSchoolYardInTheSideYard()
+    {
+        mPlayer = World.Build(TimeOfDay.SchoolYardTime, Room.SideYard, Room.SchoolYard, Room.Downstairs);
+        Penny penny = World.AddNpc<Penny>("Penny", Room.SchoolYard);
+        Refresh();
+        Assert.Equal(1, Env.GetRoomEventManager(Room.Downstairs).GetRoomActionNumber(4));
+        SpendActionFor(4, 1.2f);
+        Assert.Equal(Room.SideYard, penny.GetCurrentRoom());
+        Assert.Equal(From(Room.SideYard, Room.SchoolYard), penny.transform.localPosition);
+        Assert.Equal("Hey, you!", Line);
+
+        World.Run(1f);
+        World.Input.PressButton("Confirm");
+        World.Run(2f);
+        Assert.Equal(1, penny.GetCurrentConversation().NodeID);
+        Assert.Equal("Class is starting. Go inside.", Line);
+    }
+
+    [Fact]
+    public void PrincipalRingsTheSchoolYardBell()
+    {
+        mPlayer = World.Build(TimeOfDay.SchoolYardTime, Room.SchoolYard);
+        Principal principal = World.AddNpc<Principal>("Principal", Room.SchoolYard);
+        Refresh();
+        SpendActionFor(4, 0.5f);
+        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
+        World.Run(0.7f);
+        Assert.Equal(100, principal.GetCurrentConversation().NodeID);
+        Assert.Equal("Everyone to class.", Line);
+    }
+
+    [Fact]
+    public void RonIsSlimedOutsideTheLair()
+    {
+        mPlayer = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        Ron ron = World.AddNpc<Ron>("Ron", Room.Cafeteria);
+        Refresh();
+        Assert.Equal(0f, ron.GetAnimator().speed);
+        Assert.Equal(new Color(0.55f, 1f, 0.55f), ron.ReturnHeadSprite().color);
+    }
+
+    [Fact]
+    public void ScienceTeacherWalksThroughTheCafeteriaToScience()
+    {
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.Lounge, Room.ScienceClassroom, Room.Upstairs);
+        ScienceTeacher teacher = World.AddNpc<ScienceTeacher>("ScienceTeacher", Room.Lounge);
+        Refresh(Flag.DannerStartedMission);
+        Assert.Equal(10, teacher.GetCurrentConversation().NodeID);
+        Assert.Equal(1, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(2));
+        SpendActionFor(2, 0.5f);
+        Assert.Equal(Room.Cafeteria, teacher.GetCurrentRoom());
+        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
+        World.Run(3f);
+        Assert.Equal(Room.ScienceClassroom, teacher.GetCurrentRoom());
+        Assert.Equal(From(Room.ScienceClassroom, Room.Upstairs), teacher.transform.localPosition);
+        Assert.Equal(PlayerState.WalkState, mPlayer.GetPlayerState());
+    }
+
+    [Fact]
+    public void TeacherComesToTheGymToEndSupport()
+    {
+        mPlayer = World.Build(TimeOfDay.SupportTime, Room.Gym, Room.DumbClassroom, Room.Downstairs);
+        Teacher teacher = World.AddNpc<Teacher>("Teacher", Room.DumbClassroom);
+        Refresh(Flag.TeacherSnap1);
+        Assert.Equal(new[] { "Snap1", "GymFace" }, teacher.GetAnimator().triggers);
+        SpendActionFor(4, 1.2f);
+        Assert.Equal(Room.Gym, teacher.GetCurrentRoom());
+        Assert.Equal(From(Room.Gym, Room.Downstairs), teacher.transform.localPosition);
+        Assert.Equal(101, teacher.GetCurrentConversation().NodeID);
+        Assert.Equal("Support is over.", Line);
+    }
+
+    [Theory]
+    [InlineData(Flag.TedCompletedMorningTime, 10)]
+    [InlineData(Flag.FelixCompletedSchoolYard, 26)]
+    public void TedAtLunchCallsFelixOverOnceHisMorningIsDone(Flag flag, int node)
+    {
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
+        Ted ted = World.AddNpc<Ted>("Ted", Room.Cafeteria);
+        NPCBehavior felix = World.AddNpc<NPCBehavior>("Felix", Room.Cafeteria);
+        Refresh(flag);
+        Assert.Equal(node, ted.GetCurrentConversation().NodeID);
+        if (node != 10)
+        {
+            Assert.Equal(Vector3.zero, ted.transform.localPosition);
+            Assert.Null(mPlayer.GetInteractable());
+            return;
+        }
+        Assert.Equal(new Vector3(-0.228f, -1.068f), ted.transform.localPosition);
+        Assert.Equal("Felix, over here!", Line);
+        World.Run(1f);
+        World.Input.PressButton("Confirm");
+        World.Run(2f);
+        Assert.Equal(new Vector3(1.266f, -1.068f), felix.transform.localPosition);
+        Assert.Equal(11, ted.GetCurrentConversation().NodeID);
+        Assert.Equal("Felix is here.", Line);
+    }
+}
