@@ -14,7 +14,7 @@ public static class World
     public static GameObject Make(string name, Transform parent = null)
     {
         GameObject g = new GameObject(name);
-        if (parent) g.transform.SetParent(parent);
+        if (parent) g.transform.SetParent(parent, false);
         return g;
     }
 
