@@ -173,7 +173,7 @@ namespace UnityEngine
         }
         static bool IsSerializedClass(Type t)
         {
-            return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+            return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
                 && t != typeof(string) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null;
         }
         static object NewOrFilled(object v, Type t, int depth)
