@@ -137,6 +137,15 @@ public class NPCBehavior : Interactable
 
     protected NPCBehavior GetNPC(string name) { return NPCManager.instance.GetNPC(name); }
 
+    /// <summary>
+    /// Named by a dialogue node's FunctionCall: a card battle against this NPC.
+    /// </summary>
+    void StartMonstermonBattle()
+    {
+        NPCManager.instance.monstermonOpponent = name;
+        EnvironmentController.Instance.StartMonstermonBattle();
+    }
+
     public override void Interact()
     {
         base.Interact();

@@ -32,14 +32,14 @@ public class MonstermonTests : EngineTest
             talk.Nodes.Add(n, new DialogueTree.DialogueNode("Node " + n) { NodeID = n });
         mJerome.conversations[Room.Cafeteria] = talk;
         SceneManager.sceneLoaded += (s, mode) => { if (s.name == "Monstermon") BuildBattleScene(); };
-        NPCManager.instance.monstermonOpponent = "Jerome";
         StartAgain();
     }
 
     void StartAgain()
     {
-        EnvironmentController.Instance.StartMonstermonBattle();
+        mJerome.Invoke("StartMonstermonBattle", 0);
         World.Run(1.2f);
+        Assert.Equal("Jerome", NPCManager.instance.monstermonOpponent);
         mGame = Object.FindObjectOfType<Monstermon_GameManager>();
     }
 
