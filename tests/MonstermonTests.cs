@@ -148,7 +148,7 @@ public class MonstermonTests : EngineTest
         mGame.StopPlayingMonstermon();
         Assert.Null(Object.FindObjectOfType<Monstermon_GameManager>());
         World.Run(1.5f);
-        Assert.Equal("Node " + JeromeNode, GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("Node " + JeromeNode, World.Line);
     }
 
     [Fact]

@@ -14,8 +14,6 @@ public class NpcTestsA : EngineTest
 
     static EnvironmentController Env => EnvironmentController.Instance;
 
-    static string Line => GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text;
-
     /// <summary>
     /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then starts
     /// the scene again. A scene start runs the room's start actions twice: from RefreshNPCs and
@@ -48,7 +46,7 @@ public class NpcTestsA : EngineTest
     {
         Assert.Equal(node, n.GetCurrentConversation().NodeID);
         Assert.Same(n, mPlayer.GetInteractable());
-        Assert.Equal(n.GetCurrentConversation().DialogueText, Line);
+        Assert.Equal(n.GetCurrentConversation().DialogueText, World.Line);
     }
 
     /// <summary>

@@ -13,8 +13,6 @@ public class NpcTestsB : EngineTest
 
     static EnvironmentController Env => EnvironmentController.Instance;
 
-    static string Line => GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text;
-
     /// <summary>
     /// Lets the added NPCs start, sets the flags, then runs the scene start again.
     /// </summary>
@@ -49,7 +47,7 @@ public class NpcTestsB : EngineTest
         SpendActionFor(4, 1.2f);
         Assert.Contains("Bell", AudioSource.playLog);
         Assert.Equal(100, lady.GetCurrentConversation().NodeID);
-        Assert.Equal("There's the bell. Off to recess.", Line);
+        Assert.Equal("There's the bell. Off to recess.", World.Line);
     }
 
     [Fact]
@@ -60,7 +58,7 @@ public class NpcTestsB : EngineTest
         Refresh();
         Assert.True(Env.HasItem(Item.PennyController));
         Assert.Same(madison, mPlayer.GetInteractable());
-        Assert.Equal("You made it down here.", Line);
+        Assert.Equal("You made it down here.", World.Line);
     }
 
     [Fact]
@@ -74,7 +72,7 @@ public class NpcTestsB : EngineTest
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         World.Run(2f);
         Assert.Equal(20, ozzy.GetCurrentConversation().NodeID);
-        Assert.Equal("Where's my inhaler?", Line);
+        Assert.Equal("Where's my inhaler?", World.Line);
         Assert.InRange(Vector3.Distance(ozzy.transform.position, mPlayer.transform.position), 0.19f, 0.21f);
     }
 
@@ -88,13 +86,13 @@ public class NpcTestsB : EngineTest
         SpendActionFor(4, 1.2f);
         Assert.Equal(Room.SideYard, penny.GetCurrentRoom());
         Assert.Equal(From(Room.SideYard, Room.SchoolYard), penny.transform.localPosition);
-        Assert.Equal("Hey, you!", Line);
+        Assert.Equal("Hey, you!", World.Line);
 
         World.Run(1f);
         World.Input.PressButton("Confirm");
         World.Run(2f);
         Assert.Equal(1, penny.GetCurrentConversation().NodeID);
-        Assert.Equal("Class is starting. Go inside.", Line);
+        Assert.Equal("Class is starting. Go inside.", World.Line);
     }
 
     [Fact]
@@ -107,7 +105,7 @@ public class NpcTestsB : EngineTest
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         World.Run(0.7f);
         Assert.Equal(100, principal.GetCurrentConversation().NodeID);
-        Assert.Equal("Everyone to class.", Line);
+        Assert.Equal("Everyone to class.", World.Line);
     }
 
     [Fact]
@@ -148,7 +146,7 @@ public class NpcTestsB : EngineTest
         Assert.Equal(Room.Gym, teacher.GetCurrentRoom());
         Assert.Equal(From(Room.Gym, Room.Downstairs), teacher.transform.localPosition);
         Assert.Equal(101, teacher.GetCurrentConversation().NodeID);
-        Assert.Equal("Support is over.", Line);
+        Assert.Equal("Support is over.", World.Line);
     }
 
     [Theory]
@@ -168,12 +166,12 @@ public class NpcTestsB : EngineTest
             return;
         }
         Assert.Equal(new Vector3(-0.228f, -1.068f), ted.transform.localPosition);
-        Assert.Equal("Felix, over here!", Line);
+        Assert.Equal("Felix, over here!", World.Line);
         World.Run(1f);
         World.Input.PressButton("Confirm");
         World.Run(2f);
         Assert.Equal(new Vector3(1.266f, -1.068f), felix.transform.localPosition);
         Assert.Equal(11, ted.GetCurrentConversation().NodeID);
-        Assert.Equal("Felix is here.", Line);
+        Assert.Equal("Felix is here.", World.Line);
     }
 }

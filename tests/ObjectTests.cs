@@ -10,7 +10,6 @@ public class ObjectTests : EngineTest
 {
     PlayerController mPlayer;
     EnvironmentController Env => EnvironmentController.Instance;
-    static string Line => GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text;
     static string Option(int i) => GameObject.Find("Option" + i).GetComponent<OptionBehavior>().optionText.text;
 
     /// <summary>
@@ -51,7 +50,7 @@ public class ObjectTests : EngineTest
         Reach(stall);
 
         Confirm();
-        Assert.Equal("A stall.", Line);
+        Assert.Equal("A stall.", World.Line);
         Assert.Equal(new[] { "Go in", "", "Leave" }, new[] { Option(1), Option(2), Option(3) });
         int flags = Env.flags.Count;
         Choose(3);
@@ -61,7 +60,7 @@ public class ObjectTests : EngineTest
 
         Confirm();
         Choose(1);
-        Assert.Equal("...", Line);
+        Assert.Equal("...", World.Line);
         Assert.True(Env.ContainsFlag(Flag.UsingStall1));
         Confirm(0.1f);
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
@@ -93,7 +92,7 @@ public class ObjectTests : EngineTest
         Reach(lighter);
         Confirm();
         Choose(1);
-        Assert.Equal("Got it.", Line);
+        Assert.Equal("Got it.", World.Line);
         Confirm(1f);
         Assert.True(Env.HasItem(Item.Lighter));
         Assert.False(Env.HasItem(Item.BagOfWeed));
@@ -111,7 +110,7 @@ public class ObjectTests : EngineTest
 
         Confirm();
         Confirm(3f);
-        Assert.Equal("The science room is locked.", Line);
+        Assert.Equal("The science room is locked.", World.Line);
         Assert.Equal("", Option(1));
         Choose(2);
         Assert.Equal(Room.Upstairs, EnvironmentController.currentRoom);
@@ -145,7 +144,7 @@ public class ObjectTests : EngineTest
         World.Run(1f);
         Reach(plant);
         Confirm(3f);
-        Assert.Equal("A hungry plant.", Line);
+        Assert.Equal("A hungry plant.", World.Line);
 
         foreach (int flower in order)
         {

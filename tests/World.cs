@@ -28,6 +28,11 @@ public static class World
     public static void Run(float seconds) => EngineLoop.Run(seconds);
 
     /// <summary>
+    /// The dialogue box's text.
+    /// </summary>
+    public static string Line => GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text;
+
+    /// <summary>
     /// Builds the scene and runs its first frame; rooms[0] holds the player.
     /// </summary>
     public static PlayerController Build(TimeOfDay time, params Room[] rooms)
