@@ -7,7 +7,6 @@ public class MissionMapPanel : PanelBehavior
     public override void OnStartClose()
     {
         base.OnStartClose();
-        FindObjectOfType<UIController>().HideBackgroundPanel();
-        FindObjectOfType<PlayerController>().RestorePlayerState();
+        HandBackToPlayer();
     }
 }

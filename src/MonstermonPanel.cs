@@ -21,8 +21,7 @@ public class MonstermonPanel : PanelBehavior
         base.OnStartClose();
         if (mFromWorld)
         {
-            FindObjectOfType<UIController>().HideBackgroundPanel();
-            FindObjectOfType<PlayerController>().RestorePlayerState();
+            HandBackToPlayer();
         }
     }
 }

@@ -118,7 +118,7 @@ public class NPCBehavior : Interactable
         Vector3 me = transform.position;
         Vector3 p = player.transform.position;
         Vector3 spot = new Vector3(p.x + (me.x < p.x ? -PlayerGap : PlayerGap), p.y, me.z);
-        bool moving = Distance(me, spot) > 0.01f;
+        bool moving = Vector2.Distance(me, spot) > 0.01f;
         if (moving)
         {
             if (spot.x != me.x)
@@ -362,7 +362,7 @@ public class NPCBehavior : Interactable
     public void WalkNearPoint(Vector3 target, float stopDistance, float t, TweenCallback onArrive = null)
     {
         Vector3 from = transform.localPosition;
-        float d = Distance(from, target);
+        float d = Vector2.Distance(from, target);
         Vector3 stop = d > stopDistance ? Vector3.Lerp(target, from, stopDistance / d) : from;
         Walk(stop, t, onArrive);
     }
@@ -394,7 +394,7 @@ public class NPCBehavior : Interactable
         Vector3 from = transform.localPosition;
         Vector3 to = new Vector3(target.x, target.y, from.z);
         if (t <= 0)
-            t = Distance(from, to) / WalkSpeed;
+            t = Vector2.Distance(from, to) / WalkSpeed;
         if (to.x != from.x)
             SetDirection(to.x > from.x);
         transform.DOKill();
@@ -407,12 +407,6 @@ public class NPCBehavior : Interactable
             if (onArrive != null)
                 onArrive();
         });
-    }
-
-    static float Distance(Vector3 a, Vector3 b)
-    {
-        float dx = a.x - b.x, dy = a.y - b.y;
-        return (float)System.Math.Sqrt(dx * dx + dy * dy);
     }
 
     public void StartFollowingPlayer() { EnvironmentController.Instance.SetFollower(this); }

@@ -61,6 +61,16 @@ public class PanelBehavior : MonoBehaviour
     }
 
     /// <summary>
+    /// For a menu opened over the world (UIController dimmed the background and stored the
+    /// player's state): the background goes and the stored state returns.
+    /// </summary>
+    protected void HandBackToPlayer()
+    {
+        FindObjectOfType<UIController>().HideBackgroundPanel();
+        FindObjectOfType<PlayerController>().RestorePlayerState();
+    }
+
+    /// <summary>
     /// The panel may have been inactive until now, so its CanvasGroup is fetched here if Awake
     /// has not run. Interaction is turned back on, since DeathPanel switches it off.
     /// </summary>

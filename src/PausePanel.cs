@@ -9,8 +9,7 @@ public class PausePanel : PanelBehavior
     /// </summary>
     public void CallResume()
     {
-        FindObjectOfType<UIController>().HideBackgroundPanel();
-        FindObjectOfType<PlayerController>().RestorePlayerState();
+        HandBackToPlayer();
         CallClose();
     }
 }

@@ -232,8 +232,7 @@ public class PlayerController : MonoBehaviour {
         Vector3 from = transform.localPosition;
         Vector3 to = new Vector3(target.x, target.y, from.z);
         if(t == 0){
-            float dx = to.x - from.x, dy = to.y - from.y;
-            t = (float)System.Math.Sqrt(dx * dx + dy * dy) / moveSpeed;
+            t = Vector2.Distance(from, to) / moveSpeed;
         }
         if(to.x != from.x){
             Face(to.x > from.x);
