@@ -8,20 +8,6 @@ using Xunit;
 public class DeathMenuTests : EngineTest
 {
     /// <summary>
-    /// A menu panel under the UI as the scene holds it: a CanvasGroup, inactive until opened.
-    /// </summary>
-    static T Panel<T>(string name) where T : PanelBehavior
-    {
-        GameObject g = World.Make(name, GameObject.Find("UI").transform);
-        g.AddComponent<CanvasGroup>();
-        T panel = g.AddComponent<T>();
-        g.SetActive(false);
-        return panel;
-    }
-
-    static Text Label(string name, PanelBehavior panel) => World.Add<Text>(name, panel.transform);
-
-    /// <summary>
     /// The master managers and UI move to the kept scene and a placeholder master scene is loaded,
     /// so the first World stands alone in its scene, as a time-of-day scene does. Each later load
     /// of a time scene gets a fresh World with the given rooms and the player in rooms[0].
@@ -63,16 +49,7 @@ public class DeathMenuTests : EngineTest
     {
         PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
         UIController ui = Object.FindObjectOfType<UIController>();
-        DeathPanel death = Panel<DeathPanel>("DeathPanel");
-        death.youDiedText = Label("Title", death);
-        death.deathMessage = Label("Message", death);
-        death.restartCurrentText = Label("RestartCurrent", death);
-        death.restartOtherText = Label("RestartOther", death);
-        death.restartBedroomText = Label("RestartBedroom", death);
-        death.quitToMenuText = Label("Quit", death);
-        death.deathXML = Resources.Load<TextAsset>("XML/DeathMessages");
-        death.restartPanel = Panel<RestartFromOtherPanel>("RestartPanel");
-        ui.deathPanel = death;
+        DeathPanel death = World.AddDeathPanel();
         SplitScenes(new[] { Room.Cafeteria });
 
         EnvironmentController env = EnvironmentController.Instance;
@@ -129,17 +106,17 @@ public class DeathMenuTests : EngineTest
     {
         PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
         UIController ui = Object.FindObjectOfType<UIController>();
-        ui.pausePanel = Panel<PausePanel>("PausePanel");
-        ui.unlockableItemsPanel = Panel<UnlockableItemsPanel>("UnlockablesPanel");
-        ui.wardrobePanel = Panel<WardrobePanel>("WardrobePanel");
-        ui.missionMapPanel = Panel<MissionMapPanel>("MissionMapPanel");
-        ui.monstermonPanel = Panel<MonstermonPanel>("MonstermonPanel");
-        AssignmentsPanel assignments = Panel<AssignmentsPanel>("AssignmentsPanel");
+        ui.pausePanel = World.AddPanel<PausePanel>("PausePanel");
+        ui.unlockableItemsPanel = World.AddPanel<UnlockableItemsPanel>("UnlockablesPanel");
+        ui.wardrobePanel = World.AddPanel<WardrobePanel>("WardrobePanel");
+        ui.missionMapPanel = World.AddPanel<MissionMapPanel>("MissionMapPanel");
+        ui.monstermonPanel = World.AddPanel<MonstermonPanel>("MonstermonPanel");
+        AssignmentsPanel assignments = World.AddPanel<AssignmentsPanel>("AssignmentsPanel");
         assignments.content = World.Add<RectTransform>("Content", assignments.transform);
         for (int i = 0; i < 3; i++)
             World.Add<Button>("Assignment" + i, assignments.content);
         ui.assignmentsPanel = assignments;
-        AudioPanel audio = Panel<AudioPanel>("AudioPanel");
+        AudioPanel audio = World.AddPanel<AudioPanel>("AudioPanel");
         audio.musicSlider = World.Add<Slider>("Music", audio.transform);
         audio.sfxSlider = World.Add<Slider>("SFX", audio.transform);
         audio.optionsPanel = ui.pausePanel;

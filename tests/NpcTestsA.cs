@@ -225,9 +225,7 @@ public class NpcTestsA : EngineTest
         World.Add<SpriteRenderer>("JanitorBlood", mPlayer.headSpriteRenderer.transform).enabled = false;
         World.Add<ParticleSystem>("PlayerHeadBloodStream");
         World.Add<ParticleSystem>("PlayerHeadBloodSplatter");
-        DeathPanel panel = BuildDeathPanel("<DeathMessages><TitleText>You died</TitleText><Messages>"
-            + "<DeathMessage><DeathIndex>61</DeathIndex><Message>Mopped up.</Message></DeathMessage>"
-            + "</Messages></DeathMessages>");
+        DeathPanel panel = World.AddDeathPanel();
         Start();
 
         janitor.Invoke("KillPlayerClog", 0);
@@ -254,26 +252,7 @@ public class NpcTestsA : EngineTest
         Assert.Equal(PlayerState.DeadState, mPlayer.GetPlayerState());
         World.Run(1.5f);
         Assert.True(panel.gameObject.activeSelf);
-        Assert.Equal("You died", panel.youDiedText.text);
-        Assert.Equal("Mopped up.", panel.deathMessage.text);
-    }
-
-    /// <summary>
-    /// The death panel as the UI scene holds it, closed, with its texts and the given messages.
-    /// </summary>
-    static DeathPanel BuildDeathPanel(string xml)
-    {
-        UIController ui = Object.FindObjectOfType<UIController>();
-        GameObject g = World.Make("DeathPanel", ui.transform);
-        g.AddComponent<CanvasGroup>();
-        DeathPanel panel = g.AddComponent<DeathPanel>();
-        panel.youDiedText = World.Add<Text>("YouDied", g.transform);
-        panel.deathMessage = World.Add<Text>("Message", g.transform);
-        panel.restartCurrentText = World.Add<Text>("RestartCurrent", g.transform);
-        panel.quitToMenuText = World.Add<Text>("Quit", g.transform);
-        panel.deathXML = new TextAsset(xml);
-        g.SetActive(false);
-        ui.deathPanel = panel;
-        return panel;
+        Assert.Equal("You Died", panel.youDiedText.text);
+        Assert.Equal("The janitor caught you.", panel.deathMessage.text);
     }
 }

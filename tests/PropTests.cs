@@ -34,7 +34,7 @@ public class PropTests : EngineTest
     public void LaserCannonKillsThePlayerWithItsDeathMessage()
     {
         PlayerController player = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
-        Text message = BuildDeathPanel("<DeathMessage><DeathIndex>62</DeathIndex><Message>Lasered in gym.</Message></DeathMessage>");
+        Text message = World.AddDeathPanel().deathMessage;
         Monty monty = World.AddNpc<Monty>("Monty", Room.Cafeteria);
         GameObject cannon = World.Make("LaserCannon", monty.transform);
         cannon.AddComponent<Animator>();
@@ -53,7 +53,7 @@ public class PropTests : EngineTest
         Assert.Contains("HeadExplode", player.GetComponent<Animator>().triggers);
         World.Run(4.5f);
         Assert.True(message.transform.parent.gameObject.activeSelf);
-        Assert.Equal("Lasered in gym.", message.text);
+        Assert.Equal("Monty's laser hit you.", message.text);
     }
 
     [Fact]
@@ -98,24 +98,5 @@ public class PropTests : EngineTest
         ball.SendMessage("OnTriggerEnter2D", trigger);
         Assert.Contains("IsGettingHit", ted.GetAnimator().triggers);
         Assert.False(trigger.gameObject.activeSelf);
-    }
-
-    /// <summary>
-    /// The UI's death panel with its texts and a death-messages file holding the given entries;
-    /// returns the message text.
-    /// </summary>
-    static Text BuildDeathPanel(string messages)
-    {
-        GameObject panel = World.Add<CanvasGroup>("DeathPanel", GameObject.Find("UI").transform).gameObject;
-        DeathPanel death = panel.AddComponent<DeathPanel>();
-        death.youDiedText = World.Add<Text>("YouDied", panel.transform);
-        death.deathMessage = World.Add<Text>("Message", panel.transform);
-        death.restartCurrentText = World.Add<Text>("RestartCurrent", panel.transform);
-        death.quitToMenuText = World.Add<Text>("Quit", panel.transform);
-        death.deathXML = new TextAsset("<DeathMessages><TitleText>You died</TitleText><RestartCurrentText>Retry</RestartCurrentText>"
-            + "<QuitText>Quit</QuitText><Messages>" + messages + "</Messages></DeathMessages>");
-        panel.SetActive(false);
-        Object.FindObjectOfType<UIController>().deathPanel = death;
-        return death.deathMessage;
     }
 }

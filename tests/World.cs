@@ -92,6 +92,38 @@ public static class World
         return behaviour;
     }
 
+    /// <summary>
+    /// The UI's death panel, closed, with its texts, the shipped death messages and the
+    /// restart-other panel, as the master scene holds it.
+    /// </summary>
+    public static DeathPanel AddDeathPanel()
+    {
+        UIController ui = Object.FindObjectOfType<UIController>();
+        DeathPanel death = AddPanel<DeathPanel>("DeathPanel");
+        death.youDiedText = Add<Text>("Title", death.transform);
+        death.deathMessage = Add<Text>("Message", death.transform);
+        death.restartCurrentText = Add<Text>("RestartCurrent", death.transform);
+        death.restartOtherText = Add<Text>("RestartOther", death.transform);
+        death.restartBedroomText = Add<Text>("RestartBedroom", death.transform);
+        death.quitToMenuText = Add<Text>("Quit", death.transform);
+        death.deathXML = Resources.Load<TextAsset>("XML/DeathMessages");
+        death.restartPanel = AddPanel<RestartFromOtherPanel>("RestartPanel");
+        ui.deathPanel = death;
+        return death;
+    }
+
+    /// <summary>
+    /// A closed menu panel of type T under the UI, with its CanvasGroup.
+    /// </summary>
+    public static T AddPanel<T>(string name) where T : PanelBehavior
+    {
+        GameObject g = Make(name, GameObject.Find("UI").transform);
+        g.AddComponent<CanvasGroup>();
+        T panel = g.AddComponent<T>();
+        g.SetActive(false);
+        return panel;
+    }
+
     static void BuildUI()
     {
         Transform ui = Make("UI").transform;
