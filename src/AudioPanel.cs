@@ -30,6 +30,7 @@ public class AudioPanel : PanelBehavior
     {
         base.OnStartOpen();
         musicSlider.value = AudioController.instance.GetMusicVolume();
+        sfxSlider.value = PlayerPrefs.GetFloat("SFXVolume", 1f);
     }
 
 

@@ -424,7 +424,7 @@ public class EnvironmentController : MonoBehaviour {
 		mUIController.UpdateMoney(money, true);
 	}
 
-	//called by the NPCmanager
+	//called by the UIController when the scene's fade-in ends
 	public void StartScene() {
 		GetCurrentRoomEventManager().RunStartFunction();
 	}

@@ -19,7 +19,10 @@ public abstract class Interactable : MonoBehaviour
     /// </summary>
     public float heightOffset;
 
-    public virtual void Start()
+    /// <summary>
+    /// Taken in Awake, so a start action can open a talk before this object's Start.
+    /// </summary>
+    protected virtual void Awake()
     {
         player = FindObjectOfType<PlayerController>();
         UI = FindObjectOfType<UIController>();

@@ -69,8 +69,9 @@ public class NPCBehavior : Interactable
     int mStoredConversation = -1;
     bool mWalking;
 
-    void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         pAnimator = GetComponentInChildren<Animator>();
         pAnimationEvents = GetComponentInChildren<AnimationEvents>();
         foreach (SpriteRenderer s in GetComponentsInChildren<SpriteRenderer>())
@@ -99,9 +100,8 @@ public class NPCBehavior : Interactable
     /// A CheckStatus or room move before this may already have chosen the conversation; otherwise
     /// the room the scene put the NPC in does.
     /// </summary>
-    public override void Start()
+    public void Start()
     {
-        base.Start();
         pStartPos = transform.localPosition;
         if (dialogue == null && conversations.Count > 0)
             AddConversation(GetCurrentRoom());

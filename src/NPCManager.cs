@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Registry of the NPCs in the loaded scenes, found by GameObject name. At each scene start it
-/// runs every NPC's CheckStatus for the scene's time of day and then the room's start function.
+/// runs every NPC's CheckStatus for the scene's time of day.
 /// </summary>
 public class NPCManager : MonoBehaviour
 {
@@ -36,7 +36,6 @@ public class NPCManager : MonoBehaviour
         TimeOfDay t = FindObjectOfType<WorldEventManager>().time;
         foreach (NPCBehavior n in FindObjectsOfType<NPCBehavior>())
             n.CheckStatus(t);
-        EnvironmentController.Instance.StartScene();
     }
 
     /// <summary>

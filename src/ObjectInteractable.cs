@@ -77,9 +77,8 @@ public class ObjectInteractable : Interactable
     /// the dialogue is loaded, because the disable/alternate step at the end calls
     /// SetCurrentConversation on it.
     /// </summary>
-    public override void Start()
+    public void Start()
     {
-        base.Start();
         if (triggeredEvent.GetPersistentEventCount() > 0)
             mUseFunction = true;
         // With dontLoadXML set, dialogue must already be assigned some other way.
@@ -795,7 +794,7 @@ public class ObjectInteractable : Interactable
 
     /// <summary>
     /// Three endings. Bomb in the crusher and deactivated: the arm rises and Carla reacts. Bomb
-    /// placed but still live: the player dies and respawns in SideYard. No bomb: the arm rises and
+    /// placed but still live: the player dies. No bomb: the arm rises and
     /// the player is released after 1 s.
     /// </summary>
     private IEnumerator WaitToRaiseCrusher(Transform t)
@@ -821,7 +820,7 @@ public class ObjectInteractable : Interactable
                 player.Explode();
                 player.SetPlayerState(PlayerState.AnimState);
                 FindObjectOfType<CameraController>().CameraShake(0.25f);
-                UI.CallDeath((int)Room.SideYard, 3f);
+                UI.CallDeath(2, 3f);
                 GameObject.Find("HydraulicPress").transform.localPosition = new Vector3(-1.885f, -20.64f);
                 GameObject.Find("HydraulicBaseDestroyed").transform.localPosition = new Vector3(-1.885f, -0.64f);
                 GameObject.Find("HydraulicBurst").GetComponent<ParticleSystem>().Play();
@@ -1709,7 +1708,7 @@ public class ObjectInteractable : Interactable
     }
 
     /// <summary>
-    /// Without NuggetDroppedNuggets the jump is fatal: after 4 s the player respawns at Dumpster.
+    /// Without NuggetDroppedNuggets the jump is fatal: after 4 s the death panel opens.
     /// </summary>
     private IEnumerator JumpedIntoHole()
     {
@@ -1725,7 +1724,7 @@ public class ObjectInteractable : Interactable
         {
             yield return new WaitForSeconds(4);
             FindObjectOfType<CameraController>().CameraShake(0.25f);
-            UI.CallDeath((int)Room.Dumpster);
+            UI.CallDeath(1);
         }
     }
 

@@ -121,11 +121,15 @@ public class PlayerController : MonoBehaviour {
 
     /// <summary>
     /// Confirms a jump node, or the selected option: a locked option shakes (input held until the
-    /// shake ends); otherwise its money, item and action are spent and the interactable applies it.
+    /// shake ends); otherwise its money and action are spent (its item only locks it: the node's
+    /// function spends the item where it uses it up) and the interactable applies it.
+    /// Input is then held in NullState until the talk goes on, closes or a scene takes over; a room
+    /// action waiting for the spent action runs once it sees NullState.
     /// An object whose own event opened the line is answered as the one in reach.
     /// </summary>
     void ConfirmOption(Interactable target){
         if(target.GetOptionCount() == 0){
+            SetPlayerState(PlayerState.NullState);
             target.DoJumpFunction();
             return;
         }
@@ -143,12 +147,10 @@ public class PlayerController : MonoBehaviour {
         if(o.MoneyLock > 0){
             env.GetMoney(-o.MoneyLock);
         }
-        if(o.ItemToUse != Item.None){
-            env.UseItem(o.ItemToUse);
-        }
         if(o.UsesAction){
             env.DecreaseActions();
         }
+        SetPlayerState(PlayerState.NullState);
         target.lastSelectedOption = o;
         target.DoBaseFunction();
     }
@@ -169,7 +171,15 @@ public class PlayerController : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// While a menu holds the player (PauseState), a state set meanwhile (a talk closing under a
+    /// menu it opened) is kept for when the menu hands control back.
+    /// </summary>
     public void SetPlayerState(PlayerState s){
+        if(mState == PlayerState.PauseState && s != PlayerState.PauseState){
+            mStoredState = s;
+            return;
+        }
         mState = s;
     }
 
@@ -351,7 +361,7 @@ public class PlayerController : MonoBehaviour {
     public void GetStung(){ Die("GetStung"); }
     public void GetShot(){ Die("GetShot"); }
     public void GetSpooned(){ Die("GetSpooned"); }
-    public void GetFaceEaten(){ Die("GetFaceEaten"); }
+    public void GetFaceEaten(){ Die("GetFaceEaten"); UI.CallDeath(9); }
     public void HeadExplode(){ Die("HeadExplode"); }
 
     /// <summary>

@@ -98,7 +98,8 @@ namespace DG.Tweening
                 {
                     sActive.Remove(this);
                     Apply(loopType == LoopType.Yoyo && loops % 2 == 0 ? 0f : 1f);
-                    onComplete?.Invoke();
+                    try { onComplete?.Invoke(); }
+                    catch (Exception e) { Debug.LogException(e); }
                     return;
                 }
                 elapsed = Math.Max(0f, elapsed - duration);

@@ -91,10 +91,12 @@ public class DeathMenuTests : EngineTest
         Assert.Equal(1.5f, env.money);
         Assert.Equal(0f, ui.fadeBackgroundPanel.color.a);
 
-        // The room-numbered death from the hydraulic press, then the other-area choice.
-        ui.CallDeath((int)Room.SideYard);
-        World.Run(1.5f);
-        Assert.Equal("You did not survive.", death.deathMessage.text);
+        // The fatal jump into the cafeteria's hole, then the other-area choice.
+        World.Add<SpriteMask>("NuggetHoleMask");
+        ObjectInteractable hole = World.Add<BoxCollider2D>("NuggetHoleCafeteria", GameObject.Find("Cafeteria").transform).gameObject.AddComponent<ObjectInteractable>();
+        hole.Invoke("PlayerJumpInHole", 0);
+        World.Run(7f);
+        Assert.Equal("You fell down the hole.", death.deathMessage.text);
         death.OpenRestartOtherArea();
         World.Run(0.5f);
         Assert.False(death.gameObject.activeSelf);
@@ -104,8 +106,9 @@ public class DeathMenuTests : EngineTest
     [Fact]
     public void MenusPauseThePlayerAndCloseBackToTheStateBefore()
     {
-        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria, Room.Bedroom);
         UIController ui = Object.FindObjectOfType<UIController>();
+        ObjectInteractable shelf = World.Add<BoxCollider2D>("Shelf", GameObject.Find("Bedroom").transform).gameObject.AddComponent<ObjectInteractable>();
         ui.pausePanel = World.AddPanel<PausePanel>("PausePanel");
         ui.unlockableItemsPanel = World.AddPanel<UnlockableItemsPanel>("UnlockablesPanel");
         ui.wardrobePanel = World.AddPanel<WardrobePanel>("WardrobePanel");
@@ -146,20 +149,28 @@ public class DeathMenuTests : EngineTest
         Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
         Assert.Equal(0f, ui.fadeBackgroundPanel.color.a);
 
-        // Opened from a talk: the typing state comes back on close.
-        PanelBehavior[] panels = { ui.unlockableItemsPanel, ui.wardrobePanel, ui.missionMapPanel, ui.monstermonPanel };
-        System.Action[] opens = { ui.OpenUnlockables, ui.OpenWardrobe, ui.OpenMissionMap, ui.OpenMonstermon };
+        // Opened by the bedroom's nodes 42-45 as their talk ends: the player holds still under the
+        // menu and walks again once it is closed.
+        PanelBehavior[] panels = { ui.wardrobePanel, ui.monstermonPanel, ui.unlockableItemsPanel, ui.missionMapPanel };
+        player.SendMessage("OnTriggerEnter2D", shelf.GetComponent<BoxCollider2D>());
         for (int i = 0; i < panels.Length; i++)
         {
-            player.SetPlayerState(PlayerState.DialogueState);
-            opens[i]();
-            World.Run(0.3f);
+            shelf.SetCurrentConversation(42 + i);
+            World.Input.PressButton("Confirm");
+            World.Run(1.5f);
+            World.Input.PressButton("Confirm");
+            World.Run(0.5f);
             Assert.True(panels[i].gameObject.activeSelf);
             Assert.Equal(PlayerState.PauseState, player.GetPlayerState());
+            at = player.transform.localPosition;
+            World.Input.SetAxisRaw("Horizontal", 1);
+            World.Run(0.2f);
+            World.Input.SetAxisRaw("Horizontal", 0);
+            Assert.Equal(at, player.transform.localPosition);
             panels[i].CallClose();
             World.Run(0.3f);
             Assert.False(panels[i].gameObject.activeSelf);
-            Assert.Equal(PlayerState.DialogueState, player.GetPlayerState());
+            Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
             Assert.Equal(0f, ui.fadeBackgroundPanel.color.a);
         }
 

@@ -16,8 +16,7 @@ public class NpcTestsA : EngineTest
 
     /// <summary>
     /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then starts
-    /// the scene again. A scene start runs the room's start actions twice: from RefreshNPCs and
-    /// when its fade-in ends.
+    /// the scene again up to the end of its fade-in, which runs the room's start actions.
     /// </summary>
     static void Start(params Flag[] flags)
     {
@@ -25,6 +24,7 @@ public class NpcTestsA : EngineTest
         foreach (Flag f in flags)
             Env.AddFlag(f);
         Env.InitializeScene();
+        World.Run(0.76f);
     }
 
     static T Npc<T>(string name, Room room, float x, float y) where T : NPCBehavior

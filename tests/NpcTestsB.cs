@@ -14,14 +14,16 @@ public class NpcTestsB : EngineTest
     static EnvironmentController Env => EnvironmentController.Instance;
 
     /// <summary>
-    /// Lets the added NPCs start, sets the flags, then runs the scene start again.
+    /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then runs the
+    /// scene start again up to the end of its fade-in, which runs the room's start actions.
     /// </summary>
     static void Refresh(params Flag[] flags)
     {
-        World.Run(0.05f);
+        World.Run(0.8f);
         foreach (Flag f in flags)
             Env.AddFlag(f);
-        NPCManager.instance.RefreshNPCs();
+        Env.InitializeScene();
+        World.Run(0.76f);
     }
 
     /// <summary>
@@ -56,7 +58,7 @@ public class NpcTestsB : EngineTest
         mPlayer = World.Build(TimeOfDay.LairTime, Room.Lair);
         Madison madison = World.AddNpc<Madison>("Madison", Room.Lair);
         Refresh();
-        Assert.True(Env.HasItem(Item.PennyController));
+        Assert.Single(Env.inventory, i => i == Item.PennyController);
         Assert.Same(madison, mPlayer.GetInteractable());
         Assert.Equal("You made it down here.", World.Line);
     }

@@ -80,9 +80,16 @@ public class ObjectTests : EngineTest
         ObjectInteractable lighter = Add("LighterCubby", Room.DumbClassroom, 46);
         SpriteRenderer moneySprite = World.Add<SpriteRenderer>("MoneyInCubby", money.transform);
         SpriteRenderer lighterSprite = World.Add<SpriteRenderer>("LighterInCubby", lighter.transform);
+        World.AddNpc<Teacher>("Teacher", Room.DumbClassroom);
+        money.AddTriggerEvent(money.CheckCubbies);
         World.Run(1f);
 
+        // The teacher in the room refuses the cubby until she is distracted.
         Reach(money);
+        Confirm();
+        Assert.Equal("The teacher is watching.", World.Line);
+        Confirm(1f);
+        Env.AddFlag(Flag.DistractedTeacher);
         Confirm();
         Confirm(1f);
         Assert.Equal(3f, Env.money);
@@ -122,6 +129,7 @@ public class ObjectTests : EngineTest
         Confirm(2f);
         Assert.Equal(Room.ScienceClassroom, EnvironmentController.currentRoom);
         Assert.True(Env.ContainsFlag(Flag.UnlockedScienceClass));
+        Assert.True(Env.HasItem(Item.ScienceKey));
 
         Env.FadeOutRoom(Room.Upstairs);
         World.Run(2f);
@@ -138,7 +146,9 @@ public class ObjectTests : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.ScienceClassroom);
         ObjectInteractable plant = Add("PiranhaPlantTrigger", Room.ScienceClassroom, 32);
-        World.Add<Animator>("PlantRoot", World.Add<PiranhaPlantBehavior>("PiranhaPlant").transform);
+        Animator root = World.Add<Animator>("PlantRoot", World.Add<PiranhaPlantBehavior>("PiranhaPlant").transform);
+        root.gameObject.AddComponent<PiranhaPlantAnimationEvents>();
+        DeathPanel death = World.AddDeathPanel();
         foreach (Item flower in new[] { Item.BlueFlower, Item.YellowFlower, Item.PurpleFlower, Item.RedFlower, Item.GreenFlower })
             Env.GetItem(flower);
         World.Run(1f);
@@ -156,5 +166,12 @@ public class ObjectTests : EngineTest
         Assert.Equal(inOrder, Object.FindObjectOfType<PiranhaPlantBehavior>().GetComponentInChildren<Animator>().GetBool("Dance"));
         Assert.Equal(inOrder ? PlayerState.WalkState : PlayerState.AnimState, mPlayer.GetPlayerState());
         Assert.False(Env.HasItem(Item.PurpleFlower));
+
+        // The bite, as the plant's animation calls it: only a failed feeding eats the face.
+        root.SendMessage("TakeBiteOutOfPlayer");
+        World.Run(1.5f);
+        Assert.Equal(!inOrder, death.gameObject.activeSelf);
+        if (!inOrder)
+            Assert.Equal("The plant ate your face.", death.deathMessage.text);
     }
 }

@@ -32,21 +32,32 @@ public class RoomTests : EngineTest
         Assert.Equal(1, started);
     }
 
+    /// <summary>
+    /// Lily's test talk: its first option spends an action and leads to a jump node that ends it.
+    /// </summary>
     [Fact]
-    public void RoomActionsRunInOrderWhenTheActionIsSpent()
+    public void RoomActionsRunInOrderOnceATalkThatSpentTheActionIsOver()
     {
         PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        EnvironmentController.Instance.GetMoney(5);
         RoomEventManager cafeteria = EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria);
         List<string> ran = new List<string>();
         cafeteria.AddRoomAction(0, null, () => ran.Add("first"));
         cafeteria.AddRoomAction(0, null, () => ran.Add("second"));
         cafeteria.AddRoomAction(1, null, () => ran.Add("next slot"));
+        NPCBehavior lily = World.AddNpc<NPCBehavior>("Lily", Room.Cafeteria);
+        World.Run(1f);
+        player.SendMessage("OnTriggerEnter2D", lily.GetComponent<BoxCollider2D>());
 
-        EnvironmentController.Instance.DecreaseActions();
-        World.Run(0.5f);
+        World.Input.PressButton("Confirm");
+        World.Run(3f);
+        World.Input.PressButton("Confirm");
+        World.Run(2f);
+        Assert.Equal(4, EnvironmentController.Instance.currentActions);
         Assert.Empty(ran);
-        player.SetPlayerState(PlayerState.NullState);
-        World.Run(0.5f);
+        World.Input.PressButton("Confirm");
+        World.Run(1f);
         Assert.Equal(new[] { "first", "second" }, ran);
+        Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
     }
 }

@@ -42,6 +42,7 @@ public class TitleScreenTests : EngineTest
     public void AudioSettingsAreSavedOnBack()
     {
         PlayerPrefs.SetFloat("MusicVolume", 0.05f);
+        PlayerPrefs.SetFloat("SFXVolume", 0.4f);
         TitleScene s = Start();
         s.titlePanel.CallOptions();
         EngineLoop.Run(1f);
@@ -50,13 +51,13 @@ public class TitleScreenTests : EngineTest
         Assert.Equal(0.05f, s.audioPanel.musicSlider.value);
         Assert.Equal(0.25f.ToString("p0"), s.audioPanel.musicValue.text);
 
+        Assert.Equal(0.4f, s.audioPanel.sfxSlider.value);
         s.audioPanel.musicSlider.value = 0.15f;
-        s.audioPanel.sfxSlider.value = 0.5f;
         Assert.Equal(0.15f, s.music.volume);
         s.audioPanel.CallBack();
         EngineLoop.Run(1f);
         Assert.Equal(0.15f, PlayerPrefs.GetFloat("MusicVolume"));
-        Assert.Equal(0.5f, PlayerPrefs.GetFloat("SFXVolume"));
+        Assert.Equal(0.4f, PlayerPrefs.GetFloat("SFXVolume"));
         Assert.True(s.optionsPanel.gameObject.activeSelf);
     }
 
