@@ -97,7 +97,26 @@ public class UIController : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Every ending calls this. The day is stored in the save first: the day's unlocked item goes
+    /// into its Unlocked field, a day that beat the game marks the save, and the day count goes up.
+    /// </summary>
     public void OpenEndDay(){
+        EnvironmentController env = EnvironmentController.Instance;
+        SaveData save = env.saveFile;
+        switch(env.unlockedItem){
+            case Item.ToolBelt: save.UnlockedToolBelt = true; break;
+            case Item.ApplesoftPin: save.UnlockedPin = true; break;
+            case Item.APlus: save.UnlockedAPlus = true; break;
+            case Item.Chemical: save.UnlockedChemical = true; break;
+            case Item.LaserCutter: save.UnlockedLaser = true; break;
+            case Item.PennyController: save.UnlockedRemote = true; break;
+        }
+        if(env.ContainsFlag(Flag.BeatTheGame)){
+            save.BeatTheGame = true;
+        }
+        save.Day++;
+        save.SaveGame();
         endDayPanel.SetActive(true);
     }
 

@@ -156,6 +156,7 @@ public static class World
             Add<Image>("Icon", Make("Apple" + i, controller.applePanel).transform);
         controller.tuesdayPanel = Make("TuesdayPanel", ui);
         controller.endDayPanel = Make("EndDayPanel", ui);
+        controller.endDayPanel.SetActive(false);
         controller.moneyIcon = new Sprite { name = "Money" };
     }
 
