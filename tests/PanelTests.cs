@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -84,7 +85,7 @@ public class PanelTests : EngineTest
         Monstermon_GameManager game = battle.AddComponent<Monstermon_GameManager>();
         BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
         typeof(Monstermon_GameManager).GetMethod("LoadSampleGame", hidden).Invoke(game, null);
-        var drawn = (System.Collections.Generic.List<Monstermon>)typeof(Monstermon_GameManager).GetField("playerDeck", hidden).GetValue(game);
+        var drawn = (List<Monstermon>)typeof(Monstermon_GameManager).GetField("playerDeck", hidden).GetValue(game);
         Assert.Equal(deck.Select(c => c + 1), drawn.Select(m => m.id));
     }
 
@@ -140,7 +141,7 @@ public class PanelTests : EngineTest
         EnvironmentController env = EnvironmentController.Instance;
         World.Run(1f);
         env.saves.Add(TimeOfDay.MorningTime, new EnvironmentController.SaveState(
-            new System.Collections.Generic.List<Flag> { Flag.CompletedTed }, new System.Collections.Generic.List<Item> { Item.Gum }, 1.5f, TimeOfDay.MorningTime));
+            new List<Flag> { Flag.CompletedTed }, new List<Item> { Item.Gum }, 1.5f, TimeOfDay.MorningTime));
         env.AddFlag(Flag.TedDead);
 
         ui.CallDeath(5);
