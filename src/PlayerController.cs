@@ -65,9 +65,13 @@ public class PlayerController : MonoBehaviour {
         mDepthPositioner = GetComponent<DepthPositioner>();
     }
 
+    /// <summary>
+    /// Dressed in the outfit the save's wardrobe choice holds.
+    /// </summary>
     void Start(){
         UI = FindObjectOfType<UIController>();
         mInput = ReInput.players.GetPlayer(0);
+        ApplyOutfit(EnvironmentController.Instance.saveFile.CurrentOutfit);
     }
 
     void Update(){

@@ -10,7 +10,6 @@ public class RestartFromOtherPanel : PanelBehavior
     /// times that hold a checkpoint show.
     /// </summary>
     public GameObject[] timeButtons;
-    public DeathPanel deathPanel;
 
     public override void LoadData()
     {
@@ -24,10 +23,5 @@ public class RestartFromOtherPanel : PanelBehavior
     {
         EnvironmentController.Instance.ResetRoom((TimeOfDay)x);
         CallClose();
-    }
-
-    public void CallBack()
-    {
-        CallClose(deathPanel);
     }
 }

@@ -137,7 +137,6 @@ public class PanelTests : EngineTest
         DeathPanel death = World.AddDeathPanel();
         RestartFromOtherPanel restart = death.restartPanel;
         restart.timeButtons = Objects(restart, "Time", 11);
-        restart.deathPanel = death;
         EnvironmentController env = EnvironmentController.Instance;
         World.Run(1f);
         env.saves.Add(TimeOfDay.MorningTime, new EnvironmentController.SaveState(
