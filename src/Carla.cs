@@ -8,4 +8,9 @@ public class Carla : NPCBehavior
         SetAnimatorTrigger("IsGettingHit");
         SetFacialExpression(FacialExpression.Flinch);
     }
+
+    private void UnlockCoral()
+    {
+        EnvironmentController.Instance.UnlockMonstermon(7);
+    }
 }

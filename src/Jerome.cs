@@ -8,4 +8,9 @@ public class Jerome : NPCBehavior
         SetAnimatorTrigger("IsGettingHit");
         SetFacialExpression(FacialExpression.Flinch);
     }
+
+    private void UnlockDewdrop()
+    {
+        EnvironmentController.Instance.UnlockMonstermon(30);
+    }
 }

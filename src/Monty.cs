@@ -56,4 +56,9 @@ public class Monty : NPCBehavior
         AudioController.instance.PlaySound("MetalClank");
         SetAnimatorTrigger("FallDown");
     }
+
+    private void UnlockFauna()
+    {
+        EnvironmentController.Instance.UnlockMonstermon(28);
+    }
 }

@@ -59,4 +59,18 @@ public class Nugget : NPCBehavior
     {
         EnvironmentController.Instance.GetRoomEventManager(Room.NuggetCave).AddStartAction(Interact, true);
     }
+
+    /// <summary>
+    /// In his cave Nugget calls up the card circle; when it is done he talks at node 5.
+    /// </summary>
+    private void SummonCards()
+    {
+        player.SetPlayerState(PlayerState.AnimState);
+        FindObjectOfType<MonstermonCircle>().SummonCards();
+    }
+
+    private void UnlockZombie()
+    {
+        EnvironmentController.Instance.UnlockMonstermon(16);
+    }
 }
