@@ -13,4 +13,13 @@ public class Carla : NPCBehavior
     {
         EnvironmentController.Instance.UnlockMonstermon(7);
     }
+
+    /// <summary>
+    /// After her talk at the day's end the end-of-day screen opens, as the other finales do.
+    /// </summary>
+    private void EndDayCarla()
+    {
+        player.SetPlayerState(PlayerState.AnimState);
+        UI.OpenEndDay();
+    }
 }

@@ -73,4 +73,13 @@ public class Nugget : NPCBehavior
     {
         EnvironmentController.Instance.UnlockMonstermon(16);
     }
+
+    /// <summary>
+    /// After his talk at the day's end the end-of-day screen opens, as the other finales do.
+    /// </summary>
+    private void EndDayNugget()
+    {
+        player.SetPlayerState(PlayerState.AnimState);
+        UI.OpenEndDay();
+    }
 }
