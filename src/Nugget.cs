@@ -59,4 +59,27 @@ public class Nugget : NPCBehavior
     {
         EnvironmentController.Instance.GetRoomEventManager(Room.NuggetCave).AddStartAction(Interact, true);
     }
+
+    /// <summary>
+    /// In his cave Nugget calls up the card circle; when it is done he talks at node 5.
+    /// </summary>
+    private void SummonCards()
+    {
+        player.SetPlayerState(PlayerState.AnimState);
+        FindObjectOfType<MonstermonCircle>().SummonCards();
+    }
+
+    private void UnlockZombie()
+    {
+        EnvironmentController.Instance.UnlockMonstermon(16);
+    }
+
+    /// <summary>
+    /// After his talk at the day's end the end-of-day screen opens, as the other finales do.
+    /// </summary>
+    private void EndDayNugget()
+    {
+        player.SetPlayerState(PlayerState.AnimState);
+        UI.OpenEndDay();
+    }
 }
