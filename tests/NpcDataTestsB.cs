@@ -1,0 +1,63 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A scene of the janitor, Penny, the lunch lady, Agnes and the hall monitor played through their
+/// shipped dialogue data, from the talk to its end.
+/// </summary>
+public class NpcDataTestsB : EngineTest
+{
+    static void Confirm()
+    {
+        World.Run(1f);
+        World.Input.PressButton("Confirm");
+        World.Run(0.1f);
+    }
+
+    [Fact]
+    public void JanitorsLunchRadioCallEndsInHisCafeteriaKill()
+    {
+        PlayerController player = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.BathroomGirl, Room.BathroomBoy,
+            Room.Downstairs, Room.JanitorCloset, Room.Lounge, Room.Upstairs);
+        Janitor janitor = World.AddNpc<Janitor>("Janitor", Room.BathroomGirl);
+        Transform rig = janitor.transform.Find("JanitorRoot");
+        rig.Find("bodyBone/armLeftBone").SetParent(rig);
+        rig.Find("bodyBone/armRightBone").SetParent(rig);
+        janitor.mBloodySprites = new Sprite[4];
+        World.AddNpc<NPCBehavior>("Bob", Room.BathroomGirl);
+        World.AddNpc<HallMonitor>("HallMonitor", Room.Upstairs);
+        World.Make("BobRoot", World.Make("BobBody").transform).AddComponent<Animator>();
+        player.headSpriteRenderer = World.Add<SpriteRenderer>("head", player.transform);
+        World.Add<SpriteRenderer>("JanitorBlood", player.headSpriteRenderer.transform);
+        World.Add<ParticleSystem>("PlayerHeadBloodStream");
+        World.Add<ParticleSystem>("PlayerHeadBloodSplatter");
+        DeathPanel panel = World.AddDeathPanel();
+        EnvironmentController env = EnvironmentController.Instance;
+        env.AddFlag(Flag.JanitorCompletedMorningTime);
+        World.Run(0.8f);
+        env.InitializeScene();
+        World.Run(2f);
+        Assert.Equal("Come to the girls' bathroom.", World.Line);
+        Confirm();
+
+        env.currentActions = 1;
+        env.DecreaseActions();
+        player.SetPlayerState(PlayerState.NullState);
+        World.Run(1.5f);
+        Assert.Equal(Room.Cafeteria, janitor.GetCurrentRoom());
+        Assert.Equal("There you are.", World.Line);
+        Confirm();
+        World.Run(3f);
+        Assert.Equal("You're coming with me.", World.Line);
+        Confirm();
+        for (int i = 0; i < 40 && player.GetPlayerState() != PlayerState.DeadState; i++)
+        {
+            if (janitor.GetAnimator().GetBool("IsAttacking"))
+                janitor.GetAnimationEvents().HitWithMop();
+            World.Run(0.3f);
+        }
+        World.Run(1.5f);
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.Equal("The janitor caught you.", panel.deathMessage.text);
+    }
+}
