@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DialogueTree;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The shipped dialogue files against the code that reads them, and the principal's morning bell
+/// played through his shipped data up to the next time of day.
+/// </summary>
+public class NpcDataTests : EngineTest
+{
+    static readonly string XmlRoot = Path.Combine(AppContext.BaseDirectory, "Resources", "XML");
+
+    /// <summary>
+    /// The class of the GameObject a folder is named after: the NPC class of that name
+    /// (Creature1 is a CreatureBehavior), else the plain NPCBehavior.
+    /// </summary>
+    static Type NpcClass(string name)
+    {
+        Assembly game = typeof(NPCBehavior).Assembly;
+        Type t = game.GetType(name) ?? game.GetType(name.TrimEnd("0123456789".ToCharArray()) + "Behavior");
+        return t != null && t.IsSubclassOf(typeof(NPCBehavior)) ? t : typeof(NPCBehavior);
+    }
+
+    /// <summary>
+    /// A parameterless method of that name on the class or a base, as Invoke finds it.
+    /// </summary>
+    static bool HasMethod(Type type, string name)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+            if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .Any(m => m.Name == name && m.GetParameters().Length == 0))
+                return true;
+        return false;
+    }
+
+    [Fact]
+    public void EveryFunctionCallAndNodeLinkOfTheShippedFilesResolves()
+    {
+        var files = Directory.GetFiles(Path.Combine(XmlRoot, "Objects"), "*.xml").Select(f => (f, typeof(ObjectInteractable)))
+            .Concat(Directory.GetDirectories(Path.Combine(XmlRoot, "NPCs"))
+                .SelectMany(d => Directory.GetFiles(d, "*.xml").Select(f => (f, NpcClass(Path.GetFileName(d))))));
+        var faults = new List<string>();
+        foreach ((string file, Type type) in files)
+        {
+            List<DialogueNode> nodes = Dialogue.GetNodeList(new TextAsset(File.ReadAllText(file)));
+            var ids = new HashSet<int>(nodes.Select(n => n.NodeID));
+            string where = Path.GetRelativePath(XmlRoot, file) + " node ";
+            void Check(int node, string fc, params int[] links)
+            {
+                if (!string.IsNullOrEmpty(fc) && !HasMethod(type, fc))
+                    faults.Add(where + node + ": no " + type.Name + "." + fc);
+                foreach (int l in links.Where(l => l > 0 && !ids.Contains(l)))
+                    faults.Add(where + node + ": no node " + l);
+            }
+            foreach (DialogueNode n in nodes)
+            {
+                Check(n.NodeID, n.FunctionCall, n.JumpNode, n.ResolutionID);
+                foreach (DialogueOption o in n.Options)
+                    Check(n.NodeID, o.FunctionCall, o.DestinationID, o.ResolutionID);
+            }
+        }
+        Assert.Empty(faults);
+    }
+
+    [Fact]
+    public void PrincipalsBellAtTheLastYardActionSendsEveryoneToMorningTime()
+    {
+        PlayerController player = World.Build(TimeOfDay.SchoolYardTime, Room.SchoolYard);
+        Principal principal = World.AddNpc<Principal>("Principal", Room.SchoolYard);
+        var loaded = new List<string>();
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t.parent == null && t.name != "World")
+                UnityEngine.Object.DontDestroyOnLoad(t.gameObject);
+        SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            loaded.Add(scene.name);
+            if (scene.name == "MasterScene")
+                return;
+            GameObject world = World.Make("World");
+            world.AddComponent<WorldEventManager>().time = TimeOfDay.MorningTime;
+            GameObject room = World.Make("SchoolYard", world.transform);
+            room.AddComponent<RoomEventManager>().room = Room.SchoolYard;
+            Transform bounds = World.Make("CameraBounds", room.transform).transform;
+            for (int i = 0; i < 4; i++)
+                World.Make("Edge" + i, bounds);
+            GameObject next = World.Make("Player", World.Make("NPCs", room.transform).transform);
+            next.AddComponent<BoxCollider2D>();
+            next.AddComponent<Animator>();
+            next.AddComponent<PlayerController>();
+        };
+        World.Run(0.8f);
+        EnvironmentController env = EnvironmentController.Instance;
+        env.InitializeScene();
+        World.Run(0.8f);
+        env.currentActions = 1;
+        env.DecreaseActions();
+        player.SetPlayerState(PlayerState.NullState);
+        World.Run(1.5f);
+        Assert.Contains("Bell", AudioSource.playLog);
+        Assert.Equal(100, principal.GetCurrentConversation().NodeID);
+        Assert.Equal("Everyone to class.", World.Line);
+
+        World.Input.PressButton("Confirm");
+        World.Run(1f);
+        World.Input.PressButton("Confirm");
+        World.Run(3f);
+        Assert.Equal(new[] { "MasterScene", "MorningTime" }, loaded);
+        Assert.Equal(5, env.currentActions);
+        Assert.Equal(TimeOfDay.MorningTime, env.saves.Keys.Last());
+    }
+}
