@@ -73,6 +73,8 @@ public class NpcDataTests : EngineTest
     {
         PlayerController player = World.Build(TimeOfDay.SchoolYardTime, Room.SchoolYard);
         Principal principal = World.AddNpc<Principal>("Principal", Room.SchoolYard);
+        // As the game holds them: the managers stay in the master scene, the World is its own
+        // scene, and the next time's scene brings a World with the yard and the player.
         var loaded = new List<string>();
         foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
             if (t.parent == null && t.name != "World")
