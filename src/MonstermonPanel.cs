@@ -47,19 +47,16 @@ public class MonstermonPanel : PanelBehavior
         SaveData save = EnvironmentController.Instance.saveFile;
         for (int i = 0; i < cards.Length; i++)
         {
+            newMarks[i].SetActive(save.Monstermon[i] && save.newMonstermon[i]);
             if (save.Monstermon[i])
             {
                 cards[i].sprite = mCardSprites[i];
                 cards[i].color = Color.white;
+                save.newMonstermon[i] = false;
             }
             else
             {
                 cards[i].color = Color.black;
-            }
-            newMarks[i].SetActive(save.Monstermon[i] && save.newMonstermon[i]);
-            if (save.Monstermon[i])
-            {
-                save.newMonstermon[i] = false;
             }
         }
         save.SaveGame();

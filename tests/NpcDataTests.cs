@@ -97,10 +97,8 @@ public class NpcDataTests : EngineTest
             next.AddComponent<Animator>();
             next.AddComponent<PlayerController>();
         };
-        World.Run(0.8f);
+        World.Restart();
         EnvironmentController env = EnvironmentController.Instance;
-        env.InitializeScene();
-        World.Run(0.8f);
         env.currentActions = 1;
         env.DecreaseActions();
         player.SetPlayerState(PlayerState.NullState);

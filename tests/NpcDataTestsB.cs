@@ -33,10 +33,8 @@ public class NpcDataTestsB : EngineTest
         World.Add<ParticleSystem>("PlayerHeadBloodSplatter");
         DeathPanel panel = World.AddDeathPanel();
         EnvironmentController env = EnvironmentController.Instance;
-        env.AddFlag(Flag.JanitorCompletedMorningTime);
-        World.Run(0.8f);
-        env.InitializeScene();
-        World.Run(2f);
+        World.Restart(Flag.JanitorCompletedMorningTime);
+        World.Run(1.24f);
         Assert.Equal("Come to the girls' bathroom.", World.Line);
         Confirm();
 

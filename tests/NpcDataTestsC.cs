@@ -34,9 +34,7 @@ public class NpcDataTestsC : EngineTest
         popUp.sprites = new Sprite[50];
         for (int i = 0; i < 50; i++) popUp.sprites[i] = new Sprite { name = "Card" + i };
         Buggs buggs = World.AddNpc<Buggs>("Buggs", Room.DumbClassroom);
-        World.Run(0.8f);
-        EnvironmentController.Instance.InitializeScene();
-        World.Run(0.8f);
+        World.Restart();
 
         player.SendMessage("OnTriggerEnter2D", buggs.GetComponent<BoxCollider2D>());
         Confirm(3f);

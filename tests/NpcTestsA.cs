@@ -14,19 +14,6 @@ public class NpcTestsA : EngineTest
 
     static EnvironmentController Env => EnvironmentController.Instance;
 
-    /// <summary>
-    /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then starts
-    /// the scene again up to the end of its fade-in, which runs the room's start actions.
-    /// </summary>
-    static void Start(params Flag[] flags)
-    {
-        World.Run(0.8f);
-        foreach (Flag f in flags)
-            Env.AddFlag(f);
-        Env.InitializeScene();
-        World.Run(0.76f);
-    }
-
     static T Npc<T>(string name, Room room, float x, float y) where T : NPCBehavior
     {
         T npc = World.AddNpc<T>(name, room);
@@ -72,7 +59,7 @@ public class NpcTestsA : EngineTest
         Agnes agnes = Npc<Agnes>("Agnes", Room.Dumpster, 0.5f, -0.18f);
         Billy billy = Npc<Billy>("Billy", Room.Cafeteria, 1f, -0.5f);
         World.Add<SpriteRenderer>("DumpsterOpenRight").enabled = false;
-        Start();
+        World.Restart();
         Assert.Equal(Room.Dumpster, RoomOf(agnes));
         AssertAt(agnes, 0.5f, -0.18f);
         Assert.Equal(0, agnes.GetCurrentConversation().NodeID);
@@ -95,7 +82,7 @@ public class NpcTestsA : EngineTest
     {
         mPlayer = World.Build(time, Room.Lair);
         Alice alice = Npc<Alice>("Alice", Room.Lair, 0.4f, -0.6f);
-        Start();
+        World.Restart();
         Assert.Equal(Room.Lair, RoomOf(alice));
         AssertAt(alice, 0.4f, -0.6f);
         Assert.Equal(slimed ? 0f : 1f, alice.GetAnimator().speed);
@@ -108,7 +95,7 @@ public class NpcTestsA : EngineTest
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.Underground);
         World.Add<SpriteMask>("CondimentsMask").enabled = false;
         Billy billy = Npc<Billy>("Billy", Room.Cafeteria, 0f, 0f);
-        Start(Flag.BillyStartedMorningTime);
+        World.Restart(Flag.BillyStartedMorningTime);
         Assert.Equal(Room.Cafeteria, RoomOf(billy));
         AssertAt(billy, 2.35f, 0.118f);
         Assert.True(billy.GetAnimator().transform.localScale.x < 0);
@@ -129,7 +116,7 @@ public class NpcTestsA : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.BathroomGirl);
         Buggs buggs = Npc<Buggs>("Buggs", Room.Cafeteria, 1f, -0.5f);
-        Start(Flag.BuggsReconPenny);
+        World.Restart(Flag.BuggsReconPenny);
         Assert.Equal(Room.Cafeteria, RoomOf(buggs));
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         World.Run(1.5f);
@@ -151,7 +138,7 @@ public class NpcTestsA : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.BathroomGirl);
         Cindy cindy = Npc<Cindy>("Cindy", Room.Cafeteria, 0.5f, -0.3f);
-        Start(flag, Flag.BillyRecruitedCindy);
+        World.Restart(flag, Flag.BillyRecruitedCindy);
         Assert.Equal(Room.Cafeteria, RoomOf(cindy));
         Assert.Equal(x, cindy.transform.localPosition.x, 3);
         Assert.Equal(node, cindy.GetCurrentConversation().NodeID);
@@ -166,7 +153,7 @@ public class NpcTestsA : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.RecessTime, Room.Underground);
         CreatureBehavior creature = Npc<CreatureBehavior>("Creature1", Room.Underground, 1f, 0f);
-        Start();
+        World.Restart();
         Assert.Equal(Room.Underground, RoomOf(creature));
         Assert.Equal(new[] { "Roar" }, creature.GetAnimator().triggers.ToArray());
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
@@ -181,7 +168,7 @@ public class NpcTestsA : EngineTest
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
         Felix felix = Npc<Felix>("Felix", Room.Cafeteria, 1f, -0.3f);
         Npc<NPCBehavior>("Ted", Room.Cafeteria, -1f, -0.3f);
-        Start(Flag.DeliveredLoveLetter, Flag.FelixStartedMorningTime);
+        World.Restart(Flag.DeliveredLoveLetter, Flag.FelixStartedMorningTime);
         Assert.Equal(Room.Cafeteria, RoomOf(felix));
         Assert.Equal(30, felix.GetCurrentConversation().NodeID);
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
@@ -200,7 +187,7 @@ public class NpcTestsA : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.BathroomBoy);
         Janitor janitor = AddJanitor(Room.BathroomBoy, 0.8f, -0.4f);
-        Start(Flag.JanitorToldGaveContract);
+        World.Restart(Flag.JanitorToldGaveContract);
         Assert.Equal(Room.BathroomBoy, RoomOf(janitor));
         AssertAt(janitor, 0.8f, -0.4f);
         Assert.Equal(20, janitor.GetCurrentConversation().NodeID);
@@ -226,7 +213,7 @@ public class NpcTestsA : EngineTest
         World.Add<ParticleSystem>("PlayerHeadBloodStream");
         World.Add<ParticleSystem>("PlayerHeadBloodSplatter");
         DeathPanel panel = World.AddDeathPanel();
-        Start();
+        World.Restart();
 
         janitor.Invoke("KillPlayerClog", 0);
         World.Run(1f);

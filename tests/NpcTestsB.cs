@@ -14,19 +14,6 @@ public class NpcTestsB : EngineTest
     static EnvironmentController Env => EnvironmentController.Instance;
 
     /// <summary>
-    /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then runs the
-    /// scene start again up to the end of its fade-in, which runs the room's start actions.
-    /// </summary>
-    static void Refresh(params Flag[] flags)
-    {
-        World.Run(0.8f);
-        foreach (Flag f in flags)
-            Env.AddFlag(f);
-        Env.InitializeScene();
-        World.Run(0.76f);
-    }
-
-    /// <summary>
     /// Spends the action whose room slot is slot; the slot runs once the player is idle.
     /// </summary>
     void SpendActionFor(int slot, float seconds)
@@ -44,7 +31,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
         LunchLady lady = World.AddNpc<LunchLady>("LunchLady", Room.Cafeteria);
-        Refresh();
+        World.Restart();
         Assert.Equal(1, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(4));
         SpendActionFor(4, 1.2f);
         Assert.Contains("Bell", AudioSource.playLog);
@@ -57,7 +44,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.LairTime, Room.Lair);
         Madison madison = World.AddNpc<Madison>("Madison", Room.Lair);
-        Refresh();
+        World.Restart();
         Assert.Single(Env.inventory, i => i == Item.PennyController);
         Assert.Same(madison, mPlayer.GetInteractable());
         Assert.Equal("You made it down here.", World.Line);
@@ -68,7 +55,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.RecessTime, Room.Recess, Room.Cafeteria);
         Ozzy ozzy = World.AddNpc<Ozzy>("Ozzy", Room.Cafeteria);
-        Refresh(Flag.TookInhaler);
+        World.Restart(Flag.TookInhaler);
         Assert.Equal(Room.Recess, ozzy.GetCurrentRoom());
         Assert.Equal((int)FacialExpression.Worried, ozzy.GetAnimator().GetInteger("Expression"));
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
@@ -83,7 +70,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.SchoolYardTime, Room.SideYard, Room.SchoolYard, Room.Downstairs);
         Penny penny = World.AddNpc<Penny>("Penny", Room.SchoolYard);
-        Refresh();
+        World.Restart();
         Assert.Equal(1, Env.GetRoomEventManager(Room.Downstairs).GetRoomActionNumber(4));
         SpendActionFor(4, 1.2f);
         Assert.Equal(Room.SideYard, penny.GetCurrentRoom());
@@ -102,7 +89,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.SchoolYardTime, Room.SchoolYard);
         Principal principal = World.AddNpc<Principal>("Principal", Room.SchoolYard);
-        Refresh();
+        World.Restart();
         SpendActionFor(4, 0.5f);
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         World.Run(0.7f);
@@ -115,7 +102,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
         Ron ron = World.AddNpc<Ron>("Ron", Room.Cafeteria);
-        Refresh();
+        World.Restart();
         Assert.Equal(0f, ron.GetAnimator().speed);
         Assert.Equal(new Color(0.55f, 1f, 0.55f), ron.ReturnHeadSprite().color);
     }
@@ -125,7 +112,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.Lounge, Room.ScienceClassroom, Room.Upstairs);
         ScienceTeacher teacher = World.AddNpc<ScienceTeacher>("ScienceTeacher", Room.Lounge);
-        Refresh(Flag.DannerStartedMission);
+        World.Restart(Flag.DannerStartedMission);
         Assert.Equal(10, teacher.GetCurrentConversation().NodeID);
         Assert.Equal(1, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(2));
         SpendActionFor(2, 0.5f);
@@ -142,7 +129,7 @@ public class NpcTestsB : EngineTest
     {
         mPlayer = World.Build(TimeOfDay.SupportTime, Room.Gym, Room.DumbClassroom, Room.Downstairs);
         Teacher teacher = World.AddNpc<Teacher>("Teacher", Room.DumbClassroom);
-        Refresh(Flag.TeacherSnap1);
+        World.Restart(Flag.TeacherSnap1);
         Assert.Equal(new[] { "Snap1", "GymFace" }, teacher.GetAnimator().triggers);
         SpendActionFor(4, 1.2f);
         Assert.Equal(Room.Gym, teacher.GetCurrentRoom());
@@ -159,7 +146,7 @@ public class NpcTestsB : EngineTest
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
         Ted ted = World.AddNpc<Ted>("Ted", Room.Cafeteria);
         NPCBehavior felix = World.AddNpc<NPCBehavior>("Felix", Room.Cafeteria);
-        Refresh(flag);
+        World.Restart(flag);
         Assert.Equal(node, ted.GetCurrentConversation().NodeID);
         if (node != 10)
         {

@@ -28,6 +28,19 @@ public static class World
     public static void Run(float seconds) => EngineLoop.Run(seconds);
 
     /// <summary>
+    /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then starts
+    /// the scene again up to the end of its fade-in, which runs the room's start actions.
+    /// </summary>
+    public static void Restart(params Flag[] flags)
+    {
+        Run(0.8f);
+        foreach (Flag f in flags)
+            EnvironmentController.Instance.AddFlag(f);
+        EnvironmentController.Instance.InitializeScene();
+        Run(0.76f);
+    }
+
+    /// <summary>
     /// The dialogue box's text.
     /// </summary>
     public static string Line => GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>().text;
