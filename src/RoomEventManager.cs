@@ -200,8 +200,8 @@ public class RoomEventManager : MonoBehaviour {
 		RoomAction[roomIndex].icon = x;
 		BaseEvent temp = new BaseEvent();
 		temp.AddListener (d);
-		// order must be between 0 and Count, or Insert throws.
-		RoomAction[roomIndex].baseEvents.Insert(order,temp);
+		// An order past the slot's end puts the event at its end.
+		RoomAction[roomIndex].baseEvents.Insert(Math.Min(order, RoomAction[roomIndex].baseEvents.Count),temp);
 
 
 		FindObjectOfType<UIController>().RefreshApplePanel();

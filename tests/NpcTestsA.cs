@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// Each NPC's CheckStatus for one time of day, run as a scene start runs it (placement, node,
-/// queued action), one of its scenes called by name as its dialogue would, and the janitor's
-/// mop kill played through AnimationEvents up to the death panel.
+/// queued action), one of its scenes called by name as its dialogue would, the janitor's mop kill
+/// played through AnimationEvents up to the death panel, and the lunch lady's "More burgers".
 /// </summary>
 public class NpcTestsA : EngineTest
 {
@@ -201,6 +201,24 @@ public class NpcTestsA : EngineTest
         World.Run(1.3f);
         Assert.Contains("Bell", AudioSource.playLog);
         AssertTalking(janitor, 100);
+    }
+
+    [Fact]
+    public void MoreBurgersWithTheCafeteriaSlotEmptySendsTheLunchLadyForThem()
+    {
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
+        LunchLady lady = World.AddNpc<LunchLady>("LunchLady", Room.Cafeteria);
+        World.Restart(Flag.Burger3Taken);
+        Assert.Equal(0, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(0));
+
+        mPlayer.SendMessage("OnTriggerEnter2D", lady.GetComponent<BoxCollider2D>());
+        World.Input.PressButton("Confirm");
+        World.Run(3f);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(GameObject.Find("Option2"));
+        World.Input.PressButton("Confirm");
+        World.Run(1.5f);
+        Assert.Equal(4, Env.currentActions);
+        AssertTalking(lady, 30);
     }
 
     [Fact]
