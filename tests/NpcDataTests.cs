@@ -64,6 +64,10 @@ public class NpcDataTests : EngineTest
                 foreach (DialogueOption o in n.Options)
                     Check(n.NodeID, o.FunctionCall, o.DestinationID, o.ResolutionID);
             }
+            // A card battle's end has the opponent talk at 445 (lost) or 450 (won); both lead back.
+            if (nodes.Any(n => n.Options.Any(o => o.FunctionCall == "StartMonstermonBattle")))
+                foreach (int r in new[] { 445, 450 }.Where(r => !nodes.Any(n => n.NodeID == r && n.ResolutionID > -1)))
+                    faults.Add(where + r + ": does not lead back after a card battle");
         }
         Assert.Empty(faults);
     }
