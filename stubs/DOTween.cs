@@ -26,7 +26,7 @@ namespace DG.Tweening
 
     public enum Ease { Linear, OutQuad, InCubic, InBack, InExpo, OutExpo, OutBounce, InOutBounce, Flash }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     public enum RotateMode { Fast, FastBeyond360 }
 
@@ -66,8 +66,6 @@ namespace DG.Tweening
         internal abstract void Begin();
         /// <summary>Writes the value at eased progress p (0 = start, 1 = end exactly).</summary>
         internal abstract void Apply(float p);
-        /// <summary>Moves start and end on by one loop's change (LoopType.Incremental).</summary>
-        internal abstract void NextLoop();
 
         static void Step(float dt)
         {
@@ -103,7 +101,6 @@ namespace DG.Tweening
                     return;
                 }
                 elapsed = Math.Max(0f, elapsed - duration);
-                if (loopType == LoopType.Incremental) NextLoop();
                 if (duration <= 0f) return;
             }
             float p = elapsed / duration;
@@ -173,12 +170,6 @@ namespace DG.Tweening
             mEnd = relative ? mStart + mValue : mValue;
             mPathEnd = mPath != null ? mPath(mStart, mEnd) : mEnd;
             if (shakeStrength > 0f) MakeShake();
-        }
-
-        internal override void NextLoop()
-        {
-            V4 change = mEnd - mStart;
-            mStart = mEnd; mEnd += change; mPathEnd = mEnd;
         }
 
         internal override void Apply(float p)

@@ -62,12 +62,6 @@ namespace UnityEngine
             return (T)o;
         }
 
-        /// <summary>Destroys the object at the end of the current frame (between frames: at the start of the next).</summary>
-        public static void Destroy(Object obj)
-        {
-            if (obj) EngineLoop.sDestroy.Add(obj);
-        }
-
         /// <summary>Moves the object's root into the scene that scene loads never unload.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
@@ -212,13 +206,6 @@ namespace UnityEngine
             Collect(transform, list, includeInactive, false);
             return list.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.mParent)
-                if (t.gameObject.activeInHierarchy)
-                    foreach (var c in t.gameObject.mComponents) if (c is T x) return x;
-            return default(T);
-        }
 
         private static bool Collect<T>(Transform t, List<T> list, bool includeInactive, bool first)
         {
@@ -276,11 +263,8 @@ namespace UnityEngine
         public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
 
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { mGameObject.SendMessage(methodName, value); }
     }
 
@@ -293,7 +277,6 @@ namespace UnityEngine
 
         public Transform parent { get { return mParent; } set { SetParent(value); } }
         public Transform root { get { var t = this; while (t.mParent != null) t = t.mParent; return t; } }
-        public int childCount { get { return mChildren.Count; } }
         public Transform GetChild(int index) { return mChildren[index]; }
 
         public IEnumerator GetEnumerator()
@@ -307,16 +290,9 @@ namespace UnityEngine
             return GameObject.sAll.FindAll(g => g.transform.mParent == null && g.mScene == scene);
         }
         public int GetSiblingIndex() { return mParent != null ? mParent.mChildren.IndexOf(this) : Siblings().IndexOf(gameObject); }
-        public void SetSiblingIndex(int index)
-        {
-            if (mParent == null) return;
-            mParent.mChildren.Remove(this);
-            mParent.mChildren.Insert(Math.Max(0, Math.Min(index, mParent.mChildren.Count)), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling()
         {
-            if (mParent != null) SetSiblingIndex(mParent.mChildren.Count);
+            if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Add(this); }
             else { GameObject.sAll.Remove(gameObject); GameObject.sAll.Add(gameObject); }
         }
 
@@ -388,8 +364,6 @@ namespace UnityEngine
             get { return mParent == null ? mLocalEuler : mParent.eulerAngles + mLocalEuler; }
             set { mLocalEuler = mParent == null ? value : value - mParent.eulerAngles; }
         }
-        public Quaternion localRotation { get { return Quaternion.Euler(mLocalEuler); } set { mLocalEuler = value.eulerAngles; } }
-        public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
 
         /// <summary>Replaces this Transform on its GameObject with a RectTransform holding the same state.</summary>
         internal void BecomeRect()
@@ -494,10 +468,6 @@ namespace UnityEngine
             { owner = this, method = methodName, due = EngineLoop.sTime + time, frame = Time.frameCount });
         }
         public void CancelInvoke() { EngineLoop.sInvokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
-        public void CancelInvoke(string methodName)
-        {
-            EngineLoop.sInvokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-        }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -509,46 +479,6 @@ namespace UnityEngine
     {
         internal readonly float mSeconds;
         public WaitForSeconds(float seconds) { mSeconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    /// <summary>A yield instruction that keeps the coroutine waiting while keepWaiting is true.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float mSeconds;
-        private double mDue = -1;
-        public WaitForSecondsRealtime(float time) { mSeconds = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (mDue < 0) mDue = EngineLoop.sUnscaledTime + mSeconds;
-                return EngineLoop.sUnscaledTime < mDue - EngineLoop.Epsilon;
-            }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> mPredicate;
-        public WaitUntil(Func<bool> predicate) { mPredicate = predicate; }
-        public override bool keepWaiting { get { return !mPredicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> mPredicate;
-        public WaitWhile(Func<bool> predicate) { mPredicate = predicate; }
-        public override bool keepWaiting { get { return mPredicate(); } }
     }
 
     /// <summary>A scene load or unload; yielding it waits until it is done.</summary>
@@ -567,7 +497,7 @@ namespace UnityEngine
         internal object mWait;
         internal double mDue;
         internal int mFrame;
-        internal bool mYieldedAtEnd, mDone;
+        internal bool mDone;
 
         internal void Advance()
         {
@@ -588,16 +518,14 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { mStack.Push(nested); continue; }
                 mWait = y;
                 mFrame = Time.frameCount;
-                mYieldedAtEnd = EngineLoop.sAtEndOfFrame;
                 if (y is WaitForSeconds w) mDue = EngineLoop.sTime + w.mSeconds;
                 return;
             }
         }
 
-        internal bool Ready(bool endOfFrame)
+        internal bool Ready()
         {
-            if (mWait is WaitForEndOfFrame) return endOfFrame && (Time.frameCount > mFrame || !mYieldedAtEnd);
-            if (endOfFrame || Time.frameCount <= mFrame) return false;
+            if (Time.frameCount <= mFrame) return false;
             if (mWait is WaitForSeconds) return EngineLoop.sTime >= mDue - EngineLoop.Epsilon;
             if (mWait is Coroutine c) return c.mDone;
             if (mWait is AsyncOperation op) return op.isDone;
@@ -609,10 +537,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get { return (float)EngineLoop.sTime; } }
-        public static float unscaledTime { get { return (float)EngineLoop.sUnscaledTime; } }
-        public static float realtimeSinceStartup { get { return (float)EngineLoop.sUnscaledTime; } }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
@@ -625,9 +550,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
         internal static readonly List<Invocation> sInvokes = new List<Invocation>();
-        internal static readonly List<Object> sDestroy = new List<Object>();
-        internal static double sTime, sUnscaledTime;
-        internal static bool sAtEndOfFrame;
+        internal static double sTime;
         /// <summary>Called once per frame with the scaled delta (set by the DOTween stand-in).</summary>
         internal static Action<float> TweenStep;
         /// <summary>Called by Reset to drop every tween (set by the DOTween stand-in).</summary>
@@ -641,18 +564,14 @@ namespace UnityEngine
             public int frame;
         }
 
-        /// <summary>One frame: clock, scene loads, Start, Update, coroutines, Invoke timers, LateUpdate, tweens,
-        /// end-of-frame coroutines, then the input "down" flags are cleared.</summary>
+        /// <summary>One frame: clock, scene loads, Start, Update, coroutines, Invoke timers, LateUpdate, then tweens
+        /// (the input's pressed buttons end there).</summary>
         public static void Step(float seconds)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = seconds;
             Time.deltaTime = seconds * Time.timeScale;
-            sUnscaledTime += seconds;
             sTime += Time.deltaTime;
-            sAtEndOfFrame = false;
             SceneManager.ApplyPending();
-            FlushDestroy();
             for (bool any = true; any;)
             {
                 any = false;
@@ -664,7 +583,7 @@ namespace UnityEngine
                 }
             }
             Message("Update");
-            RunCoroutines(false);
+            RunCoroutines();
             foreach (var i in sInvokes.ToArray())
             {
                 if (!sInvokes.Contains(i)) continue;
@@ -677,11 +596,6 @@ namespace UnityEngine
             }
             Message("LateUpdate");
             TweenStep?.Invoke(Time.deltaTime);
-            sAtEndOfFrame = true;
-            RunCoroutines(true);
-            sAtEndOfFrame = false;
-            Input.EndFrame();
-            FlushDestroy();
         }
 
         /// <summary>Steps frames of the given length until the given time has passed (the last frame may be shorter).</summary>
@@ -705,14 +619,12 @@ namespace UnityEngine
             sBehaviours.Clear();
             sCoroutines.Clear();
             sInvokes.Clear();
-            sDestroy.Clear();
-            sTime = sUnscaledTime = 0;
-            Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            sTime = 0;
+            Time.deltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
             SceneManager.Reset();
             EventSystem.sSystems.Clear();
-            Input.Reset();
             TweenReset?.Invoke();
             PlayerPrefs.sLoadedFrom = null;
             Resources.sCache.Clear();
@@ -726,45 +638,27 @@ namespace UnityEngine
                 if (b.mOn && b.mStarted && !b.mDestroyed) Send(b, name);
         }
 
-        private static void RunCoroutines(bool endOfFrame)
+        private static void RunCoroutines()
         {
             foreach (var c in sCoroutines.ToArray())
             {
                 if (c.mDone) continue;
                 if (c.mOwner.mDestroyed || !c.mOwner.gameObject.activeInHierarchy) { c.mDone = true; continue; }
-                if (c.Ready(endOfFrame)) c.Advance();
+                if (c.Ready()) c.Advance();
             }
             sCoroutines.RemoveAll(c => c.mDone);
         }
 
-        private static void FlushDestroy()
-        {
-            var list = sDestroy.ToArray();
-            sDestroy.Clear();
-            foreach (var o in list) DestroyNow(o);
-        }
-
         /// <summary>Destroys now: OnDisable and OnDestroy for the behaviours, then the object and its children are null.</summary>
-        internal static void DestroyNow(Object o)
+        internal static void DestroyNow(GameObject go)
         {
-            if (o.mDestroyed) return;
-            if (o is GameObject go)
-            {
-                var all = go.GetComponentsInChildren<Component>(true);
-                foreach (var c in all) if (c is MonoBehaviour mb) Kill(mb);
-                foreach (var c in all) { c.mDestroyed = true; c.gameObject.mDestroyed = true; }
-                go.transform.mParent?.mChildren.Remove(go.transform);
-                GameObject.sAll.RemoveAll(g => g.mDestroyed);
-                sBehaviours.RemoveAll(b => b.mDestroyed);
-            }
-            else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
-            else if (o is Component comp)
-            {
-                if (comp is MonoBehaviour mb) { Kill(mb); sBehaviours.Remove(mb); }
-                comp.mDestroyed = true;
-                comp.gameObject.mComponents.Remove(comp);
-            }
-            else o.mDestroyed = true;
+            if (go.mDestroyed) return;
+            var all = go.GetComponentsInChildren<Component>(true);
+            foreach (var c in all) if (c is MonoBehaviour mb) Kill(mb);
+            foreach (var c in all) { c.mDestroyed = true; c.gameObject.mDestroyed = true; }
+            go.transform.mParent?.mChildren.Remove(go.transform);
+            GameObject.sAll.RemoveAll(g => g.mDestroyed);
+            sBehaviours.RemoveAll(b => b.mDestroyed);
         }
 
         private static void Kill(MonoBehaviour mb)
@@ -908,7 +802,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { d = data; }
         public string name { get { return d?.name; } }
         public bool isLoaded { get { return d != null && d.loaded; } }
-        public bool IsValid() { return d != null; }
         public static bool operator ==(Scene a, Scene b) { return a.d == b.d; }
         public static bool operator !=(Scene a, Scene b) { return a.d != b.d; }
         public override bool Equals(object o) { return o is Scene s && s.d == d; }
@@ -1009,32 +902,22 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    /// <summary>Listeners of an event: persistent ones (the scene's wiring) and runtime ones, kept apart.</summary>
+    /// <summary>Listeners of an event added at run time; no scene wires persistent ones here.</summary>
     public abstract class UnityEventBase
     {
-        private readonly List<Delegate> mPersistent = new List<Delegate>();
         private readonly List<Delegate> mRuntime = new List<Delegate>();
 
-        public int GetPersistentEventCount() { return mPersistent.Count; }
-        /// <summary>Removes the runtime listeners only.</summary>
+        public int GetPersistentEventCount() { return 0; }
         public void RemoveAllListeners() { mRuntime.Clear(); }
-        internal void AddPersistent(Delegate d) { mPersistent.Add(d); }
         internal void Add(Delegate d) { mRuntime.Add(d); }
         internal void Remove(Delegate d) { mRuntime.RemoveAll(x => x.Equals(d)); }
-        internal List<Delegate> Calls()
-        {
-            var all = new List<Delegate>(mPersistent);
-            all.AddRange(mRuntime);
-            return all;
-        }
+        internal List<Delegate> Calls() { return new List<Delegate>(mRuntime); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public UnityEvent() { }
-        /// <summary>Stand-in only: what the scene would wire in the inspector.</summary>
-        public void AddPersistentListener(UnityAction call) { AddPersistent(call); }
         public void AddListener(UnityAction call) { Add(call); }
         public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction a in Calls()) a(); }
@@ -1044,8 +927,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public UnityEvent() { }
-        /// <summary>Stand-in only: what the scene would wire in the inspector.</summary>
-        public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call); }
         public void AddListener(UnityAction<T0> call) { Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Calls()) a(arg0); }
@@ -1093,7 +974,6 @@ namespace UnityEngine.EventSystems
             foreach (var h in selected.GetComponents<ISelectHandler>())
                 if (!(h is Behaviour b) || b.isActiveAndEnabled) h.OnSelect(new BaseEventData(this) { selectedObject = selected });
         }
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { SetSelectedGameObject(selected); }
     }
 }
 

@@ -15,12 +15,10 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform ?? GetComponent<RectTransform>();
     }
 
-    /// <summary>Shows a sprite; fillAmount is kept between 0 and 1 as Unity does.</summary>
+    /// <summary>Shows a sprite.</summary>
     public class Image : Graphic
     {
-        float mFillAmount = 1f;
         public Sprite sprite { get; set; }
-        public float fillAmount { get => mFillAmount; set => mFillAmount = Math.Clamp(value, 0f, 1f); }
     }
 
     /// <summary>Legacy UI text.</summary>
@@ -36,18 +34,13 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
-    public class Button : Selectable
-    {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
-    /// <summary>A slider between minValue and maxValue; setting value clamps it and, if it changed, fires onValueChanged.</summary>
+    /// <summary>A slider between 0 and maxValue; setting value clamps it and, if it changed, fires onValueChanged.</summary>
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         float mValue;
-        public float minValue { get; set; } = 0f;
         public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
@@ -56,7 +49,7 @@ namespace UnityEngine.UI
             get => mValue;
             set
             {
-                float v = Math.Clamp(value, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
+                float v = Math.Clamp(value, Math.Min(0f, maxValue), Math.Max(0f, maxValue));
                 if (v == mValue) return;
                 mValue = v;
                 onValueChanged.Invoke(v);

@@ -19,35 +19,19 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-        public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public static Vector2 up { get { return new Vector2(0f, 1f); } }
-        public static Vector2 down { get { return new Vector2(0f, -1f); } }
-        public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
-        public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         /// <summary>Approximate: equal when the squared distance is below 1e-10.</summary>
         public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 d = target - current;
-            float m = d.magnitude;
-            return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-        }
 
         public override bool Equals(object o) { return o is Vector2 v && x == v.x && y == v.y; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
@@ -63,21 +47,13 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
-        public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
         /// <summary>Approximate: equal when the squared distance is below 1e-10.</summary>
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
@@ -86,11 +62,10 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
-            t = Mathf.Clamp01(t);
+            t = Mathf.Clamp(t, 0f, 1f);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
         /// <summary>Moves at most maxDistanceDelta; returns exactly target once it is within reach.</summary>
@@ -106,42 +81,6 @@ namespace UnityEngine
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z); }
     }
 
-    /// <summary>A rotation (Unity's Z, then X, then Y order for Euler angles).</summary>
-    public struct Quaternion
-    {
-        public float x, y, z, w;
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-        public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            double h = Math.PI / 360.0;
-            double cx = Math.Cos(x * h), sx = Math.Sin(x * h), cy = Math.Cos(y * h), sy = Math.Sin(y * h), cz = Math.Cos(z * h), sz = Math.Sin(z * h);
-            return new Quaternion((float)(cy * sx * cz + sy * cx * sz), (float)(sy * cx * cz - cy * sx * sz),
-                (float)(cy * cx * sz - sy * sx * cz), (float)(cy * cx * cz + sy * sx * sz));
-        }
-
-        /// <summary>Euler angles in degrees, each in [0, 360).</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                double m12 = 2.0 * (y * z - w * x), m02 = 2.0 * (x * z + w * y), m22 = 1.0 - 2.0 * (x * x + y * y);
-                double m10 = 2.0 * (x * y + w * z), m11 = 1.0 - 2.0 * (x * x + z * z);
-                double ax = Math.Asin(Math.Max(-1.0, Math.Min(1.0, -m12))), ay = Math.Atan2(m02, m22), az = Math.Atan2(m10, m11);
-                return new Vector3(Deg(ax), Deg(ay), Deg(az));
-            }
-            set { this = Euler(value); }
-        }
-        private static float Deg(double r)
-        {
-            double d = r * 180.0 / Math.PI % 360.0;
-            if (d < 0) d += 360.0;
-            return Math.Abs(d - 360.0) < 1e-4 ? 0f : (float)d;
-        }
-    }
-
     public struct Color
     {
         public float r, g, b, a;
@@ -151,25 +90,8 @@ namespace UnityEngine
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
-        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color grey { get { return gray; } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-        public static Color operator /(Color a, float d) { return new Color(a.r / d, a.g / d, a.b / d, a.a / d); }
         /// <summary>Approximate, like Vector3.</summary>
         public static bool operator ==(Color x, Color y)
         {
@@ -187,11 +109,6 @@ namespace UnityEngine
         public byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-        public static implicit operator Color32(Color c)
-        {
-            return new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-        }
-        private static byte B(float v) { return (byte)Math.Round(Mathf.Clamp01(v) * 255f); }
     }
 
     /// <summary>An axis-aligned box.</summary>
@@ -206,52 +123,14 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
-        public static readonly float Epsilon = float.Epsilon;
-
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int v) { return Math.Abs(v); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
-        public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            return Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
-        }
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-        }
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static float Round(float f) { return (float)Math.Round(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
-        public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
     }
 
     public static class Random
     {
         private static System.Random sRng = new System.Random();
-        public static void InitState(int seed) { sRng = new System.Random(seed); }
         /// <summary>0 to 1, both included.</summary>
         public static float value { get { return (float)(sRng.Next(0x1000001) / (double)0x1000000); } }
         /// <summary>min to max, both included.</summary>
@@ -289,38 +168,13 @@ namespace UnityEngine
         public static int vSyncCount { get; set; } = 1;
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        LeftShift = 304, LeftControl = 306,
-    }
+    public enum KeyCode { Escape = 27, A = 97 }
 
-    /// <summary>Keys and axes as the host sets them (the devices are not read).</summary>
+    /// <summary>No device is read: no key is ever down and every axis is at rest.</summary>
     public static class Input
     {
-        private static readonly Dictionary<KeyCode, int> sDown = new Dictionary<KeyCode, int>();
-        private static readonly HashSet<KeyCode> sHeld = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
-
-        public static bool GetKeyDown(KeyCode key) { return sDown.ContainsKey(key); }
-        public static bool GetKey(KeyCode key) { return sHeld.Contains(key) || sDown.ContainsKey(key); }
-        public static float GetAxisRaw(string axisName) { return sAxes.TryGetValue(axisName, out var v) ? v : 0f; }
-
-        /// <summary>Stand-in only: GetKeyDown(key) is true until the end of the next frame.</summary>
-        public static void SetKeyDown(KeyCode key) { sDown[key] = Time.frameCount; }
-        /// <summary>Stand-in only: holds a key down (GetKey) until released.</summary>
-        public static void SetKey(KeyCode key, bool held) { if (held) sHeld.Add(key); else sHeld.Remove(key); }
-        /// <summary>Stand-in only: the value GetAxisRaw returns for the axis.</summary>
-        public static void SetAxisRaw(string axisName, float value) { sAxes[axisName] = value; }
-
-        internal static void EndFrame()
-        {
-            foreach (var k in new List<KeyCode>(sDown.Keys)) if (sDown[k] < Time.frameCount) sDown.Remove(k);
-        }
-        internal static void Reset() { sDown.Clear(); sHeld.Clear(); sAxes.Clear(); }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static float GetAxisRaw(string axisName) { return 0f; }
     }
 
     public class Sprite : Object { }
@@ -352,7 +206,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -363,7 +216,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteMaskInteraction maskInteraction { get; set; }
         /// <summary>A unit square at the position, scaled by the lossy scale; empty without a sprite.</summary>
         public override Bounds bounds
@@ -385,10 +237,8 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get; set; } = 16f / 9f;
-        public Color backgroundColor { get; set; } = Color.black;
     }
 
     public class Light : Behaviour
@@ -416,7 +266,6 @@ namespace UnityEngine
         private readonly Dictionary<int, Transform> mPlanes = new Dictionary<int, Transform>();
 
         public bool isPlaying { get { return mPlaying; } }
-        public bool isStopped { get { return !mPlaying; } }
         public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) p.mPlaying = true; }
         public void Stop(bool withChildren = true) { foreach (var p in Systems(withChildren)) p.mPlaying = false; }
         private ParticleSystem[] Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
@@ -428,12 +277,10 @@ namespace UnityEngine
             private readonly ParticleSystem mSystem;
             internal CollisionModule(ParticleSystem system) { mSystem = system; }
             public void SetPlane(int index, Transform transform) { mSystem.mPlanes[index] = transform; }
-            public Transform GetPlane(int index) { return mSystem.mPlanes.TryGetValue(index, out var t) ? t : null; }
         }
     }
 
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-    public enum ForceMode2D { Force, Impulse }
 
     /// <summary>Holds its values; forces change the velocities as one physics step would (nothing moves by itself).</summary>
     public class Rigidbody2D : Component
@@ -442,20 +289,18 @@ namespace UnityEngine
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public float gravityScale { get; set; } = 1f;
         public bool freezeRotation { get; set; }
         public bool simulated { get; set; } = true;
-        public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
 
         private bool Moves { get { return simulated && bodyType == RigidbodyType2D.Dynamic; } }
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForce(Vector2 force)
         {
-            if (Moves) velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
+            if (Moves) velocity += force / mass * Time.fixedDeltaTime;
         }
         /// <summary>The moment of inertia is taken as the mass.</summary>
-        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
+        public void AddTorque(float torque)
         {
-            if (Moves && !freezeRotation) angularVelocity += torque / mass * Mathf.Rad2Deg * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
+            if (Moves && !freezeRotation) angularVelocity += torque / mass * (180f / (float)Math.PI) * Time.fixedDeltaTime;
         }
     }
 
@@ -481,7 +326,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 size { get; set; } = new Vector2(1f, 1f);
         internal override Vector2 LocalExtents { get { return size * 0.5f; } }
     }
 
@@ -503,10 +348,7 @@ namespace UnityEngine
     /// <summary>What OnCollisionEnter2D receives; the host fills it in.</summary>
     public class Collision2D
     {
-        private GameObject mGameObject;
-        public Collider2D collider { get; set; }
-        public GameObject gameObject { get { return mGameObject ?? collider?.gameObject; } set { mGameObject = value; } }
-        public Transform transform { get { return gameObject.transform; } }
+        public GameObject gameObject { get; set; }
     }
 
     public struct AnimatorStateInfo
@@ -531,7 +373,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public void SetTrigger(string name) { mParameters[name] = true; triggers.Add(name); }
-        public void ResetTrigger(string name) { mParameters[name] = false; }
         public void SetBool(string name, bool value) { mParameters[name] = value; }
         public bool GetBool(string name) { return mParameters.TryGetValue(name, out var v) && v is bool b && b; }
         public void SetInteger(string name, int value) { mParameters[name] = value; }
@@ -549,7 +390,6 @@ namespace UnityEngine
         public bool isPlaying { get { return mPlaying != null; } }
         public bool Play() { mPlaying = ""; return true; }
         public bool Play(string animation) { mPlaying = animation; return true; }
-        public bool IsPlaying(string name) { return mPlaying == name; }
         public void Stop() { mPlaying = null; }
     }
 
@@ -711,9 +551,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {
@@ -740,13 +577,12 @@ namespace UnityEngine
     /// numbers, bools, strings, enums (as numbers), arrays, List&lt;T&gt; and nested [Serializable] classes or structs.</summary>
     public static class JsonUtility
     {
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             using (var stream = new MemoryStream())
             {
-                using (var w = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = prettyPrint, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) WriteObject(w, obj);
+                using (var w = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) WriteObject(w, obj);
                 return Encoding.UTF8.GetString(stream.ToArray());
             }
         }
