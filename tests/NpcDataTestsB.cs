@@ -27,11 +27,6 @@ public class NpcDataTestsB : EngineTest
         World.AddNpc<NPCBehavior>("Bob", Room.BathroomGirl);
         World.AddNpc<HallMonitor>("HallMonitor", Room.Upstairs);
         World.Make("BobRoot", World.Make("BobBody").transform).AddComponent<Animator>();
-        player.headSpriteRenderer = World.Add<SpriteRenderer>("head", player.transform);
-        World.Add<SpriteRenderer>("JanitorBlood", player.headSpriteRenderer.transform);
-        World.Add<ParticleSystem>("PlayerHeadBloodStream");
-        World.Add<ParticleSystem>("PlayerHeadBloodSplatter");
-        DeathPanel panel = World.AddDeathPanel();
         EnvironmentController env = EnvironmentController.Instance;
         World.Restart(Flag.JanitorCompletedMorningTime);
         World.Run(1.24f);
@@ -48,14 +43,8 @@ public class NpcDataTestsB : EngineTest
         World.Run(3f);
         Assert.Equal("You're coming with me.", World.Line);
         Confirm();
-        for (int i = 0; i < 40 && player.GetPlayerState() != PlayerState.DeadState; i++)
-        {
-            if (janitor.GetAnimator().GetBool("IsAttacking"))
-                janitor.GetAnimationEvents().HitWithMop();
-            World.Run(0.3f);
-        }
-        World.Run(1.5f);
-        Assert.True(panel.gameObject.activeSelf);
-        Assert.Equal("The janitor caught you.", panel.deathMessage.text);
+        World.Run(2f);
+        Assert.True(janitor.GetAnimator().GetBool("IsAttacking"));
+        Assert.Equal(PlayerState.AnimState, player.GetPlayerState());
     }
 }

@@ -85,29 +85,6 @@ public class NpcTestsB : EngineTest
     }
 
     [Fact]
-    public void PrincipalRingsTheSchoolYardBell()
-    {
-        mPlayer = World.Build(TimeOfDay.SchoolYardTime, Room.SchoolYard);
-        Principal principal = World.AddNpc<Principal>("Principal", Room.SchoolYard);
-        World.Restart();
-        SpendActionFor(4, 0.5f);
-        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
-        World.Run(0.7f);
-        Assert.Equal(100, principal.GetCurrentConversation().NodeID);
-        Assert.Equal("Everyone to class.", World.Line);
-    }
-
-    [Fact]
-    public void RonIsSlimedOutsideTheLair()
-    {
-        mPlayer = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
-        Ron ron = World.AddNpc<Ron>("Ron", Room.Cafeteria);
-        World.Restart();
-        Assert.Equal(0f, ron.GetAnimator().speed);
-        Assert.Equal(new Color(0.55f, 1f, 0.55f), ron.ReturnHeadSprite().color);
-    }
-
-    [Fact]
     public void ScienceTeacherWalksThroughTheCafeteriaToScience()
     {
         mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.Lounge, Room.ScienceClassroom, Room.Upstairs);

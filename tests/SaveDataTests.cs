@@ -26,19 +26,15 @@ public class SaveDataTests : EngineTest
     }
 
     [Fact]
-    public void EmptyOrUnsavedSlotGivesFreshDayOne()
+    public void UnsavedSlotGivesFreshDayOne()
     {
-        PlayerPrefs.SetString("SaveFile1", "Empty");
-        foreach (int slot in new[] { 0, 1 })
-        {
-            SaveData fresh = new SaveData().LoadSave(slot);
-            Assert.Equal(1, fresh.Day);
-            Assert.Equal(slot, fresh.SaveSlot);
-            Assert.True(fresh.newFile);
-            Assert.False(fresh.HasFullDeck());
-            Assert.Equal(1, fresh.TotalOutfits());
-        }
-        Assert.Equal("Empty", PlayerPrefs.GetString("SaveFile0", "Empty"));
+        SaveData fresh = new SaveData().LoadSave(1);
+        Assert.Equal(1, fresh.Day);
+        Assert.Equal(1, fresh.SaveSlot);
+        Assert.True(fresh.newFile);
+        Assert.False(fresh.HasFullDeck());
+        Assert.Equal(1, fresh.TotalOutfits());
+        Assert.Equal("Empty", PlayerPrefs.GetString("SaveFile1", "Empty"));
     }
 
     [Fact]

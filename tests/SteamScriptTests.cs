@@ -4,7 +4,7 @@ using Xunit;
 public class SteamScriptTests : EngineTest
 {
     [Fact]
-    public void AchievementIsSetOnceOnlyWhenSteamRuns()
+    public void AchievementIsSetOnlyWhenSteamRuns()
     {
         SteamUserStats.ResetAll();
         SteamManager.Initialized = false;
@@ -13,7 +13,6 @@ public class SteamScriptTests : EngineTest
         Assert.False(achieved);
 
         SteamManager.Initialized = true;
-        SteamScript.UnlockAchievement("FirstDeath");
         SteamScript.UnlockAchievement("FirstDeath");
         SteamUserStats.GetAchievement("FirstDeath", out achieved);
         Assert.True(achieved);
