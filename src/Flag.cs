@@ -167,5 +167,6 @@ public enum Flag
     UnscrewedMontyWheelchair,
     UnscrewedNuggetBars,
     UsingStall1,
-    UsingStall2
+    UsingStall2,
+    AgnesGavePassbook
 }
