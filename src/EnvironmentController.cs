@@ -149,14 +149,14 @@ public class EnvironmentController : MonoBehaviour {
 		StartCoroutine(WaitRoomFunctions());
 	}
 
-	//this uses the enum of player state to check if player has ended movement. if so then it loops through rooms to find the current
+	//waits until the talk that spent the action has closed and the player walks again (WalkState). then it loops through rooms to find the current
 	IEnumerator WaitRoomFunctions () {
 		PlayerController p = FindObjectOfType<PlayerController>();
-		while (p.GetPlayerState() != PlayerState.NullState) {
+		while (p.GetPlayerState() != PlayerState.WalkState) {
 			yield return null;
 		}
 
-        // One extra frame after the player goes idle, before the change check.
+        // One extra frame after the player walks again, before the change check.
         yield return null;
 
 		while (changing) {
@@ -170,13 +170,13 @@ public class EnvironmentController : MonoBehaviour {
 				if (r.room == currentRoom) {
 					if (r.RoomAction [4 - currentActions].baseEvents.Count > 0) {
 						// RunRoomAction is called once per base event with the same index, and it
-						// waits for the player to go idle before each next call.
+						// waits for the player to walk again before each next call.
 						for (int i = 0; i < r.RoomAction [4 - currentActions].baseEvents.Count; i++) {
 							r.RunRoomAction (4 - currentActions);
 							yield return null;
 
 							//this checks after every action if the baseEvent is done playing before starting the next one
-							while (p.GetPlayerState () != PlayerState.NullState) {
+							while (p.GetPlayerState () != PlayerState.WalkState) {
 								yield return null;
 							}
 						}

@@ -82,6 +82,15 @@ public abstract class Interactable : MonoBehaviour
         return dialogue.GetCurrentNode();
     }
 
+    /// <summary>
+    /// Leaves for the next part of the day: the bell NPCs' nodes and the RoomEnder's node 0 name it.
+    /// </summary>
+    protected void GoToNextArea()
+    {
+        FindObjectOfType<CameraController>().ClearTarget();
+        EnvironmentController.Instance.FadeOutScene(FindObjectOfType<WorldEventManager>().time + 1);
+    }
+
     protected void UpdateOptions()
     {
         UI.UpdateOptionsPanel(GetCurrentOptions());

@@ -422,15 +422,6 @@ public class NPCBehavior : Interactable
     public void ClearCameraTarget() { FindObjectOfType<CameraController>().ClearTarget(); }
 
     /// <summary>
-    /// Leaves for the next part of the day.
-    /// </summary>
-    protected void GoToNextArea()
-    {
-        ClearCameraTarget();
-        EnvironmentController.Instance.FadeOutScene(FindObjectOfType<WorldEventManager>().time + 1);
-    }
-
-    /// <summary>
     /// Reaches (PushButton) for an item next to the NPC; after ReachTime it is in the hand
     /// (AnimationEvents.PickUpObject, which also ends the reach) and onPickedUp runs.
     /// </summary>

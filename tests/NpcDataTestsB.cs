@@ -37,6 +37,7 @@ public class NpcDataTestsB : EngineTest
         World.Run(1.24f);
         Assert.Equal("Come to the girls' bathroom.", World.Line);
         Confirm();
+        Confirm();
 
         env.currentActions = 1;
         env.DecreaseActions();

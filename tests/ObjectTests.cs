@@ -164,7 +164,9 @@ public class ObjectTests : EngineTest
         Assert.Equal(inOrder, Env.ContainsFlag(Flag.FedGreenFlower));
         Assert.Equal(!inOrder, Env.ContainsFlag(Flag.FailedFlower));
         Assert.Equal(inOrder, Object.FindObjectOfType<PiranhaPlantBehavior>().GetComponentInChildren<Animator>().GetBool("Dance"));
-        Assert.Equal(inOrder ? PlayerState.WalkState : PlayerState.AnimState, mPlayer.GetPlayerState());
+        // Five flowers spend the morning's five actions: the bell holds the player after the last.
+        Assert.Equal(inOrder, AudioSource.playLog.Contains("Bell"));
+        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         Assert.False(Env.HasItem(Item.PurpleFlower));
 
         // The bite, as the plant's animation calls it: only a failed feeding eats the face.
