@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+/// <summary>
+/// A story flag set by the shipped option that makes it true, read at the next time of day.
+/// </summary>
+public class FlagTests : EngineTest
+{
+    static void Confirm(float seconds)
+    {
+        World.Input.PressButton("Confirm");
+        World.Run(seconds);
+    }
+
+    [Fact]
+    public void GivingTedGumInTheYardKeepsHimFromTheToysInTheMorning()
+    {
+        PlayerController player = World.Build(TimeOfDay.SchoolYardTime, Room.DumbClassroom, Room.SchoolYard);
+        Ted ted = World.AddNpc<Ted>("Ted", Room.SchoolYard);
+        World.AddNpc<NPCBehavior>("Felix", Room.SchoolYard);
+        World.AddNpc<Teacher>("Teacher", Room.DumbClassroom);
+        NPCBehavior cindy = World.AddNpc<NPCBehavior>("Cindy", Room.DumbClassroom);
+        World.AddNpc<NPCBehavior>("Ozzy", Room.DumbClassroom);
+        foreach (string toy in new[] { "Doll", "DumbClassroomToyCar", "DumbClassroomDestructotron" })
+            World.Add<SpriteRenderer>(toy, GameObject.Find("DumbClassroom").transform);
+        World.Restart();
+        EnvironmentController env = EnvironmentController.Instance;
+        env.GetItem(Item.Gum);
+
+        player.SendMessage("OnTriggerEnter2D", ted.GetComponent<BoxCollider2D>());
+        Confirm(1.5f);
+        Assert.Equal("Got any gum?", World.Line);
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option1"));
+        Confirm(1.5f);
+        Assert.Equal("Watch this.", World.Line);
+        Assert.True(env.ContainsFlag(Flag.TedStartedMission));
+
+        // The morning: the teacher opens class and sends the kids to the toys; Ted stays put.
+        GameObject.Find("World").GetComponent<WorldEventManager>().time = TimeOfDay.MorningTime;
+        World.Restart();
+        Assert.Equal("Free time. Go play with the toys.", World.Line);
+        Vector3 tedAt = ted.transform.localPosition;
+        Vector3 cindyAt = cindy.transform.localPosition;
+        World.Run(2f);
+        Confirm(4f);
+        Assert.NotEqual(cindyAt, cindy.transform.localPosition);
+        Assert.Equal(tedAt, ted.transform.localPosition);
+    }
+}
