@@ -63,7 +63,18 @@ public static class World
         Add<NPCManager>("NPCManager");
         Add<SpriteRenderer>("Exclamation").gameObject.AddComponent<ExclamationController>();
         BuildUI();
+        PlayerController controller = BuildWorld(time, rooms);
+        cam.gameObject.AddComponent<CameraController>();
+        Add<EnvironmentController>("EnvironmentController").currentActions = 5;
+        EngineLoop.Step(0.02f);
+        return controller;
+    }
 
+    /// <summary>
+    /// A time of day's scene: the World with its rooms, and the player in rooms[0].
+    /// </summary>
+    public static PlayerController BuildWorld(TimeOfDay time, params Room[] rooms)
+    {
         GameObject world = Make("World");
         world.AddComponent<WorldEventManager>().time = time;
         foreach (Room r in rooms)
@@ -76,9 +87,6 @@ public static class World
         Add<SpriteRenderer>("Shadow", player.transform);
         PlayerController controller = player.AddComponent<PlayerController>();
         controller.face = new Sprite { name = "PlayerFace" };
-        cam.gameObject.AddComponent<CameraController>();
-        Add<EnvironmentController>("EnvironmentController").currentActions = 5;
-        EngineLoop.Step(0.02f);
         return controller;
     }
 
