@@ -12,16 +12,16 @@ public class DayTests : EngineTest
 {
     PlayerController mPlayer;
 
-    static void Confirm(float seconds = 1.5f)
+    static void Confirm(float seconds)
     {
         World.Input.PressButton("Confirm");
         World.Run(seconds);
     }
 
     /// <summary>
-    /// The event system selects the option's button, as the axes do, and Confirm takes it.
+    /// The event system selects the option's button (its navigation is not rebuilt), and Confirm takes it.
     /// </summary>
-    static void Choose(int option, float seconds = 1.5f)
+    static void Choose(int option, float seconds)
     {
         EventSystem.current.SetSelectedGameObject(GameObject.Find("Option" + option));
         Confirm(seconds);
@@ -30,12 +30,12 @@ public class DayTests : EngineTest
     /// <summary>
     /// Walks right a little with the axis, then steps into the object's trigger.
     /// </summary>
-    void Touch(Component target)
+    void Touch(string name)
     {
         World.Input.SetAxisRaw("Horizontal", 1);
         World.Run(0.2f);
         World.Input.SetAxisRaw("Horizontal", 0);
-        mPlayer.SendMessage("OnTriggerEnter2D", target.GetComponent<Collider2D>());
+        mPlayer.SendMessage("OnTriggerEnter2D", GameObject.Find(name).GetComponent<Collider2D>());
     }
 
     static ObjectInteractable AddObject(string name, Room room, int node)
@@ -47,28 +47,72 @@ public class DayTests : EngineTest
         return o;
     }
 
+    static readonly string[] DodgeballMarks = { "DodgeballBottom", "DodgeballMiddle", "DodgeballTop", "OpposingSquareLowFront",
+        "OpposingSquareMidFront", "OpposingSquareTopFront", "OpposingSquareTopBack", "OpposingSquareLowBack",
+        "DodgeballSquareMidBack", "DodgeballSquareMidFront" };
+
     /// <summary>
     /// The time's scene as it loads: its rooms, the player in the first, and what the day's path
-    /// needs there.
+    /// needs there. Until support the path ends each time at the dumpster, whose room has no bell
+    /// of its own, so the RoomEnder rings it; support ends at the teacher's gym bell.
     /// </summary>
     void BuildScene(TimeOfDay time)
     {
-        switch (time)
+        Room[] starts = { Room.SchoolYard, Room.DumbClassroom, Room.Cafeteria, Room.Recess };
+        if (time < TimeOfDay.SupportTime)
         {
-            case TimeOfDay.SchoolYardTime:
-                mPlayer = World.BuildWorld(time, Room.SchoolYard, Room.SideYard);
-                World.AddNpc<Principal>("Principal", Room.SchoolYard);
-                break;
+            Room start = starts[time - TimeOfDay.SchoolYardTime];
+            mPlayer = World.BuildWorld(time, start, Room.Dumpster);
+            ObjectInteractable door = AddObject("DumpsterDoor", start, 0);
+            door.activateOnTouch = true;
+            door.AddTriggerEvent(() => GameObject.Find("World/" + start).GetComponent<RoomEventManager>().ChangeRoom("Dumpster"));
+            AddObject("DumpsterTrigger", Room.Dumpster, 44);
+            AddObject("RoomEnder", Room.Dumpster, 0);
+            World.Add<SpriteRenderer>("DumpsterOpenLeft", GameObject.Find("World/Dumpster").transform);
+            World.AddNpc<Agnes>("Agnes", Room.Dumpster);
+        }
+        else if (time == TimeOfDay.SupportTime)
+        {
+            mPlayer = World.BuildWorld(time, Room.Gym);
+            World.AddNpc<Teacher>("Teacher", Room.Gym);
+            World.AddNpc<Felix>("Felix", Room.Gym);
+            World.AddNpc<Ted>("Ted", Room.Gym);
+            foreach (string n in new[] { "Carla", "Jerome", "Buggs", "Nugget" })
+                World.AddNpc<NPCBehavior>(n, Room.Gym);
+            World.Add<SpriteRenderer>("Square", World.Make("DodgeballSquares", GameObject.Find("World/Gym").transform).transform);
+            foreach (string n in DodgeballMarks)
+                World.Make(n, GameObject.Find("World/Gym").transform).transform.localPosition = new Vector3(0.5f, -0.3f);
+        }
+        else
+        {
+            mPlayer = World.BuildWorld(time, Room.SchoolYard);
+            foreach (string n in new[] { "Cindy", "Jerome", "Felix", "Ted", "Carla", "Buggs", "Ozzy", "Monty", "Nugget", "Principal" })
+                World.AddNpc<NPCBehavior>(n, Room.SchoolYard);
+            WorldEventManager end = Object.FindObjectOfType<WorldEventManager>();
+            end.startWorldEvent.AddListener(end.CallEndDay);
         }
     }
 
+    /// <summary>
+    /// Bangs on the dumpster, which spends an action; Agnes answers and the player leaves her.
+    /// </summary>
+    static void BangOnDumpster()
+    {
+        Confirm(1.5f);
+        Choose(1, 1.5f);
+        Confirm(2.5f);
+        Confirm(2.5f);
+        Choose(6, 1f);
+    }
+
     [Fact]
-    public void ADayPlayedByInputReachesTheEndOfDayPanel()
+    public void ADayPlayedByInputGoesThroughEachTimeToTheEndOfDayPanel()
     {
         mPlayer = World.Build(TimeOfDay.BedroomTime, Room.Bedroom);
         ObjectInteractable bed = AddObject("Bed", Room.Bedroom, 40);
         EnvironmentController.Instance.GetRoomEventManager(Room.Bedroom).AddStartAction(bed.Interact, true);
-        ObjectInteractable door = AddObject("BedroomDoor", Room.Bedroom, 46);
+        AddObject("BedroomDoor", Room.Bedroom, 46);
+        // The managers stay in the master scene; each time's World is its own scene.
         foreach (Transform t in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name != "World"))
             Object.DontDestroyOnLoad(t.gameObject);
         SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
@@ -78,21 +122,48 @@ public class DayTests : EngineTest
                 BuildScene((TimeOfDay)System.Enum.Parse(typeof(TimeOfDay), scene.name));
         };
         EnvironmentController env = EnvironmentController.Instance;
-        UIController ui = Object.FindObjectOfType<UIController>();
-        WorldEventManager Time() => Object.FindObjectOfType<WorldEventManager>();
+        TimeOfDay Now() => Object.FindObjectOfType<WorldEventManager>().time;
 
         World.Run(1f);
         Confirm(3f);
-        Confirm(3f);
-        System.Console.WriteLine(World.Line + " " + mPlayer.GetPlayerState());
+        Confirm(3f);   // the new file's tip
         Confirm(1f);
-        System.Console.WriteLine(World.Line + " " + mPlayer.GetPlayerState());
-        Touch(door);
+        Touch("BedroomDoor");
         Confirm(2f);
-        System.Console.WriteLine(World.Line + " " + mPlayer.GetPlayerState());
         Confirm(3f);
-        Assert.Equal(TimeOfDay.SchoolYardTime, Time().time);
+        for (TimeOfDay t = TimeOfDay.SchoolYardTime; t < TimeOfDay.SupportTime; t++)
+        {
+            Assert.Equal(t, Now());
+            World.Run(1f);
+            Touch("DumpsterDoor");
+            World.Run(2f);
+            Touch("DumpsterTrigger");
+            for (int left = 4; left >= 0; left--)
+            {
+                BangOnDumpster();
+                Assert.Equal(left, env.currentActions);
+            }
+            World.Run(2f);   // the bell, then the RoomEnder's line
+            Confirm(3f);
+        }
+
+        Assert.Equal(TimeOfDay.SupportTime, Now());
         Assert.Equal(5, env.currentActions);
-        System.Console.WriteLine(World.Line + " " + mPlayer.GetPlayerState());
+        World.Run(1f);
+        Touch("Teacher");
+        Confirm(3f);
+        Confirm(8f);   // the class lines up; Nugget calls for the ball
+        Confirm(1f);
+        for (int left = 4; left >= 0; left--)
+        {
+            Confirm(2f);
+            Choose(1, 3f);   // sit on the bleachers
+            Assert.Equal(left, env.currentActions);
+        }
+        World.Run(2f);   // her bell and line
+        Confirm(3f);
+        Assert.Equal(TimeOfDay.EndTime, Now());
+        World.Run(20f);
+        Assert.True(Object.FindObjectOfType<UIController>().endDayPanel.activeSelf);
     }
 }
