@@ -564,14 +564,14 @@ namespace UnityEngine
             public int frame;
         }
 
-        /// <summary>One frame: clock, scene loads, Start, Update, coroutines, Invoke timers, LateUpdate, then tweens
-        /// (the input's pressed buttons end there).</summary>
+        /// <summary>One frame: clock, Start, scene loads, Update, coroutines, Invoke timers, LateUpdate, then tweens
+        /// (the input's pressed buttons end there). A loaded scene's objects start in the next frame, after the
+        /// coroutines that waited for the load have gone on.</summary>
         public static void Step(float seconds)
         {
             Time.frameCount++;
             Time.deltaTime = seconds * Time.timeScale;
             sTime += Time.deltaTime;
-            SceneManager.ApplyPending();
             for (bool any = true; any;)
             {
                 any = false;
@@ -582,6 +582,7 @@ namespace UnityEngine
                     if (Send(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
                 }
             }
+            SceneManager.ApplyPending();
             Message("Update");
             RunCoroutines();
             foreach (var i in sInvokes.ToArray())
