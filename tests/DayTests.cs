@@ -52,9 +52,10 @@ public class DayTests : EngineTest
         "DodgeballSquareMidBack", "DodgeballSquareMidFront" };
 
     /// <summary>
-    /// The time's scene as it loads: its rooms, the player in the first, and what the day's path
-    /// needs there. Until support the path ends each time at the dumpster, whose room has no bell
-    /// of its own, so the RoomEnder rings it; support ends at the teacher's gym bell.
+    /// The time's scene as it loads: its rooms, the player in the first, what the day's path
+    /// needs there, and the scene's start events. Until support the path ends each time at the
+    /// dumpster, whose room has no bell of its own, so the RoomEnder rings it; support ends at the
+    /// teacher's gym bell.
     /// </summary>
     void BuildScene(TimeOfDay time)
     {
@@ -62,7 +63,7 @@ public class DayTests : EngineTest
         if (time < TimeOfDay.SupportTime)
         {
             Room start = starts[time - TimeOfDay.SchoolYardTime];
-            mPlayer = World.BuildWorld(time, start, Room.Dumpster);
+            mPlayer = World.BuildWorld(time, start, Room.Dumpster, Room.ScienceClassroom);
             ObjectInteractable door = AddObject("DumpsterDoor", start, 0);
             door.activateOnTouch = true;
             door.AddTriggerEvent(() => GameObject.Find("World/" + start).GetComponent<RoomEventManager>().ChangeRoom("Dumpster"));
@@ -70,6 +71,15 @@ public class DayTests : EngineTest
             AddObject("RoomEnder", Room.Dumpster, 0);
             World.Add<SpriteRenderer>("DumpsterOpenLeft", GameObject.Find("World/Dumpster").transform);
             World.AddNpc<Agnes>("Agnes", Room.Dumpster);
+            if (time == TimeOfDay.MorningTime)
+            {
+                // The science teacher's morning arms her kick-out trigger and gives Carla's
+                // assessment to the class's first action.
+                StartEvent().AddListener(World.AddNpc<ScienceTeacher>("ScienceTeacher", Room.ScienceClassroom).CheckStartInSmartClass);
+                foreach (string n in new[] { "Carla", "Jerome", "Felix" })
+                    World.AddNpc<NPCBehavior>(n, Room.ScienceClassroom);
+                World.Add<BoxCollider2D>("DannerKickOutTrigger", GameObject.Find("World/ScienceClassroom").transform);
+            }
         }
         else if (time == TimeOfDay.SupportTime)
         {
@@ -86,12 +96,14 @@ public class DayTests : EngineTest
         else
         {
             mPlayer = World.BuildWorld(time, Room.SchoolYard);
-            foreach (string n in new[] { "Cindy", "Jerome", "Felix", "Ted", "Carla", "Buggs", "Ozzy", "Monty", "Nugget", "Principal" })
+            foreach (string n in new[] { "Cindy", "Jerome", "Felix", "Ted", "Carla", "Buggs", "Ozzy", "Monty", "Nugget" })
                 World.AddNpc<NPCBehavior>(n, Room.SchoolYard);
-            WorldEventManager end = Object.FindObjectOfType<WorldEventManager>();
-            end.startWorldEvent.AddListener(end.CallEndDay);
+            StartEvent().AddListener(Object.FindObjectOfType<WorldEventManager>().CallEndDay);
+            StartEvent().AddListener(World.AddNpc<Principal>("Principal", Room.SchoolYard).StartWaving);
         }
     }
+
+    static UnityEngine.Events.UnityEvent StartEvent() => Object.FindObjectOfType<WorldEventManager>().startWorldEvent;
 
     /// <summary>
     /// Bangs on the dumpster, which spends an action; Agnes answers and the player leaves her.
