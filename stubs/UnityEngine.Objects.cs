@@ -516,6 +516,7 @@ namespace UnityEngine
                 }
                 var y = top.Current;
                 if (y is IEnumerator nested) { mStack.Push(nested); continue; }
+                if (y is AsyncOperation done && done.isDone) continue;   // an operation already done goes on at once
                 mWait = y;
                 mFrame = Time.frameCount;
                 if (y is WaitForSeconds w) mDue = EngineLoop.sTime + w.mSeconds;

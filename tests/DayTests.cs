@@ -84,7 +84,7 @@ public class DayTests : EngineTest
         else if (time == TimeOfDay.SupportTime)
         {
             mPlayer = World.BuildWorld(time, Room.Gym);
-            World.AddNpc<Teacher>("Teacher", Room.Gym);
+            StartEvent().AddListener(World.AddNpc<Teacher>("Teacher", Room.Gym).CheckPaidLab);
             World.AddNpc<Felix>("Felix", Room.Gym);
             World.AddNpc<Ted>("Ted", Room.Gym);
             foreach (string n in new[] { "Carla", "Jerome", "Buggs", "Nugget" })
@@ -161,11 +161,11 @@ public class DayTests : EngineTest
 
         Assert.Equal(TimeOfDay.SupportTime, Now());
         Assert.Equal(5, env.currentActions);
-        World.Run(1f);
-        Touch("Teacher");
+        World.Run(1f);   // she talks at the gym's start
         Confirm(3f);
         Confirm(8f);   // the class lines up; Nugget calls for the ball
         Confirm(1f);
+        Touch("Teacher");
         for (int left = 4; left >= 0; left--)
         {
             Confirm(2f);
