@@ -183,15 +183,11 @@ public class Ozzy : NPCBehavior
 				WalkToPoint(new Vector3(-2f, -0.31f, -0.37f), 0f, delegate
 				{
 					// The Unity bool cast tests for a live interactable, not only a non-null
-					// reference.
-					if ((bool)player.GetInteractable())
+					// reference. Only standing at stall 1 triggers the confrontation; otherwise
+					// he takes the stall.
+					if ((bool)player.GetInteractable() && player.GetInteractable().transform.name == "BoysStall1")
 					{
-						// Only standing at stall 1 triggers the confrontation; another
-						// interactable skips both branches and just releases the camera.
-						if (player.GetInteractable().transform.name == "BoysStall1")
-						{
-							Interact(20);
-						}
+						Interact(20);
 					}
 					else
 					{
