@@ -51,6 +51,8 @@ public class NpcDataTests : EngineTest
             List<DialogueNode> nodes = Dialogue.GetNodeList(new TextAsset(File.ReadAllText(file)));
             var ids = new HashSet<int>(nodes.Select(n => n.NodeID));
             string where = Path.GetRelativePath(XmlRoot, file) + " node ";
+            if (ids.Count < nodes.Count)
+                faults.Add(where + "IDs held twice (the loader keeps the first)");
             void Check(int node, string fc, params int[] links)
             {
                 if (!string.IsNullOrEmpty(fc) && !HasMethod(type, fc))
