@@ -1607,8 +1607,8 @@ public class ObjectInteractable : Interactable
             DoNormalInteract();
     }
     /// <summary>
-    /// With Ted distracting Monty the chair falls apart and Carla moves to node 11. Otherwise Monty
-    /// notices the player at node 200.
+    /// With Ted distracting Monty the chair falls apart, Carla moves to node 11 and the player walks
+    /// on. Otherwise Monty notices the player at node 200.
     /// </summary>
     private void UnscrewMontyWheelchair()
     {
@@ -1620,6 +1620,7 @@ public class ObjectInteractable : Interactable
         {
             FindObjectOfType<Monty>().ChairFallApart();
             GetNPC("Carla").SetCurrentConversation(11);
+            player.SetPlayerState(PlayerState.WalkState);
         }
         else
         {
