@@ -168,5 +168,10 @@ public enum Flag
     UnscrewedNuggetBars,
     UsingStall1,
     UsingStall2,
-    AgnesGavePassbook
+    AgnesGavePassbook,
+    JanitorGaveHammer,
+    JanitorGaveShovel,
+    JanitorGaveScrewdriver,
+    JanitorGaveWalkieTalkie,
+    JanitorGaveContract
 }
