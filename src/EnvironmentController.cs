@@ -170,13 +170,14 @@ public class EnvironmentController : MonoBehaviour {
 				if (r.room == currentRoom) {
 					if (r.RoomAction [4 - currentActions].baseEvents.Count > 0) {
 						// RunRoomAction is called once per base event with the same index, and it
-						// waits for the player to walk again before each next call.
+						// waits for the player to walk again before each next call (not after the
+						// last, so the other rooms step on while this scene is still loaded).
 						for (int i = 0; i < r.RoomAction [4 - currentActions].baseEvents.Count; i++) {
 							r.RunRoomAction (4 - currentActions);
 							yield return null;
 
 							//this checks after every action if the baseEvent is done playing before starting the next one
-							while (p.GetPlayerState () != PlayerState.WalkState) {
+							while (i + 1 < r.RoomAction [4 - currentActions].baseEvents.Count && p.GetPlayerState () != PlayerState.WalkState) {
 								yield return null;
 							}
 						}
