@@ -82,12 +82,14 @@ public abstract class Interactable : MonoBehaviour
         return dialogue.GetCurrentNode();
     }
 
+    public void ClearCameraTarget() { FindObjectOfType<CameraController>().ClearTarget(); }
+
     /// <summary>
     /// Leaves for the next part of the day: the bell NPCs' nodes and the RoomEnder's node 0 name it.
     /// </summary>
     protected void GoToNextArea()
     {
-        FindObjectOfType<CameraController>().ClearTarget();
+        ClearCameraTarget();
         EnvironmentController.Instance.FadeOutScene(FindObjectOfType<WorldEventManager>().time + 1);
     }
 

@@ -419,8 +419,6 @@ public class NPCBehavior : Interactable
 
     public void SetCameraTarget() { FindObjectOfType<CameraController>().SetTargetNPC(transform); }
 
-    public void ClearCameraTarget() { FindObjectOfType<CameraController>().ClearTarget(); }
-
     /// <summary>
     /// Reaches (PushButton) for an item next to the NPC; after ReachTime it is in the hand
     /// (AnimationEvents.PickUpObject, which also ends the reach) and onPickedUp runs.
