@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -14,36 +13,15 @@ public class ActionTests : EngineTest
     EnvironmentController Env => EnvironmentController.Instance;
 
     /// <summary>
-    /// An object under the science room as the scene holds it, opening at node start (the class
-    /// board at 43, the RoomEnder at 0).
-    /// </summary>
-    static ObjectInteractable AddObject(string name, int start)
-    {
-        GameObject g = World.Make(name, GameObject.Find("ScienceClassroom").transform);
-        g.AddComponent<BoxCollider2D>();
-        g.AddComponent<SpriteRenderer>();
-        ObjectInteractable o = g.AddComponent<ObjectInteractable>();
-        o.startIndex = start;
-        return o;
-    }
-
-    void Confirm(float seconds)
-    {
-        World.Input.PressButton("Confirm");
-        World.Run(seconds);
-    }
-
-    /// <summary>
     /// Reads the board and picks Chemistry, which spends an action and goes on to "Chemistry.".
     /// </summary>
     void SpendOnTheBoard()
     {
         mPlayer.SendMessage("OnTriggerEnter2D", GameObject.Find("ClassBoard").GetComponent<Collider2D>());
-        Confirm(2f);
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option1"));
-        Confirm(2f);
+        World.Confirm(2f);
+        World.Choose(1, 2f);
         Assert.Equal("Chemistry.", World.Line);
-        Confirm(0.1f);
+        World.Confirm(0.1f);
     }
 
     [Fact]
@@ -53,7 +31,7 @@ public class ActionTests : EngineTest
         World.AddNpc<ScienceTeacher>("ScienceTeacher", Room.ScienceClassroom);
         World.AddNpc<NPCBehavior>("Carla", Room.ScienceClassroom);
         World.Add<BoxCollider2D>("DannerKickOutTrigger");
-        AddObject("ClassBoard", 43);
+        World.AddObject("ClassBoard", Room.ScienceClassroom, 43);
         // Entering with three actions left arms the kick-out in slot 2, after Carla's slot 0.
         Env.currentActions = 3;
         World.Restart();
@@ -63,7 +41,7 @@ public class ActionTests : EngineTest
         Assert.Equal(Vector3.one, GameObject.Find("DialoguePanel").transform.localScale);
         Assert.Equal(PlayerState.OptionState, mPlayer.GetPlayerState());
 
-        Confirm(3f);
+        World.Confirm(3f);
         Assert.Equal(Room.Upstairs, EnvironmentController.currentRoom);
     }
 
@@ -71,8 +49,8 @@ public class ActionTests : EngineTest
     public void LastActionInARoomWithAnEmptySlotRingsTheBellAndLoadsTheNextTime()
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.ScienceClassroom);
-        AddObject("ClassBoard", 43);
-        AddObject("RoomEnder", 0);
+        World.AddObject("ClassBoard", Room.ScienceClassroom, 43);
+        World.AddObject("RoomEnder", Room.ScienceClassroom, 0);
         var loaded = new List<string>();
         SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
         World.Restart();
@@ -82,7 +60,7 @@ public class ActionTests : EngineTest
         Assert.Contains("Bell", AudioSource.playLog);
         Assert.Equal("The bell rang.", World.Line);
 
-        Confirm(3f);
+        World.Confirm(3f);
         Assert.Equal(new[] { "LunchTime" }, loaded);
     }
 }

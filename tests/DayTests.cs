@@ -1,6 +1,4 @@
-using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -12,21 +10,6 @@ public class DayTests : EngineTest
 {
     PlayerController mPlayer;
 
-    static void Confirm(float seconds)
-    {
-        World.Input.PressButton("Confirm");
-        World.Run(seconds);
-    }
-
-    /// <summary>
-    /// The event system selects the option's button (its navigation is not rebuilt), and Confirm takes it.
-    /// </summary>
-    static void Choose(int option, float seconds)
-    {
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option" + option));
-        Confirm(seconds);
-    }
-
     /// <summary>
     /// Walks right a little with the axis, then steps into the object's trigger.
     /// </summary>
@@ -36,15 +19,6 @@ public class DayTests : EngineTest
         World.Run(0.2f);
         World.Input.SetAxisRaw("Horizontal", 0);
         mPlayer.SendMessage("OnTriggerEnter2D", GameObject.Find(name).GetComponent<Collider2D>());
-    }
-
-    static ObjectInteractable AddObject(string name, Room room, int node)
-    {
-        GameObject g = World.Make(name, GameObject.Find("World/" + room).transform);
-        g.AddComponent<BoxCollider2D>();
-        ObjectInteractable o = g.AddComponent<ObjectInteractable>();
-        o.startIndex = node;
-        return o;
     }
 
     static readonly string[] DodgeballMarks = { "DodgeballBottom", "DodgeballMiddle", "DodgeballTop", "OpposingSquareLowFront",
@@ -64,11 +38,11 @@ public class DayTests : EngineTest
         {
             Room start = starts[time - TimeOfDay.SchoolYardTime];
             mPlayer = World.BuildWorld(time, start, Room.Dumpster, Room.ScienceClassroom);
-            ObjectInteractable door = AddObject("DumpsterDoor", start, 0);
+            ObjectInteractable door = World.AddObject("DumpsterDoor", start, 0);
             door.activateOnTouch = true;
             door.AddTriggerEvent(() => GameObject.Find("World/" + start).GetComponent<RoomEventManager>().ChangeRoom("Dumpster"));
-            AddObject("DumpsterTrigger", Room.Dumpster, 44);
-            AddObject("RoomEnder", Room.Dumpster, 0);
+            World.AddObject("DumpsterTrigger", Room.Dumpster, 44);
+            World.AddObject("RoomEnder", Room.Dumpster, 0);
             World.Add<SpriteRenderer>("DumpsterOpenLeft", GameObject.Find("World/Dumpster").transform);
             World.AddNpc<Agnes>("Agnes", Room.Dumpster);
             if (time == TimeOfDay.MorningTime)
@@ -110,24 +84,22 @@ public class DayTests : EngineTest
     /// </summary>
     static void BangOnDumpster()
     {
-        Confirm(1.5f);
-        Choose(1, 1.5f);
-        Confirm(2.5f);
-        Confirm(2.5f);
-        Choose(6, 1f);
+        World.Confirm(1.5f);
+        World.Choose(1, 1.5f);
+        World.Confirm(2.5f);
+        World.Confirm(2.5f);
+        World.Choose(6, 1f);
     }
 
     [Fact]
     public void ADayPlayedByInputGoesThroughEachTimeToTheEndOfDayPanel()
     {
         mPlayer = World.Build(TimeOfDay.BedroomTime, Room.Bedroom);
-        ObjectInteractable bed = AddObject("Bed", Room.Bedroom, 40);
+        ObjectInteractable bed = World.AddObject("Bed", Room.Bedroom, 40);
         EnvironmentController.Instance.GetRoomEventManager(Room.Bedroom).AddStartAction(bed.Interact, true);
-        AddObject("BedroomDoor", Room.Bedroom, 46);
+        World.AddObject("BedroomDoor", Room.Bedroom, 46);
         // The managers stay in the master scene; each time's World is its own scene.
-        foreach (Transform t in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name != "World"))
-            Object.DontDestroyOnLoad(t.gameObject);
-        SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
+        World.KeepManagers();
         SceneManager.sceneLoaded += (scene, mode) =>
         {
             if (scene.name != "MasterScene")
@@ -137,12 +109,12 @@ public class DayTests : EngineTest
         TimeOfDay Now() => Object.FindObjectOfType<WorldEventManager>().time;
 
         World.Run(1f);
-        Confirm(3f);
-        Confirm(3f);   // the new file's tip
-        Confirm(1f);
+        World.Confirm(3f);
+        World.Confirm(3f);   // the new file's tip
+        World.Confirm(1f);
         Touch("BedroomDoor");
-        Confirm(2f);
-        Confirm(3f);
+        World.Confirm(2f);
+        World.Confirm(3f);
         for (TimeOfDay t = TimeOfDay.SchoolYardTime; t < TimeOfDay.SupportTime; t++)
         {
             Assert.Equal(t, Now());
@@ -156,24 +128,24 @@ public class DayTests : EngineTest
                 Assert.Equal(left, env.currentActions);
             }
             World.Run(2f);   // the bell, then the RoomEnder's line
-            Confirm(3f);
+            World.Confirm(3f);
         }
 
         Assert.Equal(TimeOfDay.SupportTime, Now());
         Assert.Equal(5, env.currentActions);
         World.Run(1f);   // she talks at the gym's start
-        Confirm(3f);
-        Confirm(8f);   // the class lines up; Nugget calls for the ball
-        Confirm(1f);
+        World.Confirm(3f);
+        World.Confirm(8f);   // the class lines up; Nugget calls for the ball
+        World.Confirm(1f);
         Touch("Teacher");
         for (int left = 4; left >= 0; left--)
         {
-            Confirm(2f);
-            Choose(1, 3f);   // sit on the bleachers
+            World.Confirm(2f);
+            World.Choose(1, 3f);   // sit on the bleachers
             Assert.Equal(left, env.currentActions);
         }
         World.Run(2f);   // her bell and line
-        Confirm(3f);
+        World.Confirm(3f);
         Assert.Equal(TimeOfDay.EndTime, Now());
         World.Run(20f);
         Assert.True(Object.FindObjectOfType<UIController>().endDayPanel.activeSelf);

@@ -14,32 +14,11 @@ public class DeathMenuTests : EngineTest
     /// </summary>
     static void SplitScenes(Room[] rooms)
     {
-        foreach (Transform t in Object.FindObjectsOfType<Transform>())
-            if (t.parent == null && t.name != "World")
-                Object.DontDestroyOnLoad(t.gameObject);
-        SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
+        World.KeepManagers();
         SceneManager.sceneLoaded += (scene, mode) =>
         {
-            if (!System.Enum.TryParse(scene.name, out TimeOfDay time) || mode != LoadSceneMode.Additive)
-                return;
-            GameObject world = World.Make("World");
-            world.AddComponent<WorldEventManager>().time = time;
-            foreach (Room r in rooms)
-            {
-                GameObject room = World.Make(r.ToString(), world.transform);
-                room.transform.position = new Vector3(100 * (int)r, 0);
-                room.AddComponent<RoomEventManager>().room = r;
-                World.Make("NPCs", room.transform);
-                Transform bounds = World.Make("CameraBounds", room.transform).transform;
-                for (int i = 0; i < 4; i++)
-                    World.Make("Edge" + i, bounds);
-            }
-            GameObject player = World.Make("Player", world.transform.Find(rooms[0] + "/NPCs"));
-            player.AddComponent<BoxCollider2D>();
-            player.AddComponent<DepthPositioner>();
-            player.AddComponent<Animator>();
-            World.Add<SpriteRenderer>("Shadow", player.transform);
-            player.AddComponent<PlayerController>();
+            if (System.Enum.TryParse(scene.name, out TimeOfDay time) && mode == LoadSceneMode.Additive)
+                World.BuildWorld(time, rooms);
         };
         EngineLoop.Step(0.02f);
     }
@@ -156,10 +135,8 @@ public class DeathMenuTests : EngineTest
         for (int i = 0; i < panels.Length; i++)
         {
             shelf.SetCurrentConversation(42 + i);
-            World.Input.PressButton("Confirm");
-            World.Run(1.5f);
-            World.Input.PressButton("Confirm");
-            World.Run(0.5f);
+            World.Confirm(1.5f);
+            World.Confirm(0.5f);
             Assert.True(panels[i].gameObject.activeSelf);
             Assert.Equal(PlayerState.PauseState, player.GetPlayerState());
             at = player.transform.localPosition;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
@@ -7,12 +6,6 @@ using Xunit;
 /// </summary>
 public class FlagTests : EngineTest
 {
-    static void Confirm(float seconds)
-    {
-        World.Input.PressButton("Confirm");
-        World.Run(seconds);
-    }
-
     [Fact]
     public void GivingTedGumInTheYardKeepsHimFromTheToysInTheMorning()
     {
@@ -29,10 +22,9 @@ public class FlagTests : EngineTest
         env.GetItem(Item.Gum);
 
         player.SendMessage("OnTriggerEnter2D", ted.GetComponent<BoxCollider2D>());
-        Confirm(1.5f);
+        World.Confirm(1.5f);
         Assert.Equal("Got any gum?", World.Line);
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option1"));
-        Confirm(1.5f);
+        World.Choose(1, 1.5f);
         Assert.Equal("Watch this.", World.Line);
         Assert.True(env.ContainsFlag(Flag.TedStartedMission));
 
@@ -43,7 +35,7 @@ public class FlagTests : EngineTest
         Vector3 tedAt = ted.transform.localPosition;
         Vector3 cindyAt = cindy.transform.localPosition;
         World.Run(2f);
-        Confirm(4f);
+        World.Confirm(4f);
         Assert.NotEqual(cindyAt, cindy.transform.localPosition);
         Assert.Equal(tedAt, ted.transform.localPosition);
     }

@@ -82,26 +82,12 @@ public class NpcDataTests : EngineTest
         // As the game holds them: the managers stay in the master scene, the World is its own
         // scene, and the next time's scene brings a World with the yard and the player.
         var loaded = new List<string>();
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-            if (t.parent == null && t.name != "World")
-                UnityEngine.Object.DontDestroyOnLoad(t.gameObject);
-        SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
+        World.KeepManagers();
         SceneManager.sceneLoaded += (scene, mode) =>
         {
             loaded.Add(scene.name);
-            if (scene.name == "MasterScene")
-                return;
-            GameObject world = World.Make("World");
-            world.AddComponent<WorldEventManager>().time = TimeOfDay.MorningTime;
-            GameObject room = World.Make("SchoolYard", world.transform);
-            room.AddComponent<RoomEventManager>().room = Room.SchoolYard;
-            Transform bounds = World.Make("CameraBounds", room.transform).transform;
-            for (int i = 0; i < 4; i++)
-                World.Make("Edge" + i, bounds);
-            GameObject next = World.Make("Player", World.Make("NPCs", room.transform).transform);
-            next.AddComponent<BoxCollider2D>();
-            next.AddComponent<Animator>();
-            next.AddComponent<PlayerController>();
+            if (scene.name != "MasterScene")
+                World.BuildWorld(TimeOfDay.MorningTime, Room.SchoolYard);
         };
         World.Restart();
         EnvironmentController env = EnvironmentController.Instance;
@@ -113,10 +99,8 @@ public class NpcDataTests : EngineTest
         Assert.Equal(100, principal.GetCurrentConversation().NodeID);
         Assert.Equal("Everyone to class.", World.Line);
 
-        World.Input.PressButton("Confirm");
-        World.Run(1f);
-        World.Input.PressButton("Confirm");
-        World.Run(3f);
+        World.Confirm(1f);
+        World.Confirm(3f);
         Assert.Equal(new[] { "MasterScene", "MorningTime" }, loaded);
         Assert.Equal(5, env.currentActions);
         Assert.Equal(TimeOfDay.MorningTime, env.saves.Keys.Last());

@@ -10,8 +10,7 @@ public class NpcDataTestsB : EngineTest
     static void Confirm()
     {
         World.Run(1f);
-        World.Input.PressButton("Confirm");
-        World.Run(0.1f);
+        World.Confirm(0.1f);
     }
 
     [Fact]

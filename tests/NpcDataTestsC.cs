@@ -13,12 +13,6 @@ using Xunit;
 /// </summary>
 public class NpcDataTestsC : EngineTest
 {
-    static void Confirm(float seconds)
-    {
-        World.Input.PressButton("Confirm");
-        World.Run(seconds);
-    }
-
     [Fact]
     public void DeckOptionStartsTheBattleAndAWinUnlocksBuggsCard()
     {
@@ -37,13 +31,12 @@ public class NpcDataTestsC : EngineTest
         World.Restart();
 
         player.SendMessage("OnTriggerEnter2D", buggs.GetComponent<BoxCollider2D>());
-        Confirm(3f);
+        World.Confirm(3f);
         Assert.Equal(70, buggs.GetCurrentConversation().NodeID);
         DialogueTree.DialogueOption battle = buggs.GetCurrentOptions()[0];
         Assert.Equal(Item.Deck, battle.ItemToUse);
         Assert.True(GameObject.Find("Option1").GetComponent<OptionBehavior>().selectable.interactable);
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option1"));
-        Confirm(1.5f);
+        World.Choose(1, 1.5f);
         Assert.Equal("Buggs", NPCManager.instance.monstermonOpponent);
         Assert.Equal("Monstermon", SceneManager.GetSceneAt(SceneManager.sceneCount - 1).name);
 
@@ -67,8 +60,8 @@ public class NpcDataTestsC : EngineTest
         Assert.Same(buggs, player.GetInteractable());
         Assert.False(new SaveData().LoadSave(0).Monstermon[43]);
 
-        Confirm(3f);
-        Confirm(0.5f);
+        World.Confirm(3f);
+        World.Confirm(0.5f);
         Assert.True(new SaveData().LoadSave(0).Monstermon[43]);
         Assert.Equal(70, buggs.GetCurrentConversation().NodeID);
     }

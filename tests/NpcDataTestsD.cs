@@ -31,8 +31,7 @@ public class NpcDataTestsD : EngineTest
         Assert.Equal(0, nugget.GetCurrentConversation().NodeID);
         Assert.Equal(nugget.GetCurrentConversation().DialogueText, World.Line);
 
-        World.Input.PressButton("Confirm");
-        World.Run(1f);
+        World.Confirm(1f);
         Assert.Equal(1f, circle.GetChild(0).GetComponent<SpriteRenderer>().color.a);
         Assert.Equal(0, nugget.GetCurrentConversation().NodeID);
 

@@ -212,11 +212,8 @@ public class NpcTestsA : EngineTest
         Assert.Equal(0, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(0));
 
         mPlayer.SendMessage("OnTriggerEnter2D", lady.GetComponent<BoxCollider2D>());
-        World.Input.PressButton("Confirm");
-        World.Run(3f);
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(GameObject.Find("Option2"));
-        World.Input.PressButton("Confirm");
-        World.Run(1.5f);
+        World.Confirm(3f);
+        World.Choose(2, 1.5f);
         Assert.Equal(4, Env.currentActions);
         AssertTalking(lady, 30);
     }

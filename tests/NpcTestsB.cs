@@ -78,8 +78,7 @@ public class NpcTestsB : EngineTest
         Assert.Equal("Hey, you!", World.Line);
 
         World.Run(1f);
-        World.Input.PressButton("Confirm");
-        World.Run(2f);
+        World.Confirm(2f);
         Assert.Equal(1, penny.GetCurrentConversation().NodeID);
         Assert.Equal("Class is starting. Go inside.", World.Line);
     }
@@ -134,8 +133,7 @@ public class NpcTestsB : EngineTest
         Assert.Equal(new Vector3(-0.228f, -1.068f), ted.transform.localPosition);
         Assert.Equal("Felix, over here!", World.Line);
         World.Run(1f);
-        World.Input.PressButton("Confirm");
-        World.Run(2f);
+        World.Confirm(2f);
         Assert.Equal(new Vector3(1.266f, -1.068f), felix.transform.localPosition);
         Assert.Equal(11, ted.GetCurrentConversation().NodeID);
         Assert.Equal("Felix is here.", World.Line);

@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
@@ -12,57 +11,32 @@ public class ObjectTests : EngineTest
     EnvironmentController Env => EnvironmentController.Instance;
     static string Option(int i) => GameObject.Find("Option" + i).GetComponent<OptionBehavior>().optionText.text;
 
-    /// <summary>
-    /// An object under the room that opens at node start, as the scene would hold it.
-    /// </summary>
-    static ObjectInteractable Add(string name, Room room, int start)
-    {
-        GameObject g = World.Make(name, GameObject.Find(room.ToString()).transform);
-        g.AddComponent<BoxCollider2D>();
-        g.AddComponent<SpriteRenderer>();
-        ObjectInteractable o = g.AddComponent<ObjectInteractable>();
-        o.startIndex = start;
-        return o;
-    }
-
     void Reach(ObjectInteractable o) => mPlayer.SendMessage("OnTriggerEnter2D", o.GetComponent<Collider2D>());
-
-    void Confirm(float seconds = 2f)
-    {
-        World.Input.PressButton("Confirm");
-        World.Run(seconds);
-    }
-
-    void Choose(int option, float seconds = 2f)
-    {
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option" + option));
-        Confirm(seconds);
-    }
 
     [Fact]
     public void StallTalkWalksOptionsSetsFlagsAndRunsItsFunction()
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.BathroomBoy);
-        ObjectInteractable stall = Add("BoysStall1", Room.BathroomBoy, 40);
+        ObjectInteractable stall = World.AddObject("BoysStall1", Room.BathroomBoy, 40);
         Sprite[] sprites = { new Sprite { name = "Open" }, new Sprite { name = "Clogged" }, new Sprite { name = "Closed" } };
         stall.alternateSprites = sprites;
         World.Run(1f);
         Reach(stall);
 
-        Confirm();
+        World.Confirm();
         Assert.Equal("A stall.", World.Line);
         Assert.Equal(new[] { "Go in", "", "Leave" }, new[] { Option(1), Option(2), Option(3) });
         int flags = Env.flags.Count;
-        Choose(3);
+        World.Choose(3);
         Assert.Equal(flags, Env.flags.Count);
         Assert.Equal(40, stall.GetCurrentConversation().NodeID);
         Assert.Equal(PlayerState.WalkState, mPlayer.GetPlayerState());
 
-        Confirm();
-        Choose(1);
+        World.Confirm();
+        World.Choose(1);
         Assert.Equal("...", World.Line);
         Assert.True(Env.ContainsFlag(Flag.UsingStall1));
-        Confirm(0.1f);
+        World.Confirm(0.1f);
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         Assert.Same(sprites[0], stall.GetComponent<SpriteRenderer>().sprite);
         World.Run(3f);
@@ -76,8 +50,8 @@ public class ObjectTests : EngineTest
     public void CubbyPickupsGiveMoneyAndTheLighter()
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.DumbClassroom);
-        ObjectInteractable money = Add("MoneyCubby", Room.DumbClassroom, 45);
-        ObjectInteractable lighter = Add("LighterCubby", Room.DumbClassroom, 46);
+        ObjectInteractable money = World.AddObject("MoneyCubby", Room.DumbClassroom, 45);
+        ObjectInteractable lighter = World.AddObject("LighterCubby", Room.DumbClassroom, 46);
         SpriteRenderer moneySprite = World.Add<SpriteRenderer>("MoneyInCubby", money.transform);
         SpriteRenderer lighterSprite = World.Add<SpriteRenderer>("LighterInCubby", lighter.transform);
         World.AddNpc<Teacher>("Teacher", Room.DumbClassroom);
@@ -86,21 +60,21 @@ public class ObjectTests : EngineTest
 
         // The teacher in the room refuses the cubby until she is distracted.
         Reach(money);
-        Confirm();
+        World.Confirm();
         Assert.Equal("The teacher is watching.", World.Line);
-        Confirm(1f);
+        World.Confirm(1f);
         Env.AddFlag(Flag.DistractedTeacher);
-        Confirm();
-        Confirm(1f);
+        World.Confirm();
+        World.Confirm(1f);
         Assert.Equal(3f, Env.money);
         Assert.False(moneySprite.enabled);
         Assert.Equal(1, money.GetCurrentConversation().NodeID);
 
         Reach(lighter);
-        Confirm();
-        Choose(1);
+        World.Confirm();
+        World.Choose(1);
         Assert.Equal("Got it.", World.Line);
-        Confirm(1f);
+        World.Confirm(1f);
         Assert.True(Env.HasItem(Item.Lighter));
         Assert.False(Env.HasItem(Item.BagOfWeed));
         Assert.False(lighterSprite.enabled);
@@ -111,22 +85,22 @@ public class ObjectTests : EngineTest
     public void ScienceDoorLetsThroughOnlyWithItsKeyOrFlag()
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.Upstairs, Room.ScienceClassroom);
-        ObjectInteractable door = Add("ScienceDoor", Room.Upstairs, 41);
+        ObjectInteractable door = World.AddObject("ScienceDoor", Room.Upstairs, 41);
         World.Run(1f);
         Reach(door);
 
-        Confirm();
-        Confirm(3f);
+        World.Confirm();
+        World.Confirm(3f);
         Assert.Equal("The science room is locked.", World.Line);
         Assert.Equal("", Option(1));
-        Choose(2);
+        World.Choose(2);
         Assert.Equal(Room.Upstairs, EnvironmentController.currentRoom);
 
         Env.GetItem(Item.ScienceKey);
-        Confirm();
+        World.Confirm();
         Assert.Equal("Use the key", Option(1));
-        Choose(1);
-        Confirm(2f);
+        World.Choose(1);
+        World.Confirm(2f);
         Assert.Equal(Room.ScienceClassroom, EnvironmentController.currentRoom);
         Assert.True(Env.ContainsFlag(Flag.UnlockedScienceClass));
         Assert.True(Env.HasItem(Item.ScienceKey));
@@ -134,8 +108,8 @@ public class ObjectTests : EngineTest
         Env.FadeOutRoom(Room.Upstairs);
         World.Run(2f);
         door.SetCurrentConversation(41);
-        Confirm();
-        Confirm(2f);
+        World.Confirm();
+        World.Confirm(2f);
         Assert.Equal(Room.ScienceClassroom, EnvironmentController.currentRoom);
     }
 
@@ -145,7 +119,7 @@ public class ObjectTests : EngineTest
     public void PlantTakesFlowersOnlyInOrder(int[] order, bool inOrder)
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.ScienceClassroom);
-        ObjectInteractable plant = Add("PiranhaPlantTrigger", Room.ScienceClassroom, 32);
+        ObjectInteractable plant = World.AddObject("PiranhaPlantTrigger", Room.ScienceClassroom, 32);
         Animator root = World.Add<Animator>("PlantRoot", World.Add<PiranhaPlantBehavior>("PiranhaPlant").transform);
         root.gameObject.AddComponent<PiranhaPlantAnimationEvents>();
         DeathPanel death = World.AddDeathPanel();
@@ -153,13 +127,13 @@ public class ObjectTests : EngineTest
             Env.GetItem(flower);
         World.Run(1f);
         Reach(plant);
-        Confirm(3f);
+        World.Confirm(3f);
         Assert.Equal("A hungry plant.", World.Line);
 
         foreach (int flower in order)
         {
-            Choose(flower, 1f);
-            Confirm(3f);
+            World.Choose(flower, 1f);
+            World.Confirm(3f);
         }
         Assert.Equal(inOrder, Env.ContainsFlag(Flag.FedGreenFlower));
         Assert.Equal(!inOrder, Env.ContainsFlag(Flag.FailedFlower));

@@ -33,16 +33,11 @@ public class PanelTests : EngineTest
         save.SaveGame();
         PlayerController player = World.Build(TimeOfDay.BedroomTime, Room.Bedroom);
         wire(Object.FindObjectOfType<UIController>());
-        GameObject g = World.Make("Furniture" + node, GameObject.Find("Bedroom").transform);
-        g.AddComponent<BoxCollider2D>();
-        g.AddComponent<SpriteRenderer>();
-        g.AddComponent<ObjectInteractable>().startIndex = node;
+        ObjectInteractable furniture = World.AddObject("Furniture" + node, Room.Bedroom, node);
         World.Run(1f);
-        player.SendMessage("OnTriggerEnter2D", g.GetComponent<Collider2D>());
-        World.Input.PressButton("Confirm");
-        World.Run(2f);
-        World.Input.PressButton("Confirm");
-        World.Run(1f);
+        player.SendMessage("OnTriggerEnter2D", furniture.GetComponent<Collider2D>());
+        World.Confirm(2f);
+        World.Confirm(1f);
     }
 
     [Fact]

@@ -49,14 +49,11 @@ public class RoomTests : EngineTest
         World.Run(1f);
         player.SendMessage("OnTriggerEnter2D", lily.GetComponent<BoxCollider2D>());
 
-        World.Input.PressButton("Confirm");
-        World.Run(3f);
-        World.Input.PressButton("Confirm");
-        World.Run(2f);
+        World.Confirm(3f);
+        World.Confirm(2f);
         Assert.Equal(4, EnvironmentController.Instance.currentActions);
         Assert.Empty(ran);
-        World.Input.PressButton("Confirm");
-        World.Run(1f);
+        World.Confirm(1f);
         Assert.Equal(new[] { "first", "second" }, ran);
         Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
     }

@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -8,18 +7,6 @@ public class TalkTests : EngineTest
 {
     PlayerController mPlayer;
     NPCBehavior mLily;
-
-    void Confirm(float seconds)
-    {
-        World.Input.PressButton("Confirm");
-        World.Run(seconds);
-    }
-
-    void Choose(int option, float seconds)
-    {
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option" + option));
-        Confirm(seconds);
-    }
 
     static OptionBehavior Option(int i) => GameObject.Find("Option" + i).GetComponent<OptionBehavior>();
 
@@ -38,7 +25,7 @@ public class TalkTests : EngineTest
     public void LineTypesOutAndOptionsShowTheirLocks()
     {
         StartTalk();
-        Confirm(0.5f);
+        World.Confirm(0.5f);
         TextMeshProUGUI text = GameObject.Find("DialoguePanel/Text").GetComponent<TextMeshProUGUI>();
         Assert.Equal("Hi, <color=yellow>Lily</color> here.", text.text);
         Assert.Equal(PlayerState.DialogueState, mPlayer.GetPlayerState());
@@ -63,19 +50,19 @@ public class TalkTests : EngineTest
     public void ConfirmingOptionsPaysMovesAndRunsJumpFunction()
     {
         StartTalk();
-        Confirm(3f);
-        Choose(2, 1f);
+        World.Confirm(3f);
+        World.Choose(2, 1f);
         Assert.Equal(0, mLily.GetCurrentConversation().NodeID);
         Assert.Equal(PlayerState.OptionState, mPlayer.GetPlayerState());
 
-        Choose(1, 2f);
+        World.Choose(1, 2f);
         Assert.Equal(1, mLily.GetCurrentConversation().NodeID);
         Assert.Equal(3f, EnvironmentController.Instance.money);
         Assert.Equal(4, EnvironmentController.Instance.currentActions);
         Assert.True(EnvironmentController.Instance.ContainsFlag(Flag.PaidLabFee));
 
         Assert.Equal("null", EnvironmentController.Instance.GetFollowerName());
-        Confirm(1f);
+        World.Confirm(1f);
         Assert.Equal("Lily", EnvironmentController.Instance.GetFollowerName());
         Assert.Equal(2, mLily.GetCurrentConversation().NodeID);
         Assert.Equal(PlayerState.WalkState, mPlayer.GetPlayerState());

@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -26,6 +27,37 @@ public static class World
     public static Rewired.Player Input => Rewired.ReInput.players.GetPlayer(0);
 
     public static void Run(float seconds) => EngineLoop.Run(seconds);
+
+    /// <summary>
+    /// Presses Confirm and runs the given time.
+    /// </summary>
+    public static void Confirm(float seconds = 2f)
+    {
+        Input.PressButton("Confirm");
+        Run(seconds);
+    }
+
+    /// <summary>
+    /// The event system selects the option's button (its navigation is not rebuilt), and Confirm
+    /// takes it.
+    /// </summary>
+    public static void Choose(int option, float seconds = 2f)
+    {
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("Option" + option));
+        Confirm(seconds);
+    }
+
+    /// <summary>
+    /// As the game holds them: the managers and UI move to the kept scene and a master scene loads
+    /// beside them, so the built World stands alone in its scene, as a time-of-day scene does.
+    /// </summary>
+    public static void KeepManagers()
+    {
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+            if (t.parent == null && t.name != "World")
+                Object.DontDestroyOnLoad(t.gameObject);
+        SceneManager.LoadScene("MasterScene", LoadSceneMode.Additive);
+    }
 
     /// <summary>
     /// Lets the added NPCs start and the built scene's fade-in end, sets the flags, then starts
@@ -88,6 +120,19 @@ public static class World
         PlayerController controller = player.AddComponent<PlayerController>();
         controller.face = new Sprite { name = "PlayerFace" };
         return controller;
+    }
+
+    /// <summary>
+    /// An object under the room that opens at node start, as the scene would hold it.
+    /// </summary>
+    public static ObjectInteractable AddObject(string name, Room room, int start)
+    {
+        GameObject g = Make(name, GameObject.Find(room.ToString()).transform);
+        g.AddComponent<BoxCollider2D>();
+        g.AddComponent<SpriteRenderer>();
+        ObjectInteractable o = g.AddComponent<ObjectInteractable>();
+        o.startIndex = start;
+        return o;
     }
 
     /// <summary>
