@@ -146,11 +146,12 @@ public class EnvironmentController : MonoBehaviour {
 
 	//invoked every time we decrease actions. waits until player has ended movement to invoke the next room function listed under current actions
 	public void InvokeRoomFunctions () {
-		StartCoroutine(WaitRoomFunctions());
+		// Called before currentActions drops, so the slot that this action spends is known here.
+		StartCoroutine(WaitRoomFunctions(5 - currentActions));
 	}
 
 	//waits until the talk that spent the action has closed and the player walks again (WalkState). then it loops through rooms to find the current
-	IEnumerator WaitRoomFunctions () {
+	IEnumerator WaitRoomFunctions (int slot) {
 		PlayerController p = FindObjectOfType<PlayerController>();
 		while (p.GetPlayerState() != PlayerState.WalkState) {
 			yield return null;
@@ -168,27 +169,27 @@ public class EnvironmentController : MonoBehaviour {
 			foreach (RoomEventManager r in mRooms) {
 				//if we are in the currently active room, run the room's action (if it has one) by looping through the baseEvent list in the current action state. if there are no events and the actions is maxxed out it will run a default to CinematicTime. if we are not in the currently active room it will run an inactive action
 				if (r.room == currentRoom) {
-					if (r.RoomAction [4 - currentActions].baseEvents.Count > 0) {
+					if (r.RoomAction [slot].baseEvents.Count > 0) {
 						// RunRoomAction is called once per base event with the same index, and it
 						// waits for the player to walk again before each next call (not after the
 						// last, so the other rooms step on while this scene is still loaded).
-						for (int i = 0; i < r.RoomAction [4 - currentActions].baseEvents.Count; i++) {
-							r.RunRoomAction (4 - currentActions);
+						for (int i = 0; i < r.RoomAction [slot].baseEvents.Count; i++) {
+							r.RunRoomAction (slot);
 							yield return null;
 
 							//this checks after every action if the baseEvent is done playing before starting the next one
-							while (i + 1 < r.RoomAction [4 - currentActions].baseEvents.Count && p.GetPlayerState () != PlayerState.WalkState) {
+							while (i + 1 < r.RoomAction [slot].baseEvents.Count && p.GetPlayerState () != PlayerState.WalkState) {
 								yield return null;
 							}
 						}
-					} else if (currentActions == 0) {
+					} else if (slot == 4) {
 						GetCurrentRoomEventManager().EndRoomDefault();
 					}
 
 				} else {
 					// Rooms the player is not in still advance through their inactive action for
 					// the same step.
-					r.RunInactiveAction (4 - currentActions);
+					r.RunInactiveAction (slot);
 				}
 
 

@@ -57,4 +57,29 @@ public class RoomTests : EngineTest
         Assert.Equal(new[] { "first", "second" }, ran);
         Assert.Equal(PlayerState.WalkState, player.GetPlayerState());
     }
+
+    /// <summary>
+    /// Two options spent inside one talk, as ConfirmOption spends them, before the player walks
+    /// again: each runs the slot it spent, once.
+    /// </summary>
+    [Fact]
+    public void TwoSpendsBeforeThePlayerWalksAgainRunTheirOwnSlotsEachOnce()
+    {
+        PlayerController player = World.Build(TimeOfDay.MorningTime, Room.Cafeteria);
+        EnvironmentController env = EnvironmentController.Instance;
+        RoomEventManager cafeteria = env.GetRoomEventManager(Room.Cafeteria);
+        List<string> ran = new List<string>();
+        cafeteria.AddRoomAction(0, null, () => ran.Add("slot 0"));
+        cafeteria.AddRoomAction(1, null, () => ran.Add("slot 1"));
+        World.Run(1f);
+        player.SetPlayerState(PlayerState.NullState);
+        env.DecreaseActions();
+        env.DecreaseActions();
+        World.Run(0.5f);
+        Assert.Empty(ran);
+
+        player.SetPlayerState(PlayerState.WalkState);
+        World.Run(1f);
+        Assert.Equal(new[] { "slot 0", "slot 1" }, ran);
+    }
 }
