@@ -598,6 +598,7 @@ namespace UnityEngine
             }
             Message("LateUpdate");
             TweenStep?.Invoke(Time.deltaTime);
+            Input.EndFrame();
         }
 
         /// <summary>Steps frames of the given length until the given time has passed (the last frame may be shorter).</summary>
@@ -628,6 +629,7 @@ namespace UnityEngine
             SceneManager.Reset();
             EventSystem.sSystems.Clear();
             TweenReset?.Invoke();
+            Input.Clear();
             PlayerPrefs.sLoadedFrom = null;
             Resources.sCache.Clear();
             AudioSource.playLog.Clear();

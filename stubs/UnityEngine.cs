@@ -170,11 +170,27 @@ namespace UnityEngine
 
     public enum KeyCode { Escape = 27, A = 97 }
 
-    /// <summary>No device is read: no key is ever down and every axis is at rest.</summary>
+    /// <summary>Keys pressed this frame and axes as the host sets them (no device is read).</summary>
     public static class Input
     {
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
+        static readonly Dictionary<KeyCode, int> sPressedUntil = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
+
+        public static bool GetKeyDown(KeyCode key) { return sPressedUntil.ContainsKey(key); }
+        public static float GetAxisRaw(string axisName) { return sAxes.TryGetValue(axisName, out float v) ? v : 0f; }
+
+        /// <summary>Stand-in only: GetKeyDown(key) is true until the end of the next frame.</summary>
+        public static void PressKey(KeyCode key) { sPressedUntil[key] = Time.frameCount + 1; }
+        /// <summary>Stand-in only: the axis holds this value until set again.</summary>
+        public static void SetAxisRaw(string axisName, float value) { sAxes[axisName] = value; }
+
+        internal static void Clear() { sPressedUntil.Clear(); sAxes.Clear(); }
+
+        internal static void EndFrame()
+        {
+            foreach (KeyCode k in new List<KeyCode>(sPressedUntil.Keys))
+                if (sPressedUntil[k] <= Time.frameCount) sPressedUntil.Remove(k);
+        }
     }
 
     public class Sprite : Object { }

@@ -176,6 +176,19 @@ public class MonstermonTests : EngineTest
     }
 
     [Fact]
+    public void EscapeOpensAndClosesTheQuitMenu()
+    {
+        StartBattle(true);
+        World.Run(3f);
+        Input.PressKey(KeyCode.Escape);
+        World.Run(0.5f);
+        Assert.True(mGame.menuQuit.activeSelf);
+        Input.PressKey(KeyCode.Escape);
+        World.Run(0.5f);
+        Assert.False(mGame.menuQuit.activeSelf);
+    }
+
+    [Fact]
     public void ReactionsBlockByColourAndAllOnlyAgainstDamage()
     {
         GameObject g = World.Make("Bare");
