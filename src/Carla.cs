@@ -3,6 +3,16 @@
 /// </summary>
 public class Carla : NPCBehavior
 {
+    /// <summary>
+    /// At recess she is on the trampoline unless study hall or Applegate's death keeps her away
+    /// (Cindy takes it then).
+    /// </summary>
+    public override void CheckStatus(TimeOfDay t)
+    {
+        if (t == TimeOfDay.RecessTime && !EnvironmentController.Instance.ContainsFlag(Flag.CarlaHasStudyHall) && !EnvironmentController.Instance.ContainsFlag(Flag.BillyKilledApplegate))
+            EnvironmentController.Instance.AddFlag(Flag.CarlaOnTrampoline);
+    }
+
     public void GetHitByDodgeball()
     {
         SetAnimatorTrigger("IsGettingHit");

@@ -57,6 +57,14 @@ public class Monty : NPCBehavior
         SetAnimatorTrigger("FallDown");
     }
 
+    /// <summary>
+    /// Hands back the janitor's elevator key.
+    /// </summary>
+    private void GiveElevatorKey()
+    {
+        EnvironmentController.Instance.GetItem(Item.ElevatorKey);
+    }
+
     private void UnlockFauna()
     {
         EnvironmentController.Instance.UnlockMonstermon(28);

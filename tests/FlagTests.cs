@@ -39,4 +39,22 @@ public class FlagTests : EngineTest
         Assert.NotEqual(cindyAt, cindy.transform.localPosition);
         Assert.Equal(tedAt, ted.transform.localPosition);
     }
+
+    [Fact]
+    public void CindyToldBillyNeedsHerInTheYardWaitsInTheGirlsRoomAtLunch()
+    {
+        PlayerController player = World.Build(TimeOfDay.SchoolYardTime, Room.SchoolYard, Room.BathroomGirl);
+        Cindy cindy = World.AddNpc<Cindy>("Cindy", Room.SchoolYard);
+        World.Restart(Flag.BillyStartedMission);
+
+        player.SendMessage("OnTriggerEnter2D", cindy.GetComponent<BoxCollider2D>());
+        World.Confirm(1.5f);
+        Assert.Equal("Morning.", World.Line);
+        World.Choose(1, 1.5f);
+        Assert.True(EnvironmentController.Instance.ContainsFlag(Flag.BillyRecruitedCindy));
+
+        GameObject.Find("World").GetComponent<WorldEventManager>().time = TimeOfDay.LunchTime;
+        World.Restart();
+        Assert.Equal(Room.BathroomGirl, cindy.GetCurrentRoom());
+    }
 }

@@ -98,6 +98,7 @@ public static class World
         PlayerController controller = BuildWorld(time, rooms);
         cam.gameObject.AddComponent<CameraController>();
         Add<EnvironmentController>("EnvironmentController").currentActions = 5;
+        EnvironmentController.Instance.AddFlag(Flag.JanitorHasCard); // the master scene's starting Flags
         EngineLoop.Step(0.02f);
         return controller;
     }
