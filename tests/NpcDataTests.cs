@@ -66,6 +66,24 @@ public class NpcDataTests : EngineTest
                 foreach (DialogueOption o in n.Options)
                     Check(n.NodeID, o.FunctionCall, o.DestinationID, o.ResolutionID);
             }
+            // A talk can start at one action left, so what goes on after a spend (its DestinationID,
+            // then JumpNodes and options) offers no other spend.
+            var byId = nodes.GroupBy(n => n.NodeID).ToDictionary(g => g.Key, g => g.First());
+            foreach (DialogueNode n in nodes)
+                foreach (DialogueOption spend in n.Options.Where(o => o.UsesAction))
+                {
+                    var seen = new HashSet<int>();
+                    var next = new Stack<int>(new[] { spend.DestinationID });
+                    while (next.Count > 0)
+                        if (byId.TryGetValue(next.Pop(), out DialogueNode m) && seen.Add(m.NodeID))
+                        {
+                            if (m.Options.Any(o => o.UsesAction))
+                                faults.Add(where + n.NodeID + ": '" + spend.OptionText + "' leads to another spend at " + m.NodeID);
+                            next.Push(m.JumpNode);
+                            foreach (DialogueOption o in m.Options)
+                                next.Push(o.DestinationID);
+                        }
+                }
             // A card battle's end has the opponent talk at 445 (lost) or 450 (won); both lead back.
             if (nodes.Any(n => n.Options.Any(o => o.FunctionCall == "StartMonstermonBattle")))
                 foreach (int r in new[] { 445, 450 }.Where(r => !nodes.Any(n => n.NodeID == r && n.ResolutionID > -1)))

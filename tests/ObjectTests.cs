@@ -125,6 +125,7 @@ public class ObjectTests : EngineTest
         DeathPanel death = World.AddDeathPanel();
         foreach (Item flower in new[] { Item.BlueFlower, Item.YellowFlower, Item.PurpleFlower, Item.RedFlower, Item.GreenFlower })
             Env.GetItem(flower);
+        Env.currentActions = 1;
         World.Run(1f);
         Reach(plant);
         World.Confirm(3f);
@@ -138,8 +139,9 @@ public class ObjectTests : EngineTest
         Assert.Equal(inOrder, Env.ContainsFlag(Flag.FedGreenFlower));
         Assert.Equal(!inOrder, Env.ContainsFlag(Flag.FailedFlower));
         Assert.Equal(inOrder, Object.FindObjectOfType<PiranhaPlantBehavior>().GetComponentInChildren<Animator>().GetBool("Dance"));
-        // Five flowers spend the morning's five actions: the bell holds the player after the last.
+        // At one action left only the green flower spends: the bell holds the player after it.
         Assert.Equal(inOrder, AudioSource.playLog.Contains("Bell"));
+        Assert.Equal(inOrder ? 0 : 1, Env.currentActions);
         Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
         Assert.False(Env.HasItem(Item.PurpleFlower));
 
