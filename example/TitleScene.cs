@@ -98,20 +98,21 @@ public class TitleScene
         Button("Controls", options, "Controls");
         Button("Back", options, "Back");
 
-        sound.audioTitleText = Label("Audio", sound.transform, "Audio");
+        sound.audioPanelXML = Resources.Load<TextAsset>("XML/AudioPanelData");
+        sound.audioTitleText = Label("Audio", sound.transform, "");
         sound.musicPanel = Add<RectTransform>("MusicPanel", sound.transform);
         sound.musicBorder = Add<Image>("MusicBorder", sound.musicPanel);
-        sound.musicText = Label("Music", sound.musicPanel, "Music");
+        sound.musicText = Label("Music", sound.musicPanel, "");
         sound.musicSlider = Add<Slider>("MusicSlider", sound.musicPanel);
         sound.musicSlider.maxValue = 0.2f;
         sound.musicValue = Label("Music volume", sound.musicPanel, "0 %");
         sound.sfxPanel = Add<RectTransform>("SFXPanel", sound.transform);
         sound.sfxBorder = Add<Image>("SFXBorder", sound.sfxPanel);
-        sound.sfxText = Label("SFX", sound.sfxPanel, "SFX");
+        sound.sfxText = Label("SFX", sound.sfxPanel, "");
         sound.sfxSlider = Add<Slider>("SFXSlider", sound.sfxPanel);
         sound.sfxSlider.value = 1f;
         sound.sfxValue = Label("SFX volume", sound.sfxPanel, "100 %");
-        sound.backText = Button("Back", sound, "Back");
+        sound.backText = Button("Back", sound, "");
         sound.optionsPanel = options;
         sound.musicSlider.onValueChanged.AddListener(_ => sound.UpdateMusicValue());
         sound.sfxSlider.onValueChanged.AddListener(_ => sound.UpdateSFXValue());

@@ -17,6 +17,15 @@ public class AudioPanel : PanelBehavior
     public Image sfxBorder;
     public RectTransform sfxPanel;
 
+    public override void LoadData()
+    {
+        AudioPanelData audioPanelData = LoadAudioPanelData(audioPanelXML);
+        audioTitleText.text = audioPanelData.AudioTitle;
+        sfxText.text = audioPanelData.SFXText;
+        musicText.text = audioPanelData.MusicText;
+        backText.text = audioPanelData.BackText;
+    }
+
     public AudioPanelData LoadAudioPanelData(TextAsset ta)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(AudioPanelData));

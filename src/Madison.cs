@@ -182,6 +182,8 @@ public class Madison : NPCBehavior
         if (!EnvironmentController.Instance.ContainsFlag(Flag.LairPhase2))
         {
             player.SetPlayerState(PlayerState.AnimState);
+            // The cannon opens on the player before the principal's node 10 fires it.
+            FindObjectOfType<Monty>().OpenCannon();
             GetNPC("Principal").StartWaitToInteract(1f, 10);
         }
     }

@@ -146,6 +146,12 @@ public class NPCBehavior : Interactable
         EnvironmentController.Instance.StartMonstermonBattle();
     }
 
+    /// <summary>
+    /// Named by Lily's lair line after the principal's fall into the acid, the end of the beast
+    /// round's intro (BeastBehavior.BeastRise).
+    /// </summary>
+    void BeastRise() { FindObjectOfType<BeastBehavior>().BeastRise(); }
+
     public override void Interact()
     {
         base.Interact();

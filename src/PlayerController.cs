@@ -96,6 +96,11 @@ public class PlayerController : MonoBehaviour {
                 ConfirmOption(GetInteractable());
             }
         }
+        else if(mInput.GetButtonDown("Pause") && (mState == PlayerState.DialogueState || mState == PlayerState.OptionState)
+            && GetInteractable() is NPCBehavior npc){
+            // Pause in an NPC's talk skips ahead to the line that needs the player.
+            UI.RunSkipFunction(npc);
+        }
         mAnimator.SetBool("IsWalking", moving);
     }
 

@@ -520,15 +520,16 @@ public class UIController : MonoBehaviour {
 
     /// <summary>
     /// Walks the node chain until it reaches a node that needs player input or runs a function. A
-    /// JumpNode above -2 marks a jump node. Of those, -1 ends the chain and any other value is
+    /// JumpNode above -2, or no options (the data leaves JumpNode at -2 on a line that just ends),
+    /// marks a jump node. Of those, a JumpNode below 0 ends the chain and any other value is
     /// followed. A node with exactly one option and no function is auto-taken, and its SetFlag is
     /// still applied. A node that calls a function stops the walk so that the function is not
     /// skipped.
     /// </summary>
     void GetFinalNode(DialogueTree.DialogueNode n, NPCBehavior i){
-        if(n.JumpNode > -2){
+        if(n.JumpNode > -2 || n.Options.Count == 0){
             if(string.IsNullOrEmpty(n.FunctionCall)){
-                if(n.JumpNode == -1){
+                if(n.JumpNode < 0){
                     SetFinalSkipNode(n, i);
                 }
                 else{

@@ -67,4 +67,20 @@ public class TalkTests : EngineTest
         Assert.Equal(2, mLily.GetCurrentConversation().NodeID);
         Assert.Equal(PlayerState.WalkState, mPlayer.GetPlayerState());
     }
+
+    [Fact]
+    public void PauseInATalkSkipsToTheLineThatRunsAScene()
+    {
+        mPlayer = World.Build(TimeOfDay.RecessTime, Room.Recess);
+        Felix felix = World.AddNpc<Felix>("Felix", Room.Recess);
+        World.Run(0.1f);
+        felix.SetCurrentConversation(110);
+        mPlayer.SendMessage("OnTriggerEnter2D", felix.GetComponent<BoxCollider2D>());
+        World.Confirm(0.1f);
+        World.Input.PressButton("Pause");
+        World.Run(0.5f);
+        Assert.Equal("Everyone inside.", World.Line);
+        Assert.Equal(115, felix.GetCurrentConversation().NodeID);
+        Assert.Equal(PlayerState.OptionState, mPlayer.GetPlayerState());
+    }
 }

@@ -48,6 +48,7 @@ public class TitleScreenTests : EngineTest
         EngineLoop.Run(1f);
         s.optionsPanel.CallClose(s.audioPanel);
         EngineLoop.Run(1f);
+        Assert.Equal("Music", s.audioPanel.musicText.text);
         Assert.Equal(0.05f, s.audioPanel.musicSlider.value);
         Assert.Equal(0.25f.ToString("p0"), s.audioPanel.musicValue.text);
 
