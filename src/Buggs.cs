@@ -176,6 +176,11 @@ public class Buggs : NPCBehavior
 
 	private void BailFoodFight()
 	{
+		// "The principal's here." in the same slot has sent him upstairs: there is no fight to leave.
+		if (GetCurrentRoom() != Room.Cafeteria)
+		{
+			return;
+		}
 		player.SetPlayerState(PlayerState.AnimState);
 		this.SetCameraTarget();
 		// The flag is cleared before the walk begins, so the bail-out cannot be queued or

@@ -983,6 +983,13 @@ public class ScienceTeacher : NPCBehavior
             EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(i, face, new UnityAction(TurnLightsBackOn), new UnityAction(TurnLightsBackOnInactive));
             EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddRoomAction(i, GetNPC("HallMonitor").face, new UnityAction(TurnLightsBackOnUpstairs));
             EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(i, GetNPC("HallMonitor").face, new UnityAction(TurnLightsBackOnBathroomGirl));
+            // In slot 4 these two rooms have no bell of their own, so the room's default end
+            // follows the hall monitor's talk.
+            if (i == 4)
+            {
+                EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddRoomAction(4, null, EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).EndRoomDefault);
+                EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(4, null, EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).EndRoomDefault);
+            }
         }
         EnvironmentController.Instance.SetCharacterRoom(GetNPC("HallMonitor").transform, Room.BathroomGirl, new Vector3(0, -0.38f, -0.5f));
         if (EnvironmentController.Instance.ContainsFlag(Flag.CarlaDeactivatedBomb))

@@ -39,6 +39,7 @@ public class NpcDataTestsB : EngineTest
         World.Run(1.5f);
         Assert.Equal(Room.Cafeteria, janitor.GetCurrentRoom());
         Assert.Equal("There you are.", World.Line);
+        World.Run(1f);   // his "Okay" option shows after the line
         Confirm();
         World.Run(3f);
         Assert.Equal("You're coming with me.", World.Line);

@@ -109,6 +109,7 @@ public class ObjectTests : EngineTest
         World.Run(2f);
         door.SetCurrentConversation(41);
         World.Confirm();
+        World.Confirm();   // "Go in"
         World.Confirm(2f);
         Assert.Equal(Room.ScienceClassroom, EnvironmentController.currentRoom);
     }

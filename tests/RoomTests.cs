@@ -82,4 +82,32 @@ public class RoomTests : EngineTest
         World.Run(1f);
         Assert.Equal(new[] { "slot 0", "slot 1" }, ran);
     }
+
+    /// <summary>
+    /// The lights, put out with two actions left, come back on at the last one: upstairs the hall
+    /// monitor says so, and the room's bell follows.
+    /// </summary>
+    [Fact]
+    public void LightsBackOnUpstairsAtTheLastActionAreFollowedByTheBell()
+    {
+        World.Build(TimeOfDay.SupportTime, Room.Upstairs, Room.ScienceClassroom, Room.BathroomGirl);
+        EnvironmentController env = EnvironmentController.Instance;
+        ScienceTeacher teacher = World.AddNpc<ScienceTeacher>("ScienceTeacher", Room.ScienceClassroom);
+        World.AddNpc<HallMonitor>("HallMonitor", Room.Upstairs);
+        foreach (string o in new[] { "Computer1", "Computer2", "RoomEnder" })
+            World.AddObject(o, Room.ScienceClassroom, 0);
+        World.Restart();
+        env.currentActions = 2;
+        teacher.Interact(301);
+        World.Confirm(2f);
+        World.Confirm(2f);
+        env.DecreaseActions();
+        World.Run(1f);
+        env.DecreaseActions();
+        World.Run(4f);
+        Assert.Equal("The lights are back on.", World.Line);
+        World.Confirm(3f);
+        Assert.Contains("Bell", AudioSource.playLog);
+        Assert.Equal("The bell rang.", World.Line);
+    }
 }
