@@ -129,8 +129,8 @@ public class PlayerController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Confirms a jump node, or the selected option: a locked option shakes (input held until the
-    /// shake ends); otherwise its money and action are spent (its item only locks it: the node's
+    /// Confirms a jump node, or the selected option: a locked option, or one that uses an action when
+    /// none is left, shakes (input held until the shake ends); otherwise its money and action are spent (its item only locks it: the node's
     /// function spends the item where it uses it up) and the interactable applies it.
     /// Input is then held in NullState until the talk goes on, closes or a scene takes over; the room
     /// action for the spent action runs once the talk has closed and the player walks again.
@@ -147,7 +147,8 @@ public class PlayerController : MonoBehaviour {
         bool locked = (o.Flag != Flag.Null && !env.ContainsFlag(o.Flag))
             || (o.BlockFlag != Flag.Null && env.ContainsFlag(o.BlockFlag))
             || (o.ItemToUse != Item.None && !env.HasItem(o.ItemToUse))
-            || o.MoneyLock > env.money;
+            || o.MoneyLock > env.money
+            || (o.UsesAction && env.currentActions <= 0);
         if(locked){
             SetPlayerState(PlayerState.NullState);
             UI.ShakeOption();

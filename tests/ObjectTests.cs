@@ -114,43 +114,86 @@ public class ObjectTests : EngineTest
         Assert.Equal(Room.ScienceClassroom, EnvironmentController.currentRoom);
     }
 
-    [Theory]
-    [InlineData(new[] { 1, 2, 3, 4, 5 }, true)]
-    [InlineData(new[] { 1, 3 }, false)]
-    public void PlantTakesFlowersOnlyInOrder(int[] order, bool inOrder)
+    [Fact]
+    public void PlantBitesAFlowerFedOutOfOrder()
     {
         mPlayer = World.Build(TimeOfDay.MorningTime, Room.ScienceClassroom);
         ObjectInteractable plant = World.AddObject("PiranhaPlantTrigger", Room.ScienceClassroom, 32);
         Animator root = World.Add<Animator>("PlantRoot", World.Add<PiranhaPlantBehavior>("PiranhaPlant").transform);
         root.gameObject.AddComponent<PiranhaPlantAnimationEvents>();
         DeathPanel death = World.AddDeathPanel();
-        foreach (Item flower in new[] { Item.BlueFlower, Item.YellowFlower, Item.PurpleFlower, Item.RedFlower, Item.GreenFlower })
+        foreach (Item flower in new[] { Item.BlueFlower, Item.PurpleFlower })
             Env.GetItem(flower);
-        Env.currentActions = 1;
         World.Run(1f);
         Reach(plant);
         World.Confirm(3f);
         Assert.Equal("A hungry plant.", World.Line);
 
-        foreach (int flower in order)
+        World.Choose(1, 1f);
+        World.Confirm(3f);
+        World.Choose(3, 1f);
+        World.Confirm(3f);
+        Assert.True(Env.ContainsFlag(Flag.FailedFlower));
+        Assert.False(Env.ContainsFlag(Flag.FedPurpleFlower));
+        Assert.Equal(3, Env.currentActions);
+        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
+        Assert.False(Env.HasItem(Item.PurpleFlower));
+
+        // The bite, as the plant's animation calls it: a failed feeding eats the face.
+        root.SendMessage("TakeBiteOutOfPlayer");
+        World.Run(1.5f);
+        Assert.True(death.gameObject.activeSelf);
+        Assert.Equal("The plant ate your face.", death.deathMessage.text);
+    }
+
+    /// <summary>
+    /// Science support: the teacher fetches the plant, leaves for his notes and comes back at the
+    /// room's last slot. Each feed spends; with one action short the green flower is refused
+    /// (nothing spent) and the player leaves the plant unfed.
+    /// </summary>
+    [Theory]
+    [InlineData(5, "It ate the green flower.", "You pass. Take this A plus.")]
+    [InlineData(4, "You did not feed it.", "You fail.")]
+    public void EachFeedSpendsAndTheTeacherJudgesThePlantAtTheLastSlot(int actions, string seen, string verdict)
+    {
+        mPlayer = World.Build(TimeOfDay.SupportTime, Room.ScienceClassroom, Room.Upstairs);
+        World.AddNpc<ScienceTeacher>("ScienceTeacher", Room.ScienceClassroom);
+        World.AddNpc<NPCBehavior>("Cindy", Room.ScienceClassroom);
+        World.AddNpc<NPCBehavior>("Ozzy", Room.ScienceClassroom);
+        World.AddObject("MicroscopeTable", Room.ScienceClassroom, 0);
+        ObjectInteractable plant = World.AddObject("PiranhaPlantTrigger", Room.ScienceClassroom, 32);
+        World.Add<PiranhaPlantBehavior>("PiranhaPlant").gameObject.AddComponent<DepthPositioner>();
+        World.Add<Animator>("PlantRoot", GameObject.Find("PiranhaPlant").transform);
+        World.Add<SpriteRenderer>("LoungeFlower");
+        foreach (Item flower in new[] { Item.BlueFlower, Item.YellowFlower, Item.PurpleFlower, Item.RedFlower, Item.GreenFlower })
+            Env.GetItem(flower);
+        World.Restart(Flag.DannerStartedMission);
+        Env.currentActions = actions;
+        World.Confirm(2f);
+        World.Choose(1, 8f);
+        Assert.Equal("Feed it the flowers.", World.Line);
+        World.Confirm(4f);
+
+        Reach(plant);
+        World.Confirm(3f);
+        for (int flower = 1; flower <= 5; flower++)
         {
             World.Choose(flower, 1f);
             World.Confirm(3f);
         }
-        Assert.Equal(inOrder, Env.ContainsFlag(Flag.FedGreenFlower));
-        Assert.Equal(!inOrder, Env.ContainsFlag(Flag.FailedFlower));
-        Assert.Equal(inOrder, Object.FindObjectOfType<PiranhaPlantBehavior>().GetComponentInChildren<Animator>().GetBool("Dance"));
-        // At one action left only the green flower spends: the bell holds the player after it.
-        Assert.Equal(inOrder, AudioSource.playLog.Contains("Bell"));
-        Assert.Equal(inOrder ? 0 : 1, Env.currentActions);
-        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
-        Assert.False(Env.HasItem(Item.PurpleFlower));
-
-        // The bite, as the plant's animation calls it: only a failed feeding eats the face.
-        root.SendMessage("TakeBiteOutOfPlayer");
-        World.Run(1.5f);
-        Assert.Equal(!inOrder, death.gameObject.activeSelf);
-        if (!inOrder)
-            Assert.Equal("The plant ate your face.", death.deathMessage.text);
+        Assert.Equal(actions == 5, Env.ContainsFlag(Flag.FedGreenFlower));
+        if (actions == 4)
+        {
+            Assert.Contains("Failed", AudioSource.playLog);
+            Assert.True(Env.HasItem(Item.GreenFlower));
+            World.Choose(6, 1f);
+        }
+        Assert.Equal(0, Env.currentActions);
+        World.Run(3f);
+        Assert.Equal(seen, World.Line);
+        World.Confirm(3f);
+        Assert.Equal(verdict, World.Line);
+        World.Confirm(2f);
+        Assert.Equal("Class is over.", World.Line);
     }
 }
