@@ -167,11 +167,29 @@ public class Billy : NPCBehavior {
         });
     }
 
+    /// <summary>
+    /// Billy climbs back out of the cafeteria's hole, the way BillyEnterLoungeHole took him down,
+    /// walks to the player and says conversation 25 if the device was left, otherwise 41.
+    /// </summary>
     private void BillyTalkAboutLoungeHole() {
+        player.SetPlayerState(PlayerState.AnimState);
+        SpriteMask sm = GameObject.Find("NuggetHoleMaskCafeteria").GetComponent<SpriteMask>();
+        EnvironmentController.Instance.SetCharacterRoom(transform, Room.Cafeteria, new Vector3(-0.671f, -1.778f));
+        SetAnimatorBool("IsJumping", true);
+        EnableSpriteMasks();
+        sm.enabled = true;
+        WalkToPoint(new Vector3(-0.671f, -1f), 0.5f, delegate {
+            SetAnimatorBool("IsJumping", false);
+            sm.enabled = false;
+            DisableSpriteMasks();
+            WalkToPlayer(delegate {
+                Interact(EnvironmentController.Instance.ContainsFlag(Flag.BillyLeftDevice) ? 25 : 41);
+            });
+        });
     }
 
     public void BillyLoungeHoleInactive() {
-        SetPosition(new Vector3(-0.338f, -0.844f));
+        EnvironmentController.Instance.SetCharacterRoom(transform, Room.Cafeteria, new Vector3(-0.338f, -0.844f));
         DisableSpriteMasks();
         // Conversation 25 plays if Billy left the device, otherwise 41.
         EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(delegate {

@@ -111,6 +111,45 @@ public class NpcTestsA : EngineTest
         AssertTalking(billy, 16);
     }
 
+    /// <summary>
+    /// Billy's way back from the lounge (nodes 16 and 18): the next action, spent in the cafeteria,
+    /// brings him up out of its hole to the player; spent in the lounge, where the device is left,
+    /// it puts him in the cafeteria to speak when the player comes back.
+    /// </summary>
+    [Theory]
+    [InlineData(Room.Cafeteria, 41)]
+    [InlineData(Room.Lounge, 25)]
+    public void BillyComesBackFromTheLoungeAtTheNextAction(Room spentIn, int node)
+    {
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.Lounge, Room.Underground);
+        World.Add<SpriteMask>("NuggetHoleMaskCafeteria").enabled = false;
+        World.AddObject("NuggetHoleCafeteria", Room.Cafeteria, 0);
+        Billy billy = Npc<Billy>("Billy", Room.Cafeteria, 0f, 0f);
+        World.Restart();
+        billy.Interact(16);
+        World.Confirm(2f);
+        World.Confirm(2f);
+        Assert.Equal("Leave the device in the lounge. I'll meet you back here.", World.Line);
+        World.Confirm(3f);
+        Assert.Equal(Room.Lounge, RoomOf(billy));
+
+        if (spentIn == Room.Lounge)
+        {
+            Env.FadeOutRoom(Room.Lounge);
+            World.Run(2f);
+            Env.AddFlag(Flag.BillyLeftDevice);
+        }
+        mPlayer.SetPlayerState(PlayerState.NullState);
+        Env.DecreaseActions();
+        mPlayer.SetPlayerState(PlayerState.WalkState);
+        World.Run(1f);
+        if (spentIn == Room.Lounge)
+            Env.FadeOutRoom(Room.Cafeteria);
+        World.Run(4f);
+        Assert.Equal(Room.Cafeteria, RoomOf(billy));
+        AssertTalking(billy, node);
+    }
+
     [Fact]
     public void BuggsReportsOnPennyAndWalksBack()
     {
