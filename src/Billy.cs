@@ -169,7 +169,7 @@ public class Billy : NPCBehavior {
 
     /// <summary>
     /// Billy climbs back out of the cafeteria's hole, the way BillyEnterLoungeHole took him down,
-    /// walks to the player and says conversation 25 if the device was left, otherwise 41.
+    /// walks to the player and talks about the device.
     /// </summary>
     private void BillyTalkAboutLoungeHole() {
         player.SetPlayerState(PlayerState.AnimState);
@@ -182,23 +182,23 @@ public class Billy : NPCBehavior {
             SetAnimatorBool("IsJumping", false);
             sm.enabled = false;
             DisableSpriteMasks();
-            WalkToPlayer(delegate {
-                Interact(EnvironmentController.Instance.ContainsFlag(Flag.BillyLeftDevice) ? 25 : 41);
-            });
+            WalkToPlayer(TalkAboutDevice);
         });
     }
 
     public void BillyLoungeHoleInactive() {
         EnvironmentController.Instance.SetCharacterRoom(transform, Room.Cafeteria, new Vector3(-0.338f, -0.844f));
         DisableSpriteMasks();
-        // Conversation 25 plays if Billy left the device, otherwise 41.
-        EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(delegate {
-            if (EnvironmentController.Instance.ContainsFlag(Flag.BillyLeftDevice)) {
-                Interact(25);
-            } else {
-                Interact(41);
-            }
-        });
+        EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(TalkAboutDevice);
+    }
+
+    // Conversation 25 plays if Billy left the device, otherwise 41.
+    private void TalkAboutDevice() {
+        if (EnvironmentController.Instance.ContainsFlag(Flag.BillyLeftDevice)) {
+            Interact(25);
+        } else {
+            Interact(41);
+        }
     }
 
     /// <summary>

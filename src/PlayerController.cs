@@ -129,9 +129,10 @@ public class PlayerController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Confirms a jump node, or the selected option: a locked option, or one that uses an action when
-    /// none is left, shakes (input held until the shake ends); otherwise its money and action are spent (its item only locks it: the node's
-    /// function spends the item where it uses it up) and the interactable applies it.
+    /// Confirms a jump node, or the selected option: a locked option, or one that uses an action
+    /// when none is left, shakes (input held until the shake ends); otherwise its money and action
+    /// are spent (its item only locks it: the node's function spends the item where it uses it up)
+    /// and the interactable applies it.
     /// Input is then held in NullState until the talk goes on, closes or a scene takes over; the room
     /// action for the spent action runs once the talk has closed and the player walks again.
     /// An object whose own event opened the line is answered as the one in reach.

@@ -139,9 +139,7 @@ public class NpcTestsA : EngineTest
             World.Run(2f);
             Env.AddFlag(Flag.BillyLeftDevice);
         }
-        mPlayer.SetPlayerState(PlayerState.NullState);
         Env.DecreaseActions();
-        mPlayer.SetPlayerState(PlayerState.WalkState);
         World.Run(1f);
         if (spentIn == Room.Lounge)
             Env.FadeOutRoom(Room.Cafeteria);
