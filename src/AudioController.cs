@@ -50,7 +50,8 @@ public class AudioController : MonoBehaviour {
 	public void PlaySoundAtTime(string s, float x){
 		if(mAudio.ContainsKey(s)){
 			mAudio[s].time = x;
-			mAudio[s].PlayOneShot(mAudio[s].clip, mSFXMultiplier);
+			mAudio[s].volume = mSFXMultiplier;
+			mAudio[s].Play();
 		}
 	}
 

@@ -598,7 +598,7 @@ public class Buggs : NPCBehavior
 		});
 		GetNPC("Carla").WalkToPoint(new Vector3(0, -0.015f), 1.5f, () =>
 		{
-			SetDirection(true);
+			GetNPC("Carla").SetDirection(true);
 			ClearCameraTarget();
 		});
 

@@ -37,10 +37,10 @@ public class CameraController : MonoBehaviour {
     /// </summary>
     public void RefreshScreen(Transform r) {
         inventoryHeight = cam.orthographicSize / 9 * cam.aspect;
-        Transform b = r.Find("CameraBounds").transform;
-        float x = b.position.x;
-        float y = b.position.y;
+        Transform b = r.Find("CameraBounds");
         if (b) {
+            float x = b.position.x;
+            float y = b.position.y;
             // The left edge is pushed inward by half the view width. With child 0 at x = -10, size
             // 5 and aspect 16/9: -10 + 8.89 = -1.11, so mMaxX = 1.11, and both are then offset by
             // the bounds x.

@@ -75,15 +75,12 @@ public class LunchLady : NPCBehavior
 
     private void ReturnPlayerToSchoolYard()
     {
-        // Only with no actions spent does the bell scene play; otherwise the schoolyard fades out.
+        // Only with no actions left does the bell scene play; otherwise the schoolyard fades out.
         if (EnvironmentController.Instance.currentActions == 0) 
         {
             player.SetPlayerState(PlayerState.AnimState);
             AudioController.instance.PlaySound("Bell");
-            // Both a delayed interaction at node 10 and an immediate Interact(10) are started
-            // here.
             StartCoroutine(WaitToInteract(1f, 10));
-            Interact(10); 
         }
         else { EnvironmentController.Instance.FadeOutRoom(Room.SchoolYard); }
     }
@@ -399,6 +396,7 @@ public class LunchLady : NPCBehavior
     {
         ResetSprites();
         SetPosition(-0.95f, -0.05f, 0f);
+        GameObject.Find("LunchCounterTrigger").GetComponent<BoxCollider2D>().enabled = true;
         GameObject ccd = GameObject.Find("CafeteriaCounterDoor");
         ccd.GetComponent<BoxCollider2D>().enabled = true;
         ccd.GetComponent<SpriteRenderer>().enabled = true;

@@ -116,7 +116,10 @@ public class Monstermon_GameManager : MonoBehaviour
         if (!playedTutorial)
         {
             //Play tutorial
-            EnvironmentController.Instance.saveFile.SetPlayedMonstermonTutorial();
+            if (EnvironmentController.Instance)
+            {
+                EnvironmentController.Instance.saveFile.SetPlayedMonstermonTutorial();
+            }
             tutorialStep = 1;
             menuTutorial.SetActive(true);
             Tutorial();
@@ -902,7 +905,7 @@ public class Monstermon_GameManager : MonoBehaviour
         }
         else
         {
-            if (playerMana >= playerHand[a].action.cost && playingCard == false && isPlayerTurn == true)
+            if (playerMana >= playerHand[a].action.cost && playingCard == false && isPlayerTurn == true && passingTurn == false)
             {
                 buttonPass.SetActive(false);
                 playingCard = true;

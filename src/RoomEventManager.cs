@@ -197,7 +197,10 @@ public class RoomEventManager : MonoBehaviour {
 	//takes an index to put it in the place we want the function to occur in event calls
 	public void AddRoomAction (int roomIndex, Sprite x, UnityAction d, int order) {
 
-		RoomAction[roomIndex].icon = x;
+		if (x != null)
+		{
+			RoomAction[roomIndex].icon = x;
+		}
 		BaseEvent temp = new BaseEvent();
 		temp.AddListener (d);
 		// An order past the slot's end puts the event at its end.
@@ -243,7 +246,7 @@ public class RoomEventManager : MonoBehaviour {
 
 	public void AddNextRoomAction(Sprite x, UnityAction d, int o)
 	{
-		AddRoomAction(5 - EnvironmentController.Instance.currentActions, x, d, null, o);
+		AddRoomAction(5 - EnvironmentController.Instance.currentActions, x, d, o);
 	}
 
 	public void AddTwoDownRoomAction(Sprite x, UnityAction d, int o)

@@ -291,7 +291,7 @@ public class Ted : NPCBehavior {
             ThrowItem (transform.localPosition + new Vector3 (0.5f, 0), 0.45f);
             while (EnvironmentController.currentRoom != Room.Gym) {
                 yield return null;
-                ball.transform.position = ballPos;
+                ball.transform.position = ballPos1;
             }
             yield return new WaitForSeconds (1f);
             f.PickUpItem (ball);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using DG.Tweening;
 using Rewired;
@@ -312,13 +313,13 @@ public class UIController : MonoBehaviour {
         dialogue = dialogue.Replace("*b*", "<size=100>");
         dialogue = dialogue.Replace("*be*", "</size>");
 
-        // Each '~' is removed and its index recorded. The recorded index is the position in the
-        // tag-expanded string where the tilde stood. For "Hi~there" the stored pause is 2 and the
+        // Each '~' is removed and its index recorded. The recorded index counts the visible
+        // characters before the tilde, tags left out. For "Hi~there" the stored pause is 2 and the
         // text becomes "Hithere", so the half-second pause happens when two characters are
         // visible.
         for(int i = 0; i < dialogue.Length; i++){
             if(dialogue[i] == '~'){
-                pauses.Add(i);
+                pauses.Add(Regex.Replace(dialogue.Substring(0, i), "<[^>]*>", "").Length);
                 dialogue = dialogue.Remove(i, 1);
             }
         }
@@ -418,7 +419,7 @@ public class UIController : MonoBehaviour {
 
         for(int i = 0; i < dialogue.Length; i++){
             if(dialogue[i] == '~'){
-                pauses.Add(i);
+                pauses.Add(Regex.Replace(dialogue.Substring(0, i), "<[^>]*>", "").Length);
                 dialogue = dialogue.Remove(i, 1);
             }
         }

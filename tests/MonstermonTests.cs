@@ -231,6 +231,23 @@ public class MonstermonTests : EngineTest
     }
 
     [Fact]
+    public void OpponentWithNoCardLeftAfterAReactionLosesAtItsTurn()
+    {
+        StartBattle(true);
+        World.Run(3f);
+        Set("opponentDeck", new System.Collections.Generic.List<Monstermon>());
+        Set("opponentHand", new[] { Card(2), null, null });
+        Set("opponentMana", 5);
+        Monstermon[] hand = (Monstermon[])Get("playerHand");
+        hand[0] = Card(13);
+        Set("playerMana", 5);
+        mGame.SelectCard(0);
+        World.Run(8f);
+        Assert.True(mGame.menuResult.activeSelf);
+        Assert.Equal("VICTORY", mGame.txtResult.text);
+    }
+
+    [Fact]
     public void ShelvesShowTheSave()
     {
         SaveData save = new SaveData(0);

@@ -241,10 +241,16 @@ public class NpcTestsA : EngineTest
     }
 
     [Fact]
-    public void MoreBurgersWithTheCafeteriaSlotEmptySendsTheLunchLadyForThem()
+    public void MoreBurgersWithTheCafeteriaSlotEmptySendsTheLunchLadyForThemAndBack()
     {
-        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria);
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.Cafeteria, Room.Downstairs);
         LunchLady lady = World.AddNpc<LunchLady>("LunchLady", Room.Cafeteria);
+        lady.decoloredSprites = new Sprite[4];
+        Transform cafeteria = GameObject.Find("Cafeteria").transform;
+        BoxCollider2D counter = World.Add<BoxCollider2D>("LunchCounterTrigger", cafeteria);
+        World.Add<BoxCollider2D>("CafeteriaCounterDoor", cafeteria).gameObject.AddComponent<SpriteRenderer>();
+        for (int i = 1; i <= 3; i++)
+            World.Add<SpriteRenderer>("Burger" + i, cafeteria);
         World.Restart(Flag.Burger3Taken);
         Assert.Equal(0, Env.GetRoomEventManager(Room.Cafeteria).GetRoomActionNumber(0));
 
@@ -253,6 +259,16 @@ public class NpcTestsA : EngineTest
         World.Choose(2, 1.5f);
         Assert.Equal(4, Env.currentActions);
         AssertTalking(lady, 30);
+
+        // She comes back while the player is downstairs: the counter opens again.
+        World.Confirm(8f);
+        Assert.False(counter.enabled);
+        Env.FadeOutRoom(Room.Downstairs);
+        World.Run(2f);
+        Env.DecreaseActions();
+        World.Run(1f);
+        AssertAt(lady, -0.95f, -0.05f);
+        Assert.True(counter.enabled);
     }
 
     [Fact]

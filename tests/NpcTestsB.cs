@@ -40,6 +40,25 @@ public class NpcTestsB : EngineTest
     }
 
     [Fact]
+    public void LunchLadyDownstairsWithNoActionLeftRingsAndSendsThePlayerToClass()
+    {
+        mPlayer = World.Build(TimeOfDay.SchoolYardTime, Room.Downstairs, Room.SchoolYard);
+        World.AddNpc<LunchLady>("LunchLady", Room.Downstairs);
+        World.Restart();
+        World.Run(4f);
+        Assert.Equal("No students in here before the bell.", World.Line);
+        Env.currentActions = 0;
+        World.Confirm(0.5f);
+        Assert.Contains("Bell", AudioSource.playLog);
+        Assert.Equal(PlayerState.AnimState, mPlayer.GetPlayerState());
+        World.Run(1.5f);
+        Assert.Equal("There's the bell. Go to class.", World.Line);
+        World.Confirm(1f);
+        World.Confirm(0.5f);
+        Assert.True(Env.changing);
+    }
+
+    [Fact]
     public void MadisonOpensTheLairAndHandsOverTheController()
     {
         mPlayer = World.Build(TimeOfDay.LairTime, Room.Lair);
@@ -63,6 +82,24 @@ public class NpcTestsB : EngineTest
         Assert.Equal(20, ozzy.GetCurrentConversation().NodeID);
         Assert.Equal("Where's my inhaler?", World.Line);
         Assert.InRange(Vector3.Distance(ozzy.transform.position, mPlayer.transform.position), 0.19f, 0.21f);
+    }
+
+    [Fact]
+    public void OzzyTakesStallOneWhileThePlayerStandsAtAnotherThing()
+    {
+        mPlayer = World.Build(TimeOfDay.LunchTime, Room.BathroomBoy, Room.Downstairs, Room.Cafeteria);
+        Ozzy ozzy = World.AddNpc<Ozzy>("Ozzy", Room.Downstairs);
+        ObjectInteractable stall1 = World.AddObject("BoysStall1", Room.BathroomBoy, 40);
+        stall1.alternateSprites = new[] { new Sprite { name = "Closed" } };
+        ObjectInteractable stall2 = World.AddObject("BoysStall2", Room.BathroomBoy, 0);
+        World.Add<BoxCollider2D>("OnionMonstermonCard");
+        World.Restart();
+        mPlayer.SendMessage("OnTriggerEnter2D", stall2.GetComponent<BoxCollider2D>());
+        SpendActionFor(3, 4f);
+        Assert.Equal(Room.BathroomBoy, ozzy.GetCurrentRoom());
+        Assert.Equal(PlayerState.WalkState, mPlayer.GetPlayerState());
+        Assert.Equal("Closed", stall1.GetComponent<SpriteRenderer>().sprite.name);
+        Assert.True(Env.ContainsFlag(Flag.OzzyUsedBathroom));
     }
 
     [Fact]
