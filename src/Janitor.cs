@@ -1,9 +1,6 @@
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 
 public class Janitor : NPCBehavior
 {
@@ -37,7 +34,7 @@ public class Janitor : NPCBehavior
 			{
 				this.SetCurrentConversation(10);
 			}
-			EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.EndBathroomBoyMorningTime));
+			EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddRoomAction(4, this.face, this.EndBathroomBoyMorningTime);
 			break;
 		case TimeOfDay.LunchTime:
 			// Once morning is done, Bob is moved far off screen and plays his dead animation. The
@@ -49,7 +46,7 @@ public class Janitor : NPCBehavior
 				GameObject.Find("BobBody").transform.Find("BobRoot").GetComponent<Animator>().SetTrigger("Dead");
 				EnvironmentController.Instance.SetCharacterRoom(base.transform, Room.BathroomGirl, new Vector3(0.53f, -0.845f, 0f));
 				this.GetNPC("HallMonitor").SetCurrentConversation(1);
-				EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(new UnityEngine.Events.UnityAction(this.CallAtLunch), true);
+				EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(this.CallAtLunch, true);
 				this.ApplyBloody();
 				this.SetCurrentConversation(12);
 			}
@@ -60,13 +57,13 @@ public class Janitor : NPCBehavior
 				if (EnvironmentController.Instance.ContainsFlag(Flag.JanitorKilledStevie))
 				{
 					this.ApplyBloody();
-					EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(new UnityEngine.Events.UnityAction(this.KillPlayerForMorningTime));
+					EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(this.KillPlayerForMorningTime);
 				}
 				// The janitor is flagged dead right away if Monty got the laser. The finish
 				// handlers below then return early, so the puddle is never mopped.
 				if (!EnvironmentController.Instance.ContainsFlag(Flag.GaveMontyLaser))
 				{
-					EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(1, this.face, new UnityEngine.Events.UnityAction(this.FinishMoppingPuddle), new UnityEngine.Events.UnityAction(this.FinishMoppingPuddleInactive));
+					EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(1, this.face, this.FinishMoppingPuddle, this.FinishMoppingPuddleInactive);
 				}
 				else
 				{
@@ -88,8 +85,7 @@ public class Janitor : NPCBehavior
 			{
 				GameObject.Find("ChainsawShelfProp").GetComponent<SpriteRenderer>().enabled = true;
 				GameObject.Find("BobBloodPuddle").GetComponent<SpriteRenderer>().enabled = true;
-				SpriteRenderer[] componentsInChildren = GameObject.Find("BobBloodStains").GetComponentsInChildren<SpriteRenderer>();
-				foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+				foreach (SpriteRenderer spriteRenderer in GameObject.Find("BobBloodStains").GetComponentsInChildren<SpriteRenderer>())
 				{
 					spriteRenderer.enabled = true;
 				}
@@ -108,19 +104,19 @@ public class Janitor : NPCBehavior
 			// Dumpster room.
 			if (EnvironmentController.Instance.ContainsFlag(Flag.JanitorPennyFellDownStairs))
 			{
-				EnvironmentController.Instance.GetRoomEventManager(Room.Dumpster).AddStartAction(new UnityEngine.Events.UnityAction(this.Interact), true);
+				EnvironmentController.Instance.GetRoomEventManager(Room.Dumpster).AddStartAction(this.Interact, true);
 				EnvironmentController.Instance.SetCharacterRoom(base.transform, Room.Dumpster, new Vector3(0.7f, -0.25f));
-				GameObject gameObject = GameObject.Find("GooTrigger");
-				gameObject.GetComponent<BoxCollider2D>().enabled = true;
-				foreach (SpriteRenderer spriteRenderer2 in gameObject.GetComponentsInChildren<SpriteRenderer>())
+				GameObject gooTrigger = GameObject.Find("GooTrigger");
+				gooTrigger.GetComponent<BoxCollider2D>().enabled = true;
+				foreach (SpriteRenderer spriteRenderer in gooTrigger.GetComponentsInChildren<SpriteRenderer>())
 				{
-					spriteRenderer2.enabled = true;
+					spriteRenderer.enabled = true;
 				}
 				GameObject.Find("StevieSplatter").GetComponent<SpriteRenderer>().enabled = true;
 				GameObject.Find("StevieBody").GetComponent<ObjectInteractable>().SetObjectStatus(true);
 				GameObject.Find("DeadBodyBags").GetComponent<ObjectInteractable>().SetObjectStatus(true);
 				GameObject.Find("Gate").GetComponent<ObjectInteractable>().OpenGate();
-				EnvironmentController.Instance.GetRoomEventManager(Room.Dumpster).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.StartKillAtDumpster));
+				EnvironmentController.Instance.GetRoomEventManager(Room.Dumpster).AddRoomAction(4, this.face, this.StartKillAtDumpster);
 			}
 			else
 			{
@@ -184,8 +180,8 @@ public class Janitor : NPCBehavior
 
 	private void MorningTimePhase1()
 	{
-		EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillDownstairsMorningTimePhase1), 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillDumbClassMorningTimePhase1), 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddRoomAction(4, this.face, this.KillDownstairsMorningTimePhase1, 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, this.face, this.KillDumbClassMorningTimePhase1, 0);
 	}
 
 	private void KillPlayerNoDeclaration()
@@ -242,7 +238,7 @@ public class Janitor : NPCBehavior
 			EnvironmentController.Instance.SetCharacterRoom(base.transform, Room.Downstairs, new Vector3(0.255f, this.GetNPC("Stevie").transform.position.y));
 			GameObject.Find("StevieTrigger").GetComponent<BoxCollider2D>().enabled = false;
 			this.ClearCameraTarget();
-			EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddStartAction(new UnityEngine.Events.UnityAction(this.KillStevieDownstairs), true);
+			EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddStartAction(this.KillStevieDownstairs, true);
 			this.SetDirection(false);
 		});
 		this.player.WalkToPoint(new Vector3(1.2f, -1.24f), 1.8f, delegate
@@ -251,9 +247,9 @@ public class Janitor : NPCBehavior
 		});
 		// The morning hooks for the dumb classroom and the boys' bathroom are swapped so that the
 		// hall monitor ends the boys' bathroom morning instead of the janitor.
-		EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).RemoveRoomAction(4, new UnityEngine.Events.UnityAction(this.KillDumbClassMorningTimePhase1));
-		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).RemoveRoomAction(4, new UnityEngine.Events.UnityAction(this.EndBathroomBoyMorningTime));
-		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddRoomAction(4, FindObjectOfType<HallMonitor>().face, new UnityEngine.Events.UnityAction(FindObjectOfType<HallMonitor>().EndBathroomBoyMorningTime));
+		EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).RemoveRoomAction(4, this.KillDumbClassMorningTimePhase1);
+		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).RemoveRoomAction(4, this.EndBathroomBoyMorningTime);
+		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddRoomAction(4, FindObjectOfType<HallMonitor>().face, FindObjectOfType<HallMonitor>().EndBathroomBoyMorningTime);
 	}
 
 	public void KillStevieDownstairs()
@@ -419,7 +415,7 @@ public class Janitor : NPCBehavior
 
 	public void AddToiletClogEvent()
 	{
-		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddNextRoomAction(this.face, new UnityEngine.Events.UnityAction(this.KillPlayerForClog), new UnityEngine.Events.UnityAction(this.MoveToUnclog));
+		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddNextRoomAction(this.face, this.KillPlayerForClog, this.MoveToUnclog);
 	}
 
 	private void KillPlayerForClog()
@@ -487,14 +483,14 @@ public class Janitor : NPCBehavior
 		{
 			return;
 		}
-		GameObject gameObject = GameObject.Find("CafeteriaPuddle");
+		GameObject puddle = GameObject.Find("CafeteriaPuddle");
 		EnvironmentController.Instance.RemoveFlag(Flag.CafeteriaPuddleNotRemoved);
 		// The puddle flags change before the fade starts. The story state is final even if the
 		// tween does not complete.
 		EnvironmentController.Instance.AddFlag(Flag.CafeteriaPuddleRemoved);
 		this.player.SetPlayerState(PlayerState.AnimState);
 		this.SetCameraTarget();
-		TweenSettingsExtensions.OnComplete<Tweener>(gameObject.GetComponent<SpriteRenderer>().DOFade(0f, 1f), delegate
+		puddle.GetComponent<SpriteRenderer>().DOFade(0f, 1f).OnComplete(delegate
 		{
 			this.SetAnimatorBool("IsMopping", false);
 			if (EnvironmentController.Instance.ContainsFlag(Flag.CarlaStartedFoodFight))
@@ -561,12 +557,12 @@ public class Janitor : NPCBehavior
 		this.player.SetPlayerState(PlayerState.AnimState);
 		AudioController.instance.PlaySound("WalkieTalkie");
 		base.StartWaitToInteract(1f, 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillPlayerLunchCafeteria1), 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillPlayerLunchBathroomBoy), 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillPlayerLunchDownstairs), 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.JanitorCloset).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillPlayerLunchCloset), 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.Lounge).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillPlayerLunchLounge), 0);
-		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.KillPlayerLunchBathroomGirl), 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(4, this.face, this.KillPlayerLunchCafeteria1, 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddRoomAction(4, this.face, this.KillPlayerLunchBathroomBoy, 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddRoomAction(4, this.face, this.KillPlayerLunchDownstairs, 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.JanitorCloset).AddRoomAction(4, this.face, this.KillPlayerLunchCloset, 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Lounge).AddRoomAction(4, this.face, this.KillPlayerLunchLounge, 0);
+		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(4, this.face, this.KillPlayerLunchBathroomGirl, 0);
 	}
 
 	private void KillPlayerLunchBathroomGirl()
@@ -699,11 +695,11 @@ public class Janitor : NPCBehavior
 	{
 		EnvironmentController.Instance.UseItem(Item.Chainsaw);
 		base.transform.Find("JanitorRoot/armLeftBone/armLeft").GetComponent<SpriteRenderer>().sprite = this.emptyArmSprite;
-		GameObject gameObject = GameObject.Find("JanitorChainsaw");
-		gameObject.transform.SetParent(base.transform.Find("JanitorRoot/armLeftBone/armLeft"));
-		gameObject.transform.localPosition = new Vector3(-0.094f, 0.052f, -0.1f);
+		GameObject chainsaw = GameObject.Find("JanitorChainsaw");
+		chainsaw.transform.SetParent(base.transform.Find("JanitorRoot/armLeftBone/armLeft"));
+		chainsaw.transform.localPosition = new Vector3(-0.094f, 0.052f, -0.1f);
 		// Compares the scale against exactly -1, the only flipped value SetDirection sets.
-		gameObject.GetComponent<SpriteRenderer>().flipX = (base.transform.localScale.x == -1f);
+		chainsaw.GetComponent<SpriteRenderer>().flipX = (base.transform.localScale.x == -1f);
 		this.SetAnimatorBool("IsMopping", false);
 	}
 
@@ -717,7 +713,7 @@ public class Janitor : NPCBehavior
 			this.SetAnimatorTrigger("UseChainsaw");
 			// The chainsaw shakes for 5 seconds. Only after that does the bell ring and
 			// conversation 14 follow.
-			ShortcutExtensions.DOShakePosition(GameObject.Find("JanitorChainsaw").transform, 5f, 0.02f, 50, 90f, false, false).OnComplete(delegate
+			GameObject.Find("JanitorChainsaw").transform.DOShakePosition(5f, 0.02f, 50, 90f, false, false).OnComplete(delegate
 			{
 				AudioController.instance.PlaySound("Bell");
 				base.StartWaitToInteract(1f, 14);
@@ -727,11 +723,11 @@ public class Janitor : NPCBehavior
 
 	private void WalkToBobHead()
 	{
-		GameObject gameObject = GameObject.Find("BobBody/BobRoot/Head_Bone/Head");
+		GameObject bobHead = GameObject.Find("BobBody/BobRoot/Head_Bone/Head");
 		this.WalkToPoint(new Vector3(-0.99f, -0.791f), 0f, delegate
 		{
-			gameObject.GetComponent<SpriteRenderer>().enabled = false;
-			gameObject.transform.Find("BloodStream").GetComponent<ParticleSystem>().Stop();
+			bobHead.GetComponent<SpriteRenderer>().enabled = false;
+			bobHead.transform.Find("BloodStream").GetComponent<ParticleSystem>().Stop();
 		});
 	}
 
@@ -792,11 +788,11 @@ public class Janitor : NPCBehavior
 	{
 		// The first two rooms pass the penny face, and the last three pass this janitor's face.
 		Penny penny = FindObjectOfType<Penny>();
-		EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(3, penny.face, new UnityEngine.Events.UnityAction(penny.EnterCafeteria));
-		EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddRoomAction(3, penny.face, new UnityEngine.Events.UnityAction(penny.EnterDownstairs));
-		EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(3, this.face, new UnityEngine.Events.UnityAction(penny.EnterDumbClass));
-		EnvironmentController.Instance.GetRoomEventManager(Room.Lounge).AddRoomAction(3, this.face, new UnityEngine.Events.UnityAction(penny.EnterLounge));
-		EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddRoomAction(3, this.face, new UnityEngine.Events.UnityAction(penny.EnterUpstairs));
+		EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(3, penny.face, penny.EnterCafeteria);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddRoomAction(3, penny.face, penny.EnterDownstairs);
+		EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(3, this.face, penny.EnterDumbClass);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Lounge).AddRoomAction(3, this.face, penny.EnterLounge);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddRoomAction(3, this.face, penny.EnterUpstairs);
 		EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddStartAction(delegate
 		{
 			this.SetCameraTarget();
@@ -817,7 +813,7 @@ public class Janitor : NPCBehavior
 
 	private void SetUpCleaningMission()
 	{
-		EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddStartAction(new UnityEngine.Events.UnityAction(this.GetNPC("Carla").Interact), true);
+		EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddStartAction(this.GetNPC("Carla").Interact, true);
 	}
 
 	private void AddCarlaUpstairsTalkAboutCloset()
@@ -845,7 +841,7 @@ public class Janitor : NPCBehavior
 	private void SendBackToPlayground()
 	{
 		EnvironmentController.Instance.FadeOutRoom(Room.Recess);
-		EnvironmentController.Instance.GetRoomEventManager(Room.Dumpster).AddStartAction(new UnityEngine.Events.UnityAction(this.Interact));
+		EnvironmentController.Instance.GetRoomEventManager(Room.Dumpster).AddStartAction(this.Interact);
 	}
 
 	private void WalkToDumpster()
@@ -948,13 +944,13 @@ public class Janitor : NPCBehavior
 	{
 		this.player.SetPlayerState(PlayerState.AnimState);
 		this.pAnimationEvents.SetTargetCharacter(n.transform.name);
-		float num = -0.255f;
+		float offset = -0.255f;
 		if (base.transform.position.x > n.transform.position.x)
 		{
-			num = 0.255f;
+			offset = 0.255f;
 		}
 		this.pAnimationEvents.SetHitsForJanitor(standingHits, groundedHits);
-		this.WalkToPoint(new Vector3(n.transform.localPosition.x + num, n.transform.localPosition.y, n.transform.localPosition.z), 0f, delegate
+		this.WalkToPoint(new Vector3(n.transform.localPosition.x + offset, n.transform.localPosition.y, n.transform.localPosition.z), 0f, delegate
 		{
 			this.SetAnimatorBool("IsAttacking", true);
 		});
@@ -966,12 +962,12 @@ public class Janitor : NPCBehavior
 	/// </summary>
 	public void WalkToKillPoint(NPCBehavior n)
 	{
-		float num = -0.167f;
+		float offset = -0.167f;
 		if (base.transform.position.x > n.transform.position.x)
 		{
-			num = 0.167f;
+			offset = 0.167f;
 		}
-		this.WalkStraightLine(new Vector3(n.transform.localPosition.x + num, n.transform.position.y + 0.04f, 0f), 0.5f, delegate
+		this.WalkStraightLine(new Vector3(n.transform.localPosition.x + offset, n.transform.position.y + 0.04f, 0f), 0.5f, delegate
 		{
 			this.SetAnimatorBool("IsAttacking", true);
 		});
@@ -979,12 +975,12 @@ public class Janitor : NPCBehavior
 
 	public void WalkToKillPointPlayer()
 	{
-		float num = -0.167f;
+		float offset = -0.167f;
 		if (base.transform.position.x > this.player.transform.position.x)
 		{
-			num = 0.167f;
+			offset = 0.167f;
 		}
-		this.WalkToPoint(new Vector3(this.player.transform.localPosition.x + num, this.player.transform.localPosition.y + 0.04f, 0f), 0.5f, delegate
+		this.WalkToPoint(new Vector3(this.player.transform.localPosition.x + offset, this.player.transform.localPosition.y + 0.04f, 0f), 0.5f, delegate
 		{
 			this.SetAnimatorBool("IsAttacking", true);
 			this.FacePlayer();
@@ -1019,12 +1015,12 @@ public class Janitor : NPCBehavior
 		this.pAnimationEvents.SetHitsForJanitor(3, 5);
 		// The janitor stops 0.255 units to the side of the target he is on. For example, a target
 		// at x 1.0 with the janitor at x 2.0 gives a stop point of x 1.255.
-		float num = -0.255f;
+		float offset = -0.255f;
 		if (base.transform.position.x > this.player.transform.position.x)
 		{
-			num = 0.255f;
+			offset = 0.255f;
 		}
-		this.WalkStraightLine(new Vector3(this.player.transform.localPosition.x + num, this.player.transform.localPosition.y, this.player.transform.localPosition.z), 0f, delegate
+		this.WalkStraightLine(new Vector3(this.player.transform.localPosition.x + offset, this.player.transform.localPosition.y, this.player.transform.localPosition.z), 0f, delegate
 		{
 			this.FacePlayer();
 			this.SetAnimatorBool("IsAttacking", true);
@@ -1050,13 +1046,13 @@ public class Janitor : NPCBehavior
 	private void GetStruckByLightning()
 	{
 		this.player.SetPlayerState(PlayerState.AnimState);
-		ExplodedBodyBehavior component = GameObject.Find("JanitorExplodedBody").GetComponent<ExplodedBodyBehavior>();
+		ExplodedBodyBehavior explodedBody = GameObject.Find("JanitorExplodedBody").GetComponent<ExplodedBodyBehavior>();
 		base.EnableShadowCollisions();
 		base.SetSpriteOrder(-20);
 		base.HideShadow();
 		base.ShowScorchMark();
-		component.SetPosition(base.transform.localPosition);
-		component.ApplyForce();
+		explodedBody.SetPosition(base.transform.localPosition);
+		explodedBody.ApplyForce();
 		FindObjectOfType<Principal>().WaitStrikeBuggs();
 		base.StartCoroutine(this.WaitStopPhysics("Janitor", "JanitorExplodedBody"));
 	}
@@ -1070,7 +1066,6 @@ public class Janitor : NPCBehavior
 		yield return new WaitForSeconds(3f);
 		this.GetNPC(n).DisableShadowCollision();
 		GameObject.Find(x).GetComponent<ExplodedBodyBehavior>().CancelCollisions();
-		yield break;
 	}
 
 	public Sprite[] mBloodySprites;

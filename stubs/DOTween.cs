@@ -8,18 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using V4 = System.Numerics.Vector4;
 
-namespace DG.Tweening.Core
-{
-    /// <summary>The game imports this namespace but names nothing from it.</summary>
-    internal static class CorePlaceholder { }
-}
-
-namespace DG.Tweening.Plugins.Options
-{
-    /// <summary>The game imports this namespace but names nothing from it.</summary>
-    internal static class OptionsPlaceholder { }
-}
-
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
