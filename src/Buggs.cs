@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Events;
 
 public class Buggs : NPCBehavior
 {
@@ -21,7 +20,7 @@ public class Buggs : NPCBehavior
 						this.SetCurrentConversation(60);
 						// The interaction is queued as a start action, so it fires when the dumb
 						// classroom is entered rather than immediately.
-						EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(new UnityAction(this.Interact), true);
+						EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(this.Interact, true);
 					}
 					else
 					{

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Events;
 
 public class ScienceTeacher : NPCBehavior
 {
@@ -58,8 +57,8 @@ public class ScienceTeacher : NPCBehavior
                         {
                             // A forced study hall starts the scene every time the dumb classroom
                             // is entered, and slot 4 sends him to the science room.
-                            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(new UnityAction(StartStudyHall), true);
-                            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, new UnityAction(EnterScienceRecess));
+                            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(StartStudyHall, true);
+                            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, EnterScienceRecess);
                         }
                         else
                         {
@@ -121,7 +120,7 @@ public class ScienceTeacher : NPCBehavior
                     if (!EnvironmentController.Instance.ContainsFlag(Flag.MontyStuckUpstairs))
                     {
                         EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddStartAction(Interact,true);
-                        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, new UnityAction(EndScienceSupport));
+                        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, EndScienceSupport);
                         // The flags are checked in order, and only the first one set picks the
                         // lesson and conversation. The potted plant is moved off screen to free
                         // the spot for the equipment.
@@ -530,8 +529,8 @@ public class ScienceTeacher : NPCBehavior
             EnvironmentController.Instance.AddFlag(Flag.DannerLeftStudyHall);
             player.SetPlayerState(PlayerState.WalkState);
             ClearCameraTarget();
-            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, face, new UnityAction(ReturnToStudyHall));
-            EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddStartAction(new UnityAction(StartYellAtMonitor), true);
+            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, face, ReturnToStudyHall);
+            EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddStartAction(StartYellAtMonitor, true);
             // Only when the janitor gave the chainsaw does the walkie-talkie sound play and
             // janitor node 300 start.
             if (EnvironmentController.Instance.ContainsFlag(Flag.JanitorGaveChainsaw))
@@ -583,8 +582,8 @@ public class ScienceTeacher : NPCBehavior
         // Gives the same end state as LeaveStudyHall without the walk, the camera or the catchers.
         EnvironmentController.Instance.AddFlag(Flag.DannerLeftStudyHall);
         EnvironmentController.Instance.SetCharacterRoom(transform, Room.BathroomBoy, new Vector3(0, -0.75f));
-        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, face, new UnityAction(ReturnToStudyHall));
-        EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddStartAction(new UnityAction(StartYellAtMonitor), true);
+        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, face, ReturnToStudyHall);
+        EnvironmentController.Instance.GetRoomEventManager(Room.BathroomBoy).AddStartAction(StartYellAtMonitor, true);
     }
 
     public void StartYellAtMonitor()
@@ -662,7 +661,7 @@ public class ScienceTeacher : NPCBehavior
     {
         SetFacialExpression(FacialExpression.Sleeping, "Sleeping");
         dontTurnAround = true;
-        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, face, new UnityAction(EndSleepStudyHall));
+        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, face, EndSleepStudyHall);
     }
 
     private void StartCarlaStudyHall()
@@ -806,8 +805,8 @@ public class ScienceTeacher : NPCBehavior
             EnvironmentController.Instance.SetCharacterRoom(transform, Room.Underground);
             // The science room's end-of-period action is swapped for his return with the notes, so
             // the bell does not ring while he is away.
-            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).RemoveRoomAction(4, new UnityAction(EndScienceSupport));
-            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, new UnityAction(ReturnWithNotes));
+            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).RemoveRoomAction(4, EndScienceSupport);
+            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(4, face, ReturnWithNotes);
             player.SetPlayerState(PlayerState.WalkState);
             // This start action is not marked repeat, so the hall monitor's node 85 plays on the
             // next entry upstairs.
@@ -980,9 +979,9 @@ public class ScienceTeacher : NPCBehavior
 
             // The same slot index is queued in three rooms, so the lights come back on in
             // whichever of these rooms the player is in when that slot comes.
-            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(i, face, new UnityAction(TurnLightsBackOn), new UnityAction(TurnLightsBackOnInactive));
-            EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddRoomAction(i, GetNPC("HallMonitor").face, new UnityAction(TurnLightsBackOnUpstairs));
-            EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(i, GetNPC("HallMonitor").face, new UnityAction(TurnLightsBackOnBathroomGirl));
+            EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(i, face, TurnLightsBackOn, TurnLightsBackOnInactive);
+            EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddRoomAction(i, GetNPC("HallMonitor").face, TurnLightsBackOnUpstairs);
+            EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(i, GetNPC("HallMonitor").face, TurnLightsBackOnBathroomGirl);
             // In slot 4 these two rooms have no bell of their own, so the room's default end
             // follows the hall monitor's talk.
             if (i == 4)
@@ -1090,7 +1089,7 @@ public class ScienceTeacher : NPCBehavior
         GameObject.Find("JetPackParticles").GetComponent<ParticleSystem>().Play();
         // The end-of-period action is removed so the bell does not ring once he has left through
         // the ceiling.
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).RemoveRoomAction(4, new UnityAction(EndScienceSupport));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).RemoveRoomAction(4, EndScienceSupport);
         transform.Find("shadow").GetComponent<SpriteRenderer>().enabled = false;
         GetComponent<DepthPositioner>().overrideDepth = true;
         overrideMovementCode = true;
@@ -1126,20 +1125,20 @@ public class ScienceTeacher : NPCBehavior
         Ozzy o = FindObjectOfType<Ozzy>();
         // The chemistry turns go to slots 1, 2 and 3 for Ozzy, Cindy and Penny. SetChemistryOrder
         // queues the same order without Monty's walk.
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(1, o.face, new UnityAction(o.TakeTurnAtChemistry));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(1, o.face, o.TakeTurnAtChemistry);
         Cindy c = FindObjectOfType<Cindy>();
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(2, c.face, new UnityAction(c.TakeTurnAtChemistry));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(2, c.face, c.TakeTurnAtChemistry);
         Penny p = FindObjectOfType<Penny>();
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(3, p.face, new UnityAction(p.TakeTurnAtChemistry));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(3, p.face, p.TakeTurnAtChemistry);
     }
     private void SetChemistryOrder()
     {
         Ozzy o = FindObjectOfType<Ozzy>();
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(1, o.face, new UnityAction(o.TakeTurnAtChemistry));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(1, o.face, o.TakeTurnAtChemistry);
         Cindy c = FindObjectOfType<Cindy>();
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(2, c.face, new UnityAction(c.TakeTurnAtChemistry));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(2, c.face, c.TakeTurnAtChemistry);
         Penny p = FindObjectOfType<Penny>();
-        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(3, p.face, new UnityAction(p.TakeTurnAtChemistry));
+        EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).AddRoomAction(3, p.face, p.TakeTurnAtChemistry);
     }
 
     private void GoToEndDay()

@@ -46,7 +46,7 @@ public class Teacher : NPCBehavior
         {
             case TimeOfDay.SchoolYardTime:
                 // Entry 4 of the classroom's room actions fires her bell-and-enter scene.
-                EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.EnterClassroomSchoolyard));
+                EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, this.face, this.EnterClassroomSchoolyard);
                 if (EnvironmentController.Instance.HasItem(Item.PennyController))
                 {
                     // The true argument is passed along with the start action the same way as the
@@ -66,14 +66,14 @@ public class Teacher : NPCBehavior
                 {
                     // When the day begins in the smart class, she waits for the player to come in
                     // and throw them out instead of starting the lesson.
-                    EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(new UnityEngine.Events.UnityAction(this.AddKickOutEvent), true);
+                    EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(this.AddKickOutEvent, true);
                     // This trigger is only switched on for the smart-class start, so the kick-out
                     // check stays inert on other days.
                     GameObject.Find("TeacherKickOutTrigger").GetComponent<BoxCollider2D>().enabled = true;
                 }
                 else
                 {
-                    EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(new UnityEngine.Events.UnityAction(this.StartClassroom), true);
+                    EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(this.StartClassroom, true);
                 }
                 if (EnvironmentController.Instance.ContainsFlag(Flag.FirecrackerInCubby))
                 {
@@ -94,10 +94,10 @@ public class Teacher : NPCBehavior
                     GameObject.Find("GirlStall3Open").GetComponent<SpriteRenderer>().sortingOrder = 0;
                     // Places her at the stall spot, the same point used for her body in the recess
                     // death branch.
-                    this.SetPosition(new Vector3(831f / 1000f, -552f / 1000f));
+                    this.SetPosition(new Vector3(0.831f, -0.552f));
                     if (EnvironmentController.Instance.ContainsFlag(Flag.BillyRecruitedBuggs))
                     {
-                        EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.EndLunchFailedAttack));
+                        EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddRoomAction(4, this.face, this.EndLunchFailedAttack);
                     }
                 }
                 else
@@ -106,8 +106,8 @@ public class Teacher : NPCBehavior
                     GameObject.Find("GirlStall3Open").GetComponent<SpriteRenderer>().sortingOrder = 0;
                     // The second action is the fallback used when the player does not come in at
                     // the trigger moment; here it does nothing.
-                    EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(1, this.face, new UnityEngine.Events.UnityAction(this.LeaveStall), new UnityEngine.Events.UnityAction(this.LeaveStallInactive));
-                    GameObject.Find("GirlStall3Open").GetComponent<ObjectInteractable>().AddTriggerEvent(new UnityEngine.Events.UnityAction(this.Interact));
+                    EnvironmentController.Instance.GetRoomEventManager(Room.BathroomGirl).AddRoomAction(1, this.face, this.LeaveStall, this.LeaveStallInactive);
+                    GameObject.Find("GirlStall3Open").GetComponent<ObjectInteractable>().AddTriggerEvent(this.Interact);
                 }
                 break;
             case TimeOfDay.RecessTime:
@@ -115,7 +115,7 @@ public class Teacher : NPCBehavior
                 // in the girls' bathroom.
                 if (!EnvironmentController.Instance.ContainsFlag(Flag.BillyKilledApplegate))
                 {
-                    EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.SendToSupport));
+                    EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddRoomAction(4, this.face, this.SendToSupport);
                     if (EnvironmentController.Instance.ContainsFlag(Flag.ForceToStudyHall))
                     {
                         EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(delegate
@@ -130,7 +130,7 @@ public class Teacher : NPCBehavior
                         this.SetPosition(new Vector3(-0.25f, -0.65f));
                         GetNPC("Nugget").SetDirection(false);
                         EnvironmentController.Instance.SetCharacterRoom(GetNPC("Nugget").transform, Room.Recess, new Vector3(-0.57f, -0.65f));
-                        EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(new UnityEngine.Events.UnityAction(this.StartRecessScissors), true);
+                        EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(this.StartRecessScissors, true);
                     }
                     else if (EnvironmentController.Instance.ContainsFlag(Flag.TeacherSearchingForPills) && GetNPC("Nugget").GetCurrentRoom() == Room.Recess)
                     {
@@ -138,18 +138,18 @@ public class Teacher : NPCBehavior
                         // Moves her far off camera until BlockNuggetCave brings her in from the
                         // cafeteria side.
                         this.SetPosition(new Vector3(0, 100, 0));
-                        EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(new UnityEngine.Events.UnityAction(this.BlockNuggetCave), true);
+                        EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(this.BlockNuggetCave, true);
                     }
                 }
                 else
                 {
-                    EnvironmentController.Instance.SetCharacterRoom(this.transform, Room.BathroomGirl, new Vector3(831f / 1000f, -552f / 1000f));
+                    EnvironmentController.Instance.SetCharacterRoom(this.transform, Room.BathroomGirl, new Vector3(0.831f, -0.552f));
                     this.SetAnimatorTrigger("StartDead");
                     GameObject buggsKnife = GameObject.Find("BuggsKnifeForTeacher");
                     // Attaches the knife to her body bone so it moves with her pose, using a fixed
                     // offset in bone space.
                     buggsKnife.transform.SetParent(GetNPC("Teacher").transform.Find("TeacherRoot/bodyBone/body/New bone"));
-                    buggsKnife.transform.localPosition = new Vector3(121f / 1000f, 146f / 1000f, 2e-06f);
+                    buggsKnife.transform.localPosition = new Vector3(0.121f, 0.146f, 2e-06f);
                     GameObject.Find("TeacherStabbedBloodStream").GetComponent<ParticleSystem>().Play();
                     this.SetCollider(false);
                     // Keeps her collider switched off, and dontTurnAround keeps the body from
@@ -158,7 +158,7 @@ public class Teacher : NPCBehavior
                     this.dontTurnAround = true;
                     // Slows the animator to 5% so the dead pose hardly moves.
                     pAnimator.speed = 0.05f;
-                    this.transform.Find("shadow").localPosition = new Vector3(-99f / 1000f, -98f / 1000f);
+                    this.transform.Find("shadow").localPosition = new Vector3(-0.099f, -0.098f);
                     // Makes the body clickable in place of talking to her.
                     GameObject.Find("ApplegateBodyTrigger").GetComponent<ObjectInteractable>().SetObjectStatus(true);
                 }
@@ -166,7 +166,7 @@ public class Teacher : NPCBehavior
             case TimeOfDay.SupportTime:
                 // Entry 4 of the gym's room actions ends support period.
                 this.SetAnimatorTrigger("GymFace");
-                EnvironmentController.Instance.GetRoomEventManager(Room.Gym).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.EndSupport));
+                EnvironmentController.Instance.GetRoomEventManager(Room.Gym).AddRoomAction(4, this.face, this.EndSupport);
                 break;
         }
     }
@@ -178,7 +178,7 @@ public class Teacher : NPCBehavior
     {
         this.TriggerSnap();
         this.SetCameraTarget();
-        this.WalkToPoint(new Vector3(229f / 1000f, 387f / 1000f), 0f, delegate()
+        this.WalkToPoint(new Vector3(0.229f, 0.387f), 0f, delegate()
         {
             this.ClearCameraTarget();
             // An x of 1000 is far off camera, which hides her without disabling the object.
@@ -297,7 +297,7 @@ public class Teacher : NPCBehavior
     {
         // The kick-out fires when the player next enters the classroom; if the player does not,
         // the fallback queues the check again.
-        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddNextRoomAction(this.face, new UnityEngine.Events.UnityAction(this.KickOutOfClass), new UnityEngine.Events.UnityAction(this.IgnoreKickOut));
+        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddNextRoomAction(this.face, this.KickOutOfClass, this.IgnoreKickOut);
     }
 
     public void CheckKickOut()
@@ -322,7 +322,7 @@ public class Teacher : NPCBehavior
         // Queuing KillPlayerAfterKickOut means a player who comes back into the classroom after
         // being kicked out gets conversation 111.
         this.WalkToPlayer();
-        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(new UnityEngine.Events.UnityAction(this.KillPlayerAfterKickOut));
+        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(this.KillPlayerAfterKickOut);
     }
 
     private void GetKickedOut()
@@ -335,7 +335,7 @@ public class Teacher : NPCBehavior
     {
         // Queues the check for the next classroom start again, so the kick-out keeps waiting
         // however often it is skipped.
-        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(new UnityEngine.Events.UnityAction(this.AddKickOutEvent), true);
+        EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddStartAction(this.AddKickOutEvent, true);
     }
 
     private void KillPlayerAfterKickOut()
@@ -616,7 +616,7 @@ public class Teacher : NPCBehavior
         }
         this.player.SetPlayerState(PlayerState.AnimState);
         this.SetCameraTarget();
-        this.WalkToPoint(new Vector3(511f / 1000f, -413f / 1000f), 1f, delegate
+        this.WalkToPoint(new Vector3(0.511f, -0.413f), 1f, delegate
         {
             // The state after walking depends on whether dialogue is still running: dialogue state
             // if it is, options if it is not.
@@ -989,7 +989,7 @@ public class Teacher : NPCBehavior
             }
             // Without the fee she talks to the player when the gym starts, and the player changes
             // into gym clothes.
-            EnvironmentController.Instance.GetRoomEventManager(Room.Gym).AddStartAction(new UnityEngine.Events.UnityAction(this.Interact), true);
+            EnvironmentController.Instance.GetRoomEventManager(Room.Gym).AddStartAction(this.Interact, true);
             this.player.ApplyOutfit(player.gymClothes);
         }
     }
@@ -1126,7 +1126,7 @@ public class Teacher : NPCBehavior
             this.ClearCameraTarget();
             this.SetAnimatorTrigger("Tired", 1f);
             this.SetCurrentConversation(150);
-            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, this.face, new UnityEngine.Events.UnityAction(this.EndDayDumbClassGym));
+            EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).AddRoomAction(4, this.face, this.EndDayDumbClassGym);
         });
         // The flag is set at once, before she reaches the door, so CheckLeaveGym treats her as
         // gone during her walk out.
