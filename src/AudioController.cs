@@ -14,11 +14,10 @@ public class AudioController : MonoBehaviour {
 
 	private void Awake(){
 		instance = this;
-		AudioSource[] a = GetComponentsInChildren<AudioSource>();
-		foreach(AudioSource b in a){
+		foreach(AudioSource source in GetComponentsInChildren<AudioSource>()){
 			// Sounds are keyed by clip name, so two child sources with the same clip name make Add
 			// throw.
-			mAudio.Add(b.clip.name, b);
+			mAudio.Add(source.clip.name, source);
 		}
 		mSFXMultiplier 		= PlayerPrefs.GetFloat("SFXVolume", 1f);
 		// Music defaults to 0.1 of full volume, SFX to 1.

@@ -14,12 +14,11 @@ public class BeastBehavior : MonoBehaviour {
 	void Start () {
 		player = FindObjectOfType<PlayerController>();
 		mAnimator = GetComponentInChildren<Animator>();
-		SpriteRenderer[] s = GetComponentsInChildren<SpriteRenderer>();
-		foreach(SpriteRenderer b in s){
+		foreach(SpriteRenderer s in GetComponentsInChildren<SpriteRenderer>()){
 			// Every child sprite is drawn in order 2 and hidden inside sprite masks, so the beast
 			// shows only outside the pool mask.
-			b.sortingOrder = 2;
-			b.maskInteraction = SpriteMaskInteraction.VisibleOutsideMask;
+			s.sortingOrder = 2;
+			s.maskInteraction = SpriteMaskInteraction.VisibleOutsideMask;
 		}
 	}
 

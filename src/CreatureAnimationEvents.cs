@@ -43,15 +43,15 @@ public class CreatureAnimationEvents : MonoBehaviour
         p.transform.localPosition = new Vector3(-0.04f, -0.08f);
         p.GetComponent<DepthPositioner>().overrideDepth = true;
 
-        ParticleSystem b = GameObject.Find("PlayerHeadBloodStream").GetComponent<ParticleSystem>();
-        ParticleSystem c = GameObject.Find("PlayerHeadBloodExplosion").GetComponent<ParticleSystem>();
+        ParticleSystem stream = GameObject.Find("PlayerHeadBloodStream").GetComponent<ParticleSystem>();
+        ParticleSystem explosion = GameObject.Find("PlayerHeadBloodExplosion").GetComponent<ParticleSystem>();
 
         // Blood collides with the creature's shadow plane, so drops land on the floor it stands
         // on.
-        b.collision.SetPlane(0, transform.parent.Find("shadow"));
-        c.collision.SetPlane(0, transform.parent.Find("shadow"));
-        b.Play();
-        c.Play();
+        stream.collision.SetPlane(0, transform.parent.Find("shadow"));
+        explosion.collision.SetPlane(0, transform.parent.Find("shadow"));
+        stream.Play();
+        explosion.Play();
 
         GameObject.Find("ArmBladeMask").GetComponent<SpriteMask>().enabled = true;
 

@@ -320,17 +320,17 @@ public class EnvironmentController : MonoBehaviour {
 	public void ResetRoom (TimeOfDay x) {
 		// Throws if no checkpoint exists for x. Restores flags, inventory and money from copies,
 		// so the stored state stays reusable.
-		SaveState _s = saves[x];
+		SaveState checkpoint = saves[x];
 		flags.Clear();
 		unlockedItem = Item.None;
-		foreach (Flag f in _s.flags) {
+		foreach (Flag f in checkpoint.flags) {
 			flags.Add(f);
 		}
 		inventory.Clear();
-		foreach (Item i in _s.inventory) {
+		foreach (Item i in checkpoint.inventory) {
 			inventory.Add(i);
 		}
-		money = _s.money;
+		money = checkpoint.money;
 		
 		// Returning to a time drops the checkpoints of the times that follow it, so they are
 		// rebuilt from the restored state.

@@ -1606,16 +1606,16 @@ public class Monstermon_GameManager : MonoBehaviour
         //Load player deck...
         if (NPCManager.instance)
         {
-            List<Monstermon> aa = new List<Monstermon>();
+            List<Monstermon> playerCards = new List<Monstermon>();
             // Exactly 10 entries are read because ShuffleDeck later takes exactly 10 cards.
             for (int i = 0; i < 10; i++)
             {
                 // The save file stores card indices starting at 0, while card ids start at 1. For
                 // example, a saved 0 loads card id 1.
-                aa.Add(GetMonstermon(EnvironmentController.Instance.saveFile.deck[i] + 1));
+                playerCards.Add(GetMonstermon(EnvironmentController.Instance.saveFile.deck[i] + 1));
             }
 
-            gameData = new MonstermonGame(aa, GetOpponentDeck(NPCManager.instance.monstermonOpponent), NPCManager.instance.monstermonOpponent);
+            gameData = new MonstermonGame(playerCards, GetOpponentDeck(NPCManager.instance.monstermonOpponent), NPCManager.instance.monstermonOpponent);
         }
         else
         {

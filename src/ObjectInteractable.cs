@@ -786,9 +786,9 @@ public class ObjectInteractable : Interactable
     private void StartCrusher()
     {
         player.SetPlayerState(PlayerState.AnimState);
-        var main = GameObject.Find("HydraulicArm").transform;
-        main.transform.DOLocalMoveY(0.11f, 1).SetEase(Ease.Linear);
-        StartCoroutine(WaitToRaiseCrusher(main));
+        var arm = GameObject.Find("HydraulicArm").transform;
+        arm.transform.DOLocalMoveY(0.11f, 1).SetEase(Ease.Linear);
+        StartCoroutine(WaitToRaiseCrusher(arm));
         AudioController.instance.PlaySound("AcidDoorOpen");
     }
 
@@ -2165,21 +2165,21 @@ public class ObjectInteractable : Interactable
         player.SetPlayerState(PlayerState.AnimState);
 
         float delta = -1.75f;
-        string name = "Red Claw";
+        string clawName = "Red Claw";
         bool rel = true;
 
         int x = GetCurrentConversation().NodeID;
         if (x > 2 && x < 5) {
             delta = -1;
-            name = "Green Claw";
+            clawName = "Green Claw";
             rel = false;
         }
         else if (x > 4)
         {
-            name = "Blue Claw";
+            clawName = "Blue Claw";
         }
 
-        GameObject.Find(name).transform.DOLocalMoveX(delta, 0.5f).SetRelative(rel).OnComplete(delegate {
+        GameObject.Find(clawName).transform.DOLocalMoveX(delta, 0.5f).SetRelative(rel).OnComplete(delegate {
             player.SetPlayerState(PlayerState.WalkState);
         });
     }
@@ -2193,20 +2193,20 @@ public class ObjectInteractable : Interactable
         AudioController.instance.PlaySound("ClawMove");
         player.SetPlayerState(PlayerState.AnimState);
         float delta = 1.75f;
-        string name = "Red Claw";
+        string clawName = "Red Claw";
         int x = GetCurrentConversation().NodeID;
         if (x > 2 && x < 5)
         {
-            name = "Green Claw";
+            clawName = "Green Claw";
             delta = 1f;
 
         }
         else if (x > 4)
         {
-            name = "Blue Claw";
+            clawName = "Blue Claw";
         }
             
-        GameObject.Find(name).transform.DOLocalMoveX(delta, 0.5f).SetRelative().OnComplete(delegate {
+        GameObject.Find(clawName).transform.DOLocalMoveX(delta, 0.5f).SetRelative().OnComplete(delegate {
             player.SetPlayerState(PlayerState.WalkState);
         });
     }
@@ -2220,26 +2220,26 @@ public class ObjectInteractable : Interactable
     {
         player.SetPlayerState(PlayerState.AnimState);
 
-        string name = "Red Claw";
+        string clawName = "Red Claw";
         int x = GetCurrentConversation().NodeID;
 
         if (EnvironmentController.Instance.ContainsFlag(Flag.LairPhase2) && x == 0)
         {
             AudioController.instance.PlaySound("RobotArm");
-            GameObject.Find(name + "/ClawRoot").GetComponent<Animator>().SetTrigger("GrabFinal");
+            GameObject.Find(clawName + "/ClawRoot").GetComponent<Animator>().SetTrigger("GrabFinal");
             GetNPC("Nugget").SetCameraTarget();
         }
         else
         {
             if (x > 2 && x < 5)
-                name = "Green Claw";
+                clawName = "Green Claw";
             else if (x > 4)
-                name = "Blue Claw";
+                clawName = "Blue Claw";
 
             if (CheckClawSuccess())
             {
                 AudioController.instance.PlaySound("RobotArm");
-                GameObject.Find(name + "/ClawRoot").GetComponent<Animator>().SetTrigger("Grab");
+                GameObject.Find(clawName + "/ClawRoot").GetComponent<Animator>().SetTrigger("Grab");
             }
             else
             {

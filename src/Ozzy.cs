@@ -160,10 +160,10 @@ public class Ozzy : NPCBehavior
 	/// </summary>
 	private void OzzyEnterStall()
 	{
-		GameObject gameObject = GameObject.Find("BoysStall1");
-		gameObject.GetComponent<ObjectInteractable>().SetCurrentConversation(10);
-		gameObject.GetComponent<ObjectInteractable>().SwapSprites(0, -9);
-		gameObject.GetComponent<BoxCollider2D>().isTrigger = false;
+		GameObject stall = GameObject.Find("BoysStall1");
+		stall.GetComponent<ObjectInteractable>().SetCurrentConversation(10);
+		stall.GetComponent<ObjectInteractable>().SwapSprites(0, -9);
+		stall.GetComponent<BoxCollider2D>().isTrigger = false;
 		EnvironmentController.Instance.AddFlag(Flag.OzzyUsedBathroom);
 	}
 
@@ -182,10 +182,10 @@ public class Ozzy : NPCBehavior
 				player.SetPlayerState(PlayerState.AnimState);
 				WalkToPoint(new Vector3(-2f, -0.31f, -0.37f), 0f, delegate
 				{
-					// The Unity bool cast tests for a live interactable, not only a non-null
+					// The Unity bool conversion tests for a live interactable, not only a non-null
 					// reference. Only standing at stall 1 triggers the confrontation; otherwise
 					// he takes the stall.
-					if ((bool)player.GetInteractable() && player.GetInteractable().transform.name == "BoysStall1")
+					if (player.GetInteractable() && player.GetInteractable().transform.name == "BoysStall1")
 					{
 						Interact(20);
 					}
@@ -217,9 +217,7 @@ public class Ozzy : NPCBehavior
 
 	private void KickedOutOfStall()
 	{
-		Vector3 localPosition = player.transform.localPosition;
-		// Slides the player 0.5 units down over 1 s before the stall is closed behind them; the
-		// saved position is not used.
+		// Slides the player down to local y -0.5 over 1 s before the stall is closed behind them.
 		player.transform.DOLocalMoveY(-0.5f, 1f).SetEase(Ease.Linear).OnComplete(delegate
 		{
 			GameObject.Find("BoysStall1").GetComponent<ObjectInteractable>().SwapSprites(0);
@@ -326,15 +324,15 @@ public class Ozzy : NPCBehavior
 	{
 		dontTurnAround = false;
 		player.SetPlayerState(PlayerState.AnimState);
-		Vector3 vector = new Vector3(-0.122f, -0.008f);
+		Vector3 offset = new Vector3(-0.122f, -0.008f);
 		// Stands 0.122 units on whichever side of the player this character is already on, so the
 		// approach never crosses the player.
 		if (base.transform.localPosition.x > player.transform.localPosition.x)
 		{
-			vector = new Vector3(0.122f, -0.008f);
+			offset = new Vector3(0.122f, -0.008f);
 		}
 		SetFacialExpression(FacialExpression.Angry);
-		WalkToPoint(player.transform.localPosition + vector, 0f, delegate
+		WalkToPoint(player.transform.localPosition + offset, 0f, delegate
 		{
 			FacePlayer();
 			SetAnimatorBool("Strangle", value: true);

@@ -338,8 +338,7 @@ public class RoomEventManager : MonoBehaviour {
 		}
 
 		if (mLights) {
-			Light[] children = mLights.GetComponentsInChildren<Light>();
-			foreach (Light child in children)
+			foreach (Light child in mLights.GetComponentsInChildren<Light>())
 			{
 				// The LightsAreOut flag overrides x, so lights stay off while it is set.
 				child.enabled = x && !EnvironmentController.Instance.ContainsFlag(Flag.LightsAreOut);

@@ -19,13 +19,13 @@ public class SteamScript : MonoBehaviour
         // When Steam is not initialized this does nothing and nothing is retried.
         if (SteamManager.Initialized)
         {
-            bool success;
+            bool achieved;
 
             // check the achievement state first to avoid unnecessary API calls
-            var result = SteamUserStats.GetAchievement(id, out success);
+            var result = SteamUserStats.GetAchievement(id, out achieved);
 
             // The out flag is the achieved state, so set and store run only while it is false.
-            if (!success)
+            if (!achieved)
             {
                 SteamUserStats.SetAchievement(id);
 

@@ -20,8 +20,7 @@ public class XMLManager : MonoBehaviour
         objectXMLs = new Dictionary<Room, List<DialogueNode>>();
 
 
-        Room[] values = Enum.GetValues(typeof(Room)) as Room[];
-        foreach (Room r in values)
+        foreach (Room r in Enum.GetValues(typeof(Room)))
         {
             TextAsset file = Resources.Load("XML/Objects/" + r.ToString(), typeof(TextAsset)) as TextAsset;
             if (file)
