@@ -10,7 +10,7 @@ public class Billy : NPCBehavior {
                 // and BillyRise returns him to 1.5.
                 EnvironmentController.Instance.SetCharacterRoom(transform, Room.DumbClassroom, new Vector3(-1.332f, 1.5f));
                 transform.eulerAngles = new Vector3(0f, 0f, 180f);
-                SetDirection(false);
+                SetDirection(left);
                 dontTurnAround = true;
                 // The trigger is enabled only while Billy hangs here; BillyRise disables it again.
                 GameObject.Find("BillyDumbClassTrigger").GetComponent<BoxCollider2D>().enabled = true;
@@ -24,7 +24,7 @@ public class Billy : NPCBehavior {
                 GameObject.Find("CondimentsMask").GetComponent<SpriteMask>().enabled = true;
                 EnableSpriteMasks();
                 EnvironmentController.Instance.SetCharacterRoom(transform, Room.Cafeteria, new Vector3(2.35f, 0.118f));
-                SetDirection(false);
+                SetDirection(left);
                 // Billy's lunch conversation opens as soon as the cafeteria starts, with the
                 // camera on him.
                 EnvironmentController.Instance.GetRoomEventManager(Room.Cafeteria).AddStartAction(delegate {
@@ -345,7 +345,7 @@ public class Billy : NPCBehavior {
     }
 
     private void GetUp() {
-        SetDirection(false);
+        SetDirection(left);
         player.SetPlayerState(PlayerState.AnimState);
         SetAnimatorBool("Squirm", false);
         StartWaitToInteract(1f, 11);
@@ -356,7 +356,7 @@ public class Billy : NPCBehavior {
     private void CreatureKillBilly() {
         // Creature3 turns to face Billy only after arriving, then stabs once.
         GetNPC("Creature3").WalkToPoint(new Vector3(1.051f, -0.8f), 0f, delegate {
-            GetNPC("Creature3").SetDirection(true);
+            GetNPC("Creature3").SetDirection(right);
             GetNPC("Creature3").SetAnimatorTrigger("StabOnce");
         });
     }
@@ -367,7 +367,7 @@ public class Billy : NPCBehavior {
     /// spin, and BillyCatcher's collider is enabled to stop it.
     /// </summary>
     public void GetStabbed() {
-        SetDirection(false);
+        SetDirection(left);
         SetAnimatorTrigger("FallDown");
         GameObject g = GameObject.Find("BillyDeadHead");
         ParticleSystem[] p = g.GetComponentsInChildren<ParticleSystem>();

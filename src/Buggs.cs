@@ -109,7 +109,7 @@ public class Buggs : NPCBehavior
 		NPCBehavior penny = GetNPC("Penny");
 		EnvironmentController.Instance.SetCharacterRoom(penny.transform, Room.DumbClassroom, Room.Downstairs);
 		penny.SetCameraTarget();
-		penny.SetDirection(true);
+		penny.SetDirection(right);
 		// The first summons uses conversation 3 and sets the flag; every later summons plays 315
 		// instead.
 		if (EnvironmentController.Instance.ContainsFlag(Flag.PennySummonedDumbclass))
@@ -245,7 +245,7 @@ public class Buggs : NPCBehavior
 		this.player.WalkToPoint(new Vector3(1.913f, -1.12f), 0);
 		PickUpItem("Burger1FoodFight", () =>
 		{
-			SetDirection(false);
+			SetDirection(left);
 			// dontTurnAround stays true after this, keeping Buggs facing the table for the rest of
 			// the fight until something resets it.
 			dontTurnAround = true;
@@ -292,17 +292,17 @@ public class Buggs : NPCBehavior
 
 	private void OzzyFaceNugget()
 	{
-		GetNPC("Ozzy").SetDirection(false);
+		GetNPC("Ozzy").SetDirection(left);
 		GetNPC("Ozzy").dontTurnAround = true;
 	}
 
 	private void NuggetAndOzzyThrowBack()
 	{
 		player.SetPlayerState(PlayerState.AnimState);
-		GetNPC("Cindy").SetDirection(false);
+		GetNPC("Cindy").SetDirection(left);
 		GetNPC("Cindy").dontTurnAround = true;
 		GetNPC("Ozzy").dontTurnAround = false;
-		GetNPC("Ozzy").SetDirection(true);
+		GetNPC("Ozzy").SetDirection(right);
 		GetNPC("Ozzy").PickUpItem("SlopOzzy", () =>
 		{
 			GetNPC("Ozzy").ThrowItem(new Vector2(1.8f, -0.77f), 0.5f, () =>
@@ -335,22 +335,22 @@ public class Buggs : NPCBehavior
 	private void LunchLadyGetHit()
 	{
 		player.SetPlayerState(PlayerState.AnimState);
-		GetNPC("Nugget").SetDirection(false);
+		GetNPC("Nugget").SetDirection(left);
 		GetNPC("Nugget").PickUpAndThrow("SlopNugget", new Vector2(-0.932f, 0), 0.5f, () =>
 		{
 			GameObject.Find("SlopNugget").transform.position = new Vector3(1000, 1000);
 		});
-		GetNPC("Ozzy").SetDirection(false);
+		GetNPC("Ozzy").SetDirection(left);
 		GetNPC("Ozzy").PickUpAndThrow("SlopOzzy", new Vector2(-0.865f, 0), 0.5f, () =>
 		{
 			GameObject.Find("SlopOzzy").transform.position = new Vector3(1000, 1000);
 		});
-		GetNPC("Buggs").SetDirection(false);
+		GetNPC("Buggs").SetDirection(left);
 		GetNPC("Buggs").PickUpAndThrow("SlopBuggs", new Vector2(-0.89f, 0.029f), 0.5f, () =>
 		{
 			GameObject.Find("SlopBuggs").transform.position = new Vector3(1000, 1000);
 		});
-		GetNPC("Cindy").SetDirection(false);
+		GetNPC("Cindy").SetDirection(left);
 		// Four throws start together, but only Cindy's callback plays the hit sound and advances
 		// the scene, so the lunch lady's reaction follows her throw alone.
 		GetNPC("Cindy").PickUpAndThrow("SlopCindy", new Vector2(-0.857f, 0.1f), 0.5f, () =>
@@ -399,13 +399,13 @@ public class Buggs : NPCBehavior
 	IEnumerator DelayPathFindingFoodFight()
 	{
 		this.dontTurnAround = true;
-		GetNPC("Nugget").SetDirection(true);
+		GetNPC("Nugget").SetDirection(right);
 		GetNPC("Nugget").dontTurnAround = true;
-		GetNPC("Ozzy").SetDirection(true);
+		GetNPC("Ozzy").SetDirection(right);
 		GetNPC("Ozzy").dontTurnAround = true;
 		GetNPC("Carla").WalkToPoint(new Vector3(2.42f, -0.12f), 0, () =>
 		{
-			GetNPC("Carla").SetDirection(false);
+			GetNPC("Carla").SetDirection(left);
 		});
 		GetNPC("Carla").SetCurrentConversation(500);
 		// Each walk starts one frame after the previous one, so the path-finding requests are
@@ -413,20 +413,20 @@ public class Buggs : NPCBehavior
 		yield return null;
 		GetNPC("Penny").WalkToPoint(new Vector3(-0.55f, -0.32f), 0, () =>
 		{
-			GetNPC("Penny").SetDirection(true);
+			GetNPC("Penny").SetDirection(right);
 			GetNPC("Penny").SetCurrentConversation(500);
 		});
 		yield return null;
 		GetNPC("Ted").WalkToPoint(new Vector3(-1.69f, -0.878f), 0, () =>
 		{
-			GetNPC("Ted").SetDirection(true);
+			GetNPC("Ted").SetDirection(right);
 			GetNPC("Ted").SetCurrentConversation(500);
 			GetNPC("Felix").SetCurrentConversation(500);
 		});
 		yield return null;
 		GetNPC("Monty").WalkToPoint(new Vector3(-2.29f, -0.11f), 0, () =>
 		{
-			GetNPC("Monty").SetDirection(true);
+			GetNPC("Monty").SetDirection(right);
 			GetNPC("Monty").SetCurrentConversation(500);
 		});
 		yield return null;
@@ -529,7 +529,7 @@ public class Buggs : NPCBehavior
 		// that runs on the next entry.
 		EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).RemoveAllStartActions();
 		EnvironmentController.Instance.GetRoomEventManager(Room.Upstairs).AddStartAction(BuggsTalkPrincipal, true);
-		SetDirection(false);
+		SetDirection(left);
 		GetNPC("Principal").SetPosition(new Vector3(1.45f, -0.05f));
 		GetNPC("Principal").dontTurnAround = true;
 	}
@@ -591,13 +591,13 @@ public class Buggs : NPCBehavior
 		WalkToPoint(new Vector3(0.146f, -0.015f), 1, () =>
 		{
 			Interact(7);
-			SetDirection(false);
+			SetDirection(left);
 			dontTurnAround = true;
 			GameObject.Find("CarlaBuggsTrigger").GetComponent<BoxCollider2D>().enabled = true;
 		});
 		GetNPC("Carla").WalkToPoint(new Vector3(0, -0.015f), 1.5f, () =>
 		{
-			GetNPC("Carla").SetDirection(true);
+			GetNPC("Carla").SetDirection(right);
 			ClearCameraTarget();
 		});
 

@@ -32,7 +32,7 @@ public class Cindy : NPCBehavior
             if (EnvironmentController.Instance.ContainsFlag(Flag.DeliveredLoveLetter))
             {
                 SetPosition(new Vector3(-1.65f, -0.874f, -63f));
-                SetDirection(false);
+                SetDirection(left);
                 SetCurrentConversation(10);
             }
             else if (EnvironmentController.Instance.ContainsFlag(Flag.CindyGaveLoveLetter))
@@ -51,7 +51,7 @@ public class Cindy : NPCBehavior
             if (EnvironmentController.Instance.ContainsFlag(Flag.CarlaStartedFoodFight) || EnvironmentController.Instance.ContainsFlag(Flag.BuggsFoodFight))
             {
                 EnvironmentController.Instance.SetCharacterRoom(transform, Room.DumbClassroom, new Vector3(1.09f, -0.945f));
-                SetDirection(true);
+                SetDirection(right);
                 SetCurrentConversation(70);
                 SetFacialExpression(FacialExpression.FoodFight);
             }
@@ -77,7 +77,7 @@ public class Cindy : NPCBehavior
                 {
                     SetCurrentConversation(7);
                 }
-                SetDirection(true);
+                SetDirection(right);
                 // Marks the trampoline state that GetCindyOffTrampoline clears.
                 EnvironmentController.Instance.AddFlag(Flag.CindyOnTrampoline);
             }
@@ -106,7 +106,7 @@ public class Cindy : NPCBehavior
         player.WalkStraightLine(new Vector3(-0.397f, -0.611f), 1f);
         FindObjectOfType<Teacher>().TriggerSnap();
         GetNPC("Teacher").WalkToPoint(new Vector3(-0.236f, -0.459f, 0f), 0f, delegate () {
-            SetDirection(true);
+            SetDirection(right);
             dontTurnAround = true;
             GetNPC("Teacher").GetAnimationEvents().SetTargetCharacter("Cindy");
             GetNPC("Teacher").SetAnimatorBool("IsAttacking", true);
@@ -173,7 +173,7 @@ public class Cindy : NPCBehavior
     private void TeacherWalkBackCindy()
     {
         GetNPC("Teacher").WalkToPoint(new Vector3(0.5f, -0.055f), 1f, delegate () {
-            GetNPC("Teacher").SetDirection(false);
+            GetNPC("Teacher").SetDirection(left);
             GetNPC("Teacher").SetCurrentConversation(20);
         });
     }
@@ -213,8 +213,8 @@ public class Cindy : NPCBehavior
         GetNPC("Ted").WalkToPoint(new Vector3(-2.12f, -0.321f), 1.5f, delegate ()
         {
             Interact(20);
-            SetDirection(false);
-            GetNPC("Ted").SetDirection(true);
+            SetDirection(left);
+            GetNPC("Ted").SetDirection(right);
         });
     }
 
@@ -249,7 +249,7 @@ public class Cindy : NPCBehavior
         player.SetPlayerState(PlayerState.AnimState);
         GetNPC("Teacher").WalkToPoint(new Vector3(-1.77f, -0.322f), 0f, delegate ()
         {
-            GetNPC("Teacher").SetDirection(false);
+            GetNPC("Teacher").SetDirection(left);
             GetNPC("Teacher").dontTurnAround = true;
             ClearCameraTarget();
             FindObjectOfType<Teacher>().StartHittingChildNoFlinch();
@@ -284,7 +284,7 @@ public class Cindy : NPCBehavior
         GetNPC("Cindy").dontTurnAround = false;
         GetNPC("Teacher").WalkToPoint(new Vector3(2.264f, -0.73f), 0f, delegate ()
         {
-            GetNPC("Teacher").SetDirection(false);
+            GetNPC("Teacher").SetDirection(left);
             GetNPC("Ted").WalkToPlayer(delegate()
             {
                 GetNPC("Ted").Interact(50);
@@ -325,7 +325,7 @@ public class Cindy : NPCBehavior
         NPCBehavior p = GetNPC("Penny");
         EnvironmentController.Instance.SetCharacterRoom(p.transform, Room.DumbClassroom, Room.Downstairs);
         p.SetCameraTarget();
-        p.SetDirection(true);
+        p.SetDirection(right);
         // The first summon plays dialogue 303 and sets the flag; every later summon plays 315
         // instead.
         if (EnvironmentController.Instance.ContainsFlag(Flag.PennySummonedDumbclass))
@@ -581,8 +581,8 @@ public class Cindy : NPCBehavior
         {
             WalkToPoint(new Vector3(2.02f, -0.004f), 3f, delegate ()
             {
-                SetDirection(false);
-                GetNPC("ScienceTeacher").SetDirection(true);
+                SetDirection(left);
+                GetNPC("ScienceTeacher").SetDirection(right);
                 GetNPC("ScienceTeacher").dontTurnAround = true;
                 Interact(30);
             });
@@ -591,7 +591,7 @@ public class Cindy : NPCBehavior
 
     private void ElectrocuteSelf()
     {
-        SetDirection(true);
+        SetDirection(right);
         // Her own collider is swapped for the CindyBody collider, which stands in for her after
         // death.
         SetCollider(false);
@@ -660,7 +660,7 @@ public class Cindy : NPCBehavior
             } else
             {
                 GetNPC("Monty").WalkToPoint(new Vector3(-2.232f, -0.319f), 1f, delegate () {
-                    SetDirection(true);
+                    SetDirection(right);
                     player.SetPlayerState(PlayerState.WalkState);
                 });
                 WalkToPoint(new Vector3(-1.893f, -0.5f), 1f);

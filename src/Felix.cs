@@ -557,7 +557,7 @@ public class Felix : NPCBehavior
 	private void WalkBackToSandboxHorizontal()
 	{
 		player.SetPlayerState(PlayerState.AnimState);
-		player.SetDirection(false);
+		player.SetDirection(left);
 		player.transform.DOLocalMoveX(.64f, .5f).SetEase(Ease.Linear).OnComplete(delegate{
 			player.SetPlayerState(PlayerState.WalkState);
 		});

@@ -239,7 +239,7 @@ public class Janitor : NPCBehavior
 			GameObject.Find("StevieTrigger").GetComponent<BoxCollider2D>().enabled = false;
 			this.ClearCameraTarget();
 			EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).AddStartAction(this.KillStevieDownstairs, true);
-			this.SetDirection(false);
+			this.SetDirection(left);
 		});
 		this.player.WalkToPoint(new Vector3(1.2f, -1.24f), 1.8f, delegate
 		{
@@ -255,7 +255,7 @@ public class Janitor : NPCBehavior
 	public void KillStevieDownstairs()
 	{
 		this.Interact(0);
-		this.SetDirection(false);
+		this.SetDirection(left);
 		this.dontTurnAround = true;
 		this.GetNPC("Stevie").dontTurnAround = true;
 		this.GetNPC("Stevie").SetCurrentConversation(50);
@@ -442,7 +442,7 @@ public class Janitor : NPCBehavior
 			base.SetPosition(-0.992f, -0.21f, 0f);
 		}
 		this.SetCurrentConversation(94);
-		this.SetDirection(false);
+		this.SetDirection(left);
 		this.StartMopping();
 	}
 
@@ -507,7 +507,7 @@ public class Janitor : NPCBehavior
 			}
 			this.WalkToPoint(new Vector3(2.22f, -0.58f, -0.63f), 1f, delegate
 			{
-				this.SetDirection(false);
+				this.SetDirection(left);
 				this.SetCurrentConversation(2);
 				this.ClearCameraTarget();
 				this.player.SetPlayerState(PlayerState.WalkState);
@@ -708,7 +708,7 @@ public class Janitor : NPCBehavior
 		this.player.SetPlayerState(PlayerState.AnimState);
 		this.WalkToPoint(new Vector3(-0.0489f, -0.841f), 0f, delegate
 		{
-			this.SetDirection(false);
+			this.SetDirection(left);
 			AudioController.instance.PlaySound("Chainsaw");
 			this.SetAnimatorTrigger("UseChainsaw");
 			// The chainsaw shakes for 5 seconds. Only after that does the bell ring and

@@ -202,7 +202,7 @@ public class LunchLady : NPCBehavior
         GameObject.Find("LunchCounterTrigger").GetComponent<BoxCollider2D>().enabled = false;
         player.SetPlayerState(PlayerState.AnimState);
         SetCollider(false);
-        SetDirection(true);
+        SetDirection(right);
         WalkToPoint(new Vector3(-0.04f, -0.05f), 0, () => { 
 
             GameObject ccd = GameObject.Find("CafeteriaCounterDoor");
@@ -211,7 +211,7 @@ public class LunchLady : NPCBehavior
             ccd.GetComponent<SpriteRenderer>().enabled = false;
             WalkToX(-0.04f, 0.75f, () => WalkToPoint(new Vector3(1.372f, -0.06f, -0.1f), 0, () =>
             { 
-                SetDirection(false);
+                SetDirection(left);
                 // Decolored sprites masked to the kitchen area, and the position jump, make her
                 // appear behind the counter.
                 ChangeToDecolor();
@@ -251,7 +251,7 @@ public class LunchLady : NPCBehavior
     /// </summary>
     private void WalkBackToCounter()
     {
-        SetDirection(true);
+        SetDirection(right);
         GameObject.Find("LunchCounterTrigger").GetComponent<BoxCollider2D>().enabled = true;
 
         GameObject ccd = GameObject.Find("CafeteriaCounterDoor");
@@ -260,7 +260,7 @@ public class LunchLady : NPCBehavior
         {
             // Must follow ChangeToDecolor, which fills mDefaultSprites.
             ResetSprites();
-            SetDirection(false);
+            SetDirection(left);
             SetPosition(new Vector3(1.372f, -0.06f, -0.1f));
 
             if(player.transform.localPosition.y > -0.03f && player.transform.localPosition.x > -1.12f &&  player.transform.localPosition.x < 0.32f)
@@ -274,13 +274,13 @@ public class LunchLady : NPCBehavior
               
                 WalkToX(0f, 2f, () =>
                 {
-                    SetDirection(true);
+                    SetDirection(right);
                     ccd.GetComponent<BoxCollider2D>().enabled = true;
                     ccd.GetComponent<SpriteRenderer>().enabled = true;
 
                     WalkToX(0f, 0.75f, () =>
                     {
-                        SetDirection(false);
+                        SetDirection(left);
                         WalkToX(-0.95f, 1f, () =>
                         {
                             player.SetPlayerState(PlayerState.WalkState);
@@ -314,7 +314,7 @@ public class LunchLady : NPCBehavior
         GameObject.Find("LunchCounterTrigger").GetComponent<BoxCollider2D>().enabled = false;
         player.SetPlayerState(PlayerState.AnimState);
         SetCollider(false);
-        SetDirection(true);
+        SetDirection(right);
         WalkToX(-0.04f, 1f, () => { 
 
             GameObject ccd = GameObject.Find("CafeteriaCounterDoor");
@@ -322,7 +322,7 @@ public class LunchLady : NPCBehavior
             ccd.GetComponent<SpriteRenderer>().enabled = false;
             WalkToX(-0.04f, 0.75f, () => WalkToPoint(new Vector3(1.372f, -0.06f, -0.1f), 0, () =>
             { 
-                SetDirection(false);
+                SetDirection(left);
                 ChangeToDecolor();
                 SetPosition(new Vector3(1.4f, 0.126f, 0.08f));
 
@@ -348,13 +348,13 @@ public class LunchLady : NPCBehavior
 
     private void WalkBackToCounterBurgers()
     {
-        SetDirection(true);
+        SetDirection(right);
         GameObject ccd = GameObject.Find("CafeteriaCounterDoor");
         player.SetPlayerState(PlayerState.AnimState);
         WalkToX(1.372f, 1f, () =>
         {
             ResetSprites();
-            SetDirection(false);
+            SetDirection(left);
             SetPosition(new Vector3(1.372f, -0.06f, -0.1f));
 
             if (player.transform.localPosition.y > -0.03f && player.transform.localPosition.x > -1.12f && player.transform.localPosition.x < 0.32f)
@@ -370,13 +370,13 @@ public class LunchLady : NPCBehavior
 
                 WalkToX(0f, 2f, () =>
                 {
-                    SetDirection(true);
+                    SetDirection(right);
                     ccd.GetComponent<BoxCollider2D>().enabled = true;
                     ccd.GetComponent<SpriteRenderer>().enabled = true;
 
                     WalkToX(0f, 0.75f, () =>
                     {
-                        SetDirection(false);
+                        SetDirection(left);
                         WalkToX(-0.95f, 1f, () =>
                         {
                             // The three burgers reappear once she is back, restocking any taken by

@@ -75,7 +75,7 @@ public class Madison : NPCBehavior
         // Each creature and rescue runs at the same time; its trigger collider is only enabled
         // when its setup walk finishes.
         GetNPC("Creature1").WalkStraightLine(new Vector3(0.368f, -0.621f), 1f, () => {
-            GetNPC("Creature1").SetDirection(true);
+            GetNPC("Creature1").SetDirection(right);
         });
         GetNPC("Lily").StartWaitToInteract(2f);
         GameObject pennyHead = GameObject.Find("PennyDeadHead");
@@ -93,12 +93,12 @@ public class Madison : NPCBehavior
         GetNPC("Billy").WalkToPoint(new Vector3(0.557f, -0.887f), 0.5f, () => {
             //billy jump
             GetNPC("Billy").overrideMovementCode = true;
-            GetNPC("Billy").SetDirection(true);
+            GetNPC("Billy").SetDirection(right);
             GetNPC("Billy").SetAnimatorTrigger("SingleJump");
             GetNPC("Billy").SetSpriteOrder(1);
             GetNPC("Billy").WalkStraightLine(new Vector3(0.814f, -0.75f), .5f, () =>
             {
-                GetNPC("Billy").SetDirection(false);
+                GetNPC("Billy").SetDirection(left);
                 GetNPC("Billy").overrideMovementCode = false;
             });
         });
@@ -149,7 +149,7 @@ public class Madison : NPCBehavior
             NPCBehavior l = GetNPC("Lily");
             GetNPC("Creature2").WalkStraightLine(new Vector3(0.71f, -0.279f), 0, () => {
                 EnvironmentController.Instance.AddFlag(Flag.FailedToSaveLily);
-                c.SetDirection(false);
+                c.SetDirection(left);
                 c.SetAnimatorTrigger("Eating", 0.1f);
                 l.SetFacialExpression(FacialExpression.Bloody);
                 l.StartWaitToInteract(1, 3);
@@ -165,10 +165,10 @@ public class Madison : NPCBehavior
             // Turning is briefly allowed so the facing can be set, then locked again before the
             // fall.
             GetNPC("Billy").dontTurnAround = false;
-            GetNPC("Billy").SetDirection(false);
+            GetNPC("Billy").SetDirection(left);
             GetNPC("Billy").dontTurnAround = true;
             GetNPC("Billy").WalkStraightLine(new Vector3(1.29f, -0.853f), 0.25f, () => {
-                GetNPC("Billy").SetDirection(false);
+                GetNPC("Billy").SetDirection(left);
                 GetNPC("Billy").SetSpriteOrder(0);
             });
             GetNPC("Billy").SetAnimatorTrigger("FallDown");
@@ -195,7 +195,7 @@ public class Madison : NPCBehavior
         SetCameraTarget();
         player.SetPlayerState(PlayerState.AnimState);
         WalkToPoint(new Vector3(-0.185f, -1f), 2f, () => {
-            GetNPC("Ozzy").SetDirection(false);
+            GetNPC("Ozzy").SetDirection(left);
             GetNPC("Ozzy").dontTurnAround = true;
             Interact(2);
         });
@@ -227,11 +227,11 @@ public class Madison : NPCBehavior
         yield return null;
         GetNPC("Ron").WalkToPoint(new Vector3(-.427f, -.75f), 5);
         yield return new WaitForSeconds(5.1f);
-        GetNPC("Ron").SetDirection(true);
-        GetNPC("Alice").SetDirection(true);
-        GetNPC("Nugget").SetDirection(true);
-        GetNPC("Lily").SetDirection(false);
-        GetNPC("Billy").SetDirection(false);
+        GetNPC("Ron").SetDirection(right);
+        GetNPC("Alice").SetDirection(right);
+        GetNPC("Nugget").SetDirection(right);
+        GetNPC("Lily").SetDirection(left);
+        GetNPC("Billy").SetDirection(left);
         GetNPC("Lily").Interact();
     }
 }

@@ -30,7 +30,7 @@ public class Ozzy : NPCBehavior
 				if (EnvironmentController.Instance.ContainsFlag(Flag.CarlaStartedFoodFight) || EnvironmentController.Instance.ContainsFlag(Flag.BuggsFoodFight))
 				{
 					EnvironmentController.Instance.SetCharacterRoom(transform, Room.DumbClassroom, new Vector3(1.09f, -0.284f));
-					SetDirection(newDir: true);
+					SetDirection(right);
 					SetCurrentConversation(10);
 					SetFacialExpression(FacialExpression.FoodFight);
 				}
@@ -368,7 +368,7 @@ public class Ozzy : NPCBehavior
 				{
 					// Input is returned only when Monty arrives; this character's own walk runs at
 					// the same time with no callback.
-					SetDirection(newDir: true);
+					SetDirection(right);
 					player.SetPlayerState(PlayerState.WalkState);
 				});
 				WalkToPoint(new Vector3(-1.893f, -0.5f), 1f);

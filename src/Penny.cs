@@ -68,7 +68,7 @@ public class Penny : NPCBehavior
 					// hole.
 					GameObject.Find ("Recess/Interactables/CafeteriaTrigger").GetComponent<BoxCollider2D> ().enabled = false;
 					SetPosition (new Vector3(2.319f, -0.525f));
-					SetDirection (false);
+					SetDirection (left);
 					SetCurrentConversation (40);
 				}
 				break;
@@ -816,7 +816,7 @@ public class Penny : NPCBehavior
 			else
 			{
 				GetNPC ("Monty").WalkToPoint (new Vector3(-2.232f, -0.319f), 1f, delegate {
-					SetDirection (true);
+					SetDirection (right);
 					player.SetPlayerState (PlayerState.WalkState);
 				});
 				WalkToPoint (new Vector3(-1.893f, -0.5f), 1f);

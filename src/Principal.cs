@@ -77,8 +77,8 @@ public class Principal : NPCBehavior
         EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).RemoveAllStartActions();
         player.SetPlayerState(PlayerState.AnimState);
         StartCoroutine(LunchLadyTurnAndStart());
-        SetDirection(true);
-        GetNPC("LunchLady").SetDirection(true);
+        SetDirection(right);
+        GetNPC("LunchLady").SetDirection(right);
     }
 
     IEnumerator LunchLadyTurnAndStart()
@@ -88,12 +88,12 @@ public class Principal : NPCBehavior
         // fixed spot.
         EnvironmentController.Instance.SetCharacterRoom(GetNPC("LunchLady").transform,Room.SchoolYard, new Vector3(0.364f, 0.382f, 0));
         Interact();
-        GetNPC("LunchLady").SetDirection(true);
+        GetNPC("LunchLady").SetDirection(right);
     }
 
     void FlipLunchLady()
     {
-        NPCManager.instance.GetNPC("LunchLady").SetDirection(false);
+        NPCManager.instance.GetNPC("LunchLady").SetDirection(left);
     }
 
     void WalkToGrate()
@@ -196,7 +196,7 @@ public class Principal : NPCBehavior
         // already in that state.
         FindObjectOfType<LunchLady>().ApplyFoodFight();
         EnvironmentController.Instance.SetCharacterRoom(GetNPC("LunchLady").transform, Room.Office, Room.Upstairs);
-        SetDirection(true);
+        SetDirection(right);
         // Keeps this character facing the door while the lunch lady approaches. ReturnToOffice
         // turns it back off.
         dontTurnAround = true;
@@ -232,7 +232,7 @@ public class Principal : NPCBehavior
         // While the office is empty, the rest of the school gets new dialogue entries for the
         // food-fight branch.
         GetNPC("Buggs").SetPosition(new Vector3(-1.47f, -0.55f));
-        GetNPC("Buggs").SetDirection(true);
+        GetNPC("Buggs").SetDirection(right);
         GetNPC("Buggs").SetCurrentConversation(7);
         GetNPC("Monty").SetCurrentConversation(1);
         GetNPC("Ted").SetCurrentConversation(501);
@@ -313,7 +313,7 @@ public class Principal : NPCBehavior
     {
         EnvironmentController.Instance.SetCharacterRoom(GetNPC("LunchLady").transform, Room.Office, Room.Upstairs);
         GetNPC("LunchLady").SetCameraTarget();
-        GetNPC("LunchLady").SetDirection(false);
+        GetNPC("LunchLady").SetDirection(left);
     }
 
     void LeaveOfficeWithLunchLady()
@@ -427,7 +427,7 @@ public class Principal : NPCBehavior
     /// </summary>
     IEnumerator WaitShowCreatures()
     {
-        GetNPC("Lily").SetDirection(false);
+        GetNPC("Lily").SetDirection(left);
         NPCBehavior creature1 = GetNPC("Creature1");
         NPCBehavior creature2 = GetNPC("Creature2");
         NPCBehavior creature3 = GetNPC("Creature3");
@@ -573,9 +573,9 @@ public class Principal : NPCBehavior
         EnvironmentController.Instance.GetRoomEventManager(Room.Downstairs).RemoveAllStartActions();
         player.SetPlayerState(PlayerState.AnimState);
         StartCoroutine(LunchLadyTurnAndStartEnd());
-        SetDirection(true);
+        SetDirection(right);
         dontTurnAround = true;
-        GetNPC("LunchLady").SetDirection(false);
+        GetNPC("LunchLady").SetDirection(left);
         GetNPC("Felix").dontTurnAround = true;
     }
 

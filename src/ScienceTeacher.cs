@@ -321,7 +321,7 @@ public class ScienceTeacher : NPCBehavior
         GetNPC("Jerome").WalkToPoint(new Vector2(1.664f, -0.346f), .5f, delegate
         {
             Interact(20);
-            GetNPC("Jerome").SetDirection(true);
+            GetNPC("Jerome").SetDirection(right);
             GetNPC("Carla").WalkToPoint(new Vector2(1.155f, -0.080f), 1);
             GetNPC("Jerome").SetCameraTarget();
         });
@@ -463,7 +463,7 @@ public class ScienceTeacher : NPCBehavior
             EnvironmentController.Instance.SetCharacterRoom(player.transform, Room.DumbClassroom, new Vector3(0.564f, -0.552f, -0.611f));
             EnvironmentController.Instance.GetRoomEventManager(Room.DumbClassroom).SetLights(true);
             EnvironmentController.Instance.GetRoomEventManager(Room.Recess).SetLights(false);
-            player.SetDirection(true);
+            player.SetDirection(right);
             UI.RefreshApplePanel();
         }
     }
@@ -601,7 +601,7 @@ public class ScienceTeacher : NPCBehavior
     private void LookAtPlayer()
     {
         dontTurnAround = false;
-        SetDirection(true);
+        SetDirection(right);
     }
 
     private void StudyHallCatcher(Room to, Room from)
@@ -621,7 +621,7 @@ public class ScienceTeacher : NPCBehavior
     public void ReturnToStudyHall()
     {
         dontTurnAround = false;
-        SetDirection(true);
+        SetDirection(right);
         EnvironmentController.Instance.SetCharacterRoom(transform, Room.DumbClassroom, Room.Downstairs);
         SetCameraTarget();
         if (EnvironmentController.Instance.ContainsFlag(Flag.ForceToStudyHall))
@@ -762,7 +762,7 @@ public class ScienceTeacher : NPCBehavior
         {
             EnvironmentController.Instance.SetCharacterRoom(transform, Room.Upstairs);
             SetAnimatorBool("Carrying", true);
-            SetDirection(false);
+            SetDirection(left);
             FindObjectOfType<PiranhaPlantBehavior>().transform.SetParent(transform);
             FindObjectOfType<PiranhaPlantBehavior>().transform.localPosition = new Vector3(0.155f, 0.093f, 0);
             // He stays upstairs for 1.5 seconds before coming back carrying the plant.
@@ -783,11 +783,11 @@ public class ScienceTeacher : NPCBehavior
             pp.GetComponent<DepthPositioner>().overrideDepth = false;
             SetAnimatorBool("Carrying", false);
             dontTurnAround = false;
-            SetDirection(false);
+            SetDirection(left);
             GameObject.Find("PiranhaPlantTrigger").GetComponent<BoxCollider2D>().enabled = true;
-            GetNPC("Cindy").SetDirection(true);
+            GetNPC("Cindy").SetDirection(right);
             GetNPC("Cindy").dontTurnAround = true;
-            GetNPC("Ozzy").SetDirection(true);
+            GetNPC("Ozzy").SetDirection(right);
             GetNPC("Ozzy").dontTurnAround = true;
         });
         // This wait runs alongside the walk and does not wait for it to finish. Node 520 starts
@@ -823,7 +823,7 @@ public class ScienceTeacher : NPCBehavior
     {
         player.SetPlayerState(PlayerState.AnimState);
         EnvironmentController.Instance.SetCharacterRoom(transform, Room.ScienceClassroom, Room.Upstairs);
-        SetDirection(true);
+        SetDirection(right);
         SetCameraTarget();
         if (!EnvironmentController.Instance.ContainsFlag(Flag.FedGreenFlower))
         {
@@ -877,7 +877,7 @@ public class ScienceTeacher : NPCBehavior
     private void MovePlayerAwayFromOzzy()
     {
         player.WalkToPoint(new Vector3(-0.988f, -0.927f), 0);
-        player.SetDirection(false);
+        player.SetDirection(left);
     }
 
     private void GoGetInhaler()
@@ -915,7 +915,7 @@ public class ScienceTeacher : NPCBehavior
         WalkToPoint(new Vector3(-1f, -0.600f, -0.6f), 0, delegate 
         {
             dontTurnAround = false;
-            SetDirection(false);
+            SetDirection(left);
             GetNPC("Ozzy").SetFacialExpression(FacialExpression.Angry);
             GetNPC("Ozzy").Interact(2);
             GetNPC("Ozzy").ReturnHeadSprite().DOColor(new Color32(255,255,255,255), 1);
@@ -955,7 +955,7 @@ public class ScienceTeacher : NPCBehavior
         player.SetPlayerState(PlayerState.AnimState);
         WalkToPoint(new Vector3(-1.141f, -0.58f), 0, delegate
         {
-            SetDirection(false);
+            SetDirection(left);
             player.SetPlayerState(PlayerState.WalkState);
         });
     }

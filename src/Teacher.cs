@@ -128,7 +128,7 @@ public class Teacher : NPCBehavior
                     if (EnvironmentController.Instance.ContainsFlag(Flag.TeacherChasedNuggetOut))
                     {
                         this.SetPosition(new Vector3(-0.25f, -0.65f));
-                        GetNPC("Nugget").SetDirection(false);
+                        GetNPC("Nugget").SetDirection(left);
                         EnvironmentController.Instance.SetCharacterRoom(GetNPC("Nugget").transform, Room.Recess, new Vector3(-0.57f, -0.65f));
                         EnvironmentController.Instance.GetRoomEventManager(Room.Recess).AddStartAction(this.StartRecessScissors, true);
                     }
@@ -440,8 +440,8 @@ public class Teacher : NPCBehavior
         GetNPC("Ted").WalkToPoint(new Vector3(2.075f, -0.65f), 0f, delegate
         {
             this.Interact(32);
-            this.SetDirection(false);
-            GetNPC("Ted").SetDirection(true);
+            this.SetDirection(left);
+            GetNPC("Ted").SetDirection(right);
         });
     }
 
@@ -510,7 +510,7 @@ public class Teacher : NPCBehavior
             // She is moved to Downstairs facing left and crying; other characters' conversations
             // change to follow her absence.
             EnvironmentController.Instance.SetCharacterRoom(this.transform, Room.Downstairs, new Vector3(-1.92f, -0.153f, 0f));
-            this.SetDirection(false);
+            this.SetDirection(left);
             EnvironmentController.Instance.AddFlag(Flag.TeacherLeftDumbClassroom);
             GetNPC("Stevie").SetCurrentConversation(60);
             this.SetCurrentConversation(10);
@@ -525,7 +525,7 @@ public class Teacher : NPCBehavior
 
     private void NuggetFrontAndCenter()
     {
-        this.SetDirection(false);
+        this.SetDirection(left);
         this.dontTurnAround = true;
         this.player.SetPlayerState(PlayerState.AnimState);
         this.SetCameraTarget();
@@ -584,7 +584,7 @@ public class Teacher : NPCBehavior
             GetNPC("HallMonitor").SetCurrentConversation(400);
             GameObject.Find("StevieUpstairsTrigger").GetComponent<BoxCollider2D>().enabled = false;
             this.SetCurrentConversation(120);
-            this.SetDirection(false);
+            this.SetDirection(left);
         });
     }
 
@@ -644,11 +644,11 @@ public class Teacher : NPCBehavior
     private IEnumerator PauseAndLook()
     {
         yield return new WaitForSeconds(1f);
-        SetDirection(false);
+        SetDirection(left);
         yield return new WaitForSeconds(1f);
-        SetDirection(true);
+        SetDirection(right);
         yield return new WaitForSeconds(1f);
-        SetDirection(false);
+        SetDirection(left);
         Interact(2);
         WalkToPoint(new Vector3(0.483f, -0.143f, 0f), 1f, delegate
         {
@@ -670,7 +670,7 @@ public class Teacher : NPCBehavior
         this.player.SetPlayerState(PlayerState.AnimState);
         GetNPC("Buggs").WalkToPoint(new Vector3(0.29f, -0.91f), 0f, delegate
         {
-            GetNPC("Buggs").SetDirection(true);
+            GetNPC("Buggs").SetDirection(right);
             GetNPC("Buggs").StartWaitToInteract(1f, 0);
         });
     }
@@ -765,7 +765,7 @@ public class Teacher : NPCBehavior
         this.dontTurnAround = false;
         this.WalkToPoint(new Vector3(1.583f, -0.7f), 0f, delegate
         {
-            this.SetDirection(false);
+            this.SetDirection(left);
             // Nugget's line depends on whether his lunch story is done.
             if (EnvironmentController.Instance.ContainsFlag(Flag.NuggetCompletedLunchTime))
             {
@@ -914,7 +914,7 @@ public class Teacher : NPCBehavior
             {
                 GetNPC("Felix").WalkToPoint(GameObject.Find("OpposingSquareLowFront").transform.localPosition, 0f, delegate
                 {
-                    GetNPC("Felix").SetDirection(false);
+                    GetNPC("Felix").SetDirection(left);
                 });
             });
         });
@@ -924,7 +924,7 @@ public class Teacher : NPCBehavior
             {
                 GetNPC("Carla").WalkToPoint(GameObject.Find("OpposingSquareMidFront").transform.localPosition, 0f, delegate
                 {
-                    GetNPC("Carla").SetDirection(false);
+                    GetNPC("Carla").SetDirection(left);
                 });
             });
         });
@@ -934,7 +934,7 @@ public class Teacher : NPCBehavior
             {
                 GetNPC("Jerome").WalkToPoint(GameObject.Find("OpposingSquareTopFront").transform.localPosition, 0f, delegate
                 {
-                    GetNPC("Jerome").SetDirection(false);
+                    GetNPC("Jerome").SetDirection(left);
                 });
             });
         });
@@ -969,7 +969,7 @@ public class Teacher : NPCBehavior
         if (EnvironmentController.Instance.ContainsFlag(Flag.PaidLabFee))
         {
             EnvironmentController.Instance.SetCharacterRoom(this.player.transform, Room.ScienceClassroom, new Vector3(-2.237f, -0.6398f, -0.697f));
-            this.player.SetDirection(true);
+            this.player.SetDirection(right);
             FindObjectOfType<CameraController>().RefreshScreen(EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).transform);
             this.player.SetPlayerState(PlayerState.NullState);
             EnvironmentController.Instance.GetRoomEventManager(Room.ScienceClassroom).SetLights(true);
@@ -1030,7 +1030,7 @@ public class Teacher : NPCBehavior
         });
         NPCManager.instance.GetNPC("Jerome").WalkToPoint(new Vector3(-1.51f, -0.546f, -0.6f), 0f, delegate
         {
-            GetNPC("Jerome").SetDirection(true);
+            GetNPC("Jerome").SetDirection(right);
             GetNPC("Jerome").SetAnimatorBool("Pull", true);
             GetNPC("Jerome").dontTurnAround = true;
         });
@@ -1049,7 +1049,7 @@ public class Teacher : NPCBehavior
         {
             NPCManager.instance.GetNPC("Ted").WalkToPoint(new Vector3(-0.3f, -1f, -1f), 0f, delegate
             {
-                GetNPC("Ted").SetDirection(true);
+                GetNPC("Ted").SetDirection(right);
             });
         }
         if (!EnvironmentController.Instance.ContainsFlag(Flag.NuggetBangedHeadToDeath))
@@ -1099,13 +1099,13 @@ public class Teacher : NPCBehavior
     private void JeromeLeave()
     {
         this.pAnimator.SetBool("IsAttacking", false);
-        this.SetDirection(true);
+        this.SetDirection(right);
         // Jerome walks out and falls dead in the dumb classroom, which sets JeromeDead and leaves
         // him only conversation 1.
         GetNPC("Jerome").WalkToPoint(new Vector3(2.395f, -0.454f), 1.75f, delegate()
         {
             EnvironmentController.Instance.SetCharacterRoom(GetNPC("Jerome").transform, Room.DumbClassroom, new Vector3(0.29f, -0.585f));
-            GetNPC("Jerome").SetDirection(false);
+            GetNPC("Jerome").SetDirection(left);
             GetNPC("Jerome").SetAnimatorTrigger("FallDown", 2);
             GameObject.Find("JeromeBloodStream").GetComponent<ParticleSystem>().Play();
             EnvironmentController.Instance.AddFlag(Flag.JeromeDead);
@@ -1142,7 +1142,7 @@ public class Teacher : NPCBehavior
         if (this.GetCurrentRoom() != Room.Gym)
         {
             EnvironmentController.Instance.SetCharacterRoom(this.transform, Room.Gym, Room.Downstairs);
-            this.SetDirection(false);
+            this.SetDirection(left);
             this.StartWaitToInteract(1f, 101);
         }
         else

@@ -88,16 +88,16 @@ public class Ted : NPCBehavior {
         // The player is held in AnimState here, and the walk's callback hands control on through
         // Interact(20).
         player.SetPlayerState (PlayerState.AnimState);
-        GetNPC ("Cindy").SetDirection (true);
+        GetNPC ("Cindy").SetDirection (right);
         WalkToPoint (new Vector3 (0.793f, -1.097f), 1f, delegate {
             Interact (20);
-            SetDirection (true);
-            GetNPC ("Carla").SetDirection (false);
+            SetDirection (right);
+            GetNPC ("Carla").SetDirection (left);
             GetNPC ("Carla").dontTurnAround = true;
         });
     }
     private void StickGum() {
-        SetDirection (true);
+        SetDirection (right);
         SetAnimatorTrigger ("SinglePunch");
         StartCoroutine (WaitPutGum ());
     }
@@ -221,8 +221,8 @@ public class Ted : NPCBehavior {
         WalkToPoint (new Vector3 (0.186f, -0.92f), 0f, delegate {
             ClearCameraTarget ();
             player.SetPlayerState (PlayerState.WalkState);
-            GetNPC ("Monty").SetDirection (false);
-            SetDirection (true);
+            GetNPC ("Monty").SetDirection (left);
+            SetDirection (right);
             GetNPC ("Monty").SetCurrentConversation (15);
             GetNPC ("Monty").dontTurnAround = true;
             dontTurnAround = true;
@@ -261,7 +261,7 @@ public class Ted : NPCBehavior {
             yield return null;
         }
         WalkToPoint (new Vector3 (-0.3f, -1f), 1f, delegate {
-            SetDirection (true);
+            SetDirection (right);
             StartCoroutine (PlayCatch ());
         });
         yield break;
