@@ -12,7 +12,7 @@ using Xunit;
 /// The shipped dialogue files against the code that reads them, and the principal's morning bell
 /// played through his shipped data up to the next time of day.
 /// </summary>
-public class NpcDataTests : EngineTest
+public partial class NpcDataTests : EngineTest
 {
     static readonly string XmlRoot = Path.Combine(AppContext.BaseDirectory, "Resources", "XML");
 

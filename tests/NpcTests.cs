@@ -8,7 +8,7 @@ using Xunit;
 /// queued action), one of its scenes called by name as its dialogue would, the janitor's mop kill
 /// played through AnimationEvents up to the death panel, and the lunch lady's "More burgers".
 /// </summary>
-public class NpcTestsA : EngineTest
+public partial class NpcTests : EngineTest
 {
     PlayerController mPlayer;
 

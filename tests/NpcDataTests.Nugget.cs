@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>
 /// Nugget's cave played through his shipped dialogue data.
 /// </summary>
-public class NpcDataTestsD : EngineTest
+public partial class NpcDataTests
 {
     [Fact]
     public void NuggetsCaveTalkSummonsTheCardsAndNuggetTalksAtFive()

@@ -5,7 +5,7 @@ using Xunit;
 /// A scene of the janitor, Penny, the lunch lady, Agnes and the hall monitor played through their
 /// shipped dialogue data, from the talk to its end.
 /// </summary>
-public class NpcDataTestsB : EngineTest
+public partial class NpcDataTests
 {
     static void Confirm()
     {

@@ -11,7 +11,7 @@ using Xunit;
 /// A card battle against Buggs through his shipped dialogue: the option locked by the deck starts
 /// it, and after a won battle his node 450 unlocks his card in the save.
 /// </summary>
-public class NpcDataTestsC : EngineTest
+public partial class NpcDataTests
 {
     [Fact]
     public void DeckOptionStartsTheBattleAndAWinUnlocksBuggsCard()

@@ -7,12 +7,8 @@ using Xunit;
 /// runs it: where the NPC stands, the node it opens at, and its queued room or start action
 /// playing its scene.
 /// </summary>
-public class NpcTestsB : EngineTest
+public partial class NpcTests
 {
-    PlayerController mPlayer;
-
-    static EnvironmentController Env => EnvironmentController.Instance;
-
     /// <summary>
     /// Spends the action whose room slot is slot; the slot runs once the player is idle.
     /// </summary>
