@@ -196,7 +196,7 @@ public class Ozzy : NPCBehavior
 						GameObject.Find("BoysStall1").GetComponent<BoxCollider2D>().isTrigger = false;
 						SetPosition(0f, 1000f, 0f);
 						player.SetPlayerState(PlayerState.WalkState);
-						player.SetColliderEnabled(enabled: true);
+						player.SetColliderEnabled(true);
 						EnvironmentController.Instance.AddFlag(Flag.OzzyUsedBathroom);
 					}
 					ClearCameraTarget();
@@ -254,7 +254,7 @@ public class Ozzy : NPCBehavior
 		// Takes the same -9 second argument as the close in OzzyEnterStall, with -1 as the first.
 		GameObject.Find("BoysStall1").GetComponent<ObjectInteractable>().SwapSprites(-1, -9);
 		player.SetPlayerState(PlayerState.WalkState);
-		player.SetColliderEnabled(enabled: true);
+		player.SetColliderEnabled(true);
 		EnvironmentController.Instance.RemoveFlag(Flag.UsingStall1);
 	}
 
@@ -297,7 +297,7 @@ public class Ozzy : NPCBehavior
 		// Stops the character turning while on the floor; StranglePlayer clears it.
 		dontTurnAround = true;
 		SetAnimatorTrigger("FallDown");
-		SetAnimatorBool("Squirm", value: true);
+		SetAnimatorBool("Squirm", true);
 		StartCoroutine(DannerWalkToOzzy());
 		// A 1 s tint to a pale blue shows the asthma attack; the same colour is applied to the
 		// player's head when strangled.
@@ -335,12 +335,12 @@ public class Ozzy : NPCBehavior
 		WalkToPoint(player.transform.localPosition + offset, 0f, delegate
 		{
 			FacePlayer();
-			SetAnimatorBool("Strangle", value: true);
-			player.SetAnimatorBool("BeingStrangled", value: true);
+			SetAnimatorBool("Strangle", true);
+			player.SetAnimatorBool("BeingStrangled", true);
 			// The trailing 2f resets both strangle bools after a 2 s delay, while the death screen
 			// is called with a 4 s delay.
-			SetAnimatorBool("Strangle", value: false, 2f);
-			player.SetAnimatorBool("BeingStrangled", value: false, 2f);
+			SetAnimatorBool("Strangle", false, 2f);
+			player.SetAnimatorBool("BeingStrangled", false, 2f);
 			player.headSpriteRenderer.DOColor(new Color(0.8f, 0.8f, 1f), 1f);
 			// Ends the run with death id 8.
 			UI.CallDeath(8, 4f);
